@@ -1,0 +1,22 @@
+/// <summary>
+/// Numbered from 0 in declaration order: KILL_PLAYER is 0 and FAKE_INPUT_PLAYER_MOVE_FINISH is 15.
+/// </summary>
+public enum GameEvent
+{
+    KILL_PLAYER,
+    ENTER_PAUSE,
+    EXIT_PAUSE,
+    ENTER_TRANSITION,
+    EXIT_TRANSITION,
+    WAIT_FOR_ANY_INPUT,
+    OBSERVER_MODE_START,
+    OBSERVER_MODE_END,
+    START_GAME_LOAD,
+    RESUME_LOADING,
+    START_GAME,
+    START_LEVEL,
+    GAME_OVER,
+    ALL_SCENES_DELETED,
+    LOAD_NEXT_AMBIENT,
+    FAKE_INPUT_PLAYER_MOVE_FINISH
+}

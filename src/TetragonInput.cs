@@ -1,0 +1,77 @@
+using UnityEngine;
+
+public class TetragonInput : IInputManager
+{
+    /// <summary>
+    /// Static, so all callers share the one MobileInputManager that Initialize creates.
+    /// </summary>
+    static IInputManager inputManagerInstance;
+
+    static TetragonInput instance = null;
+
+    /// <summary>
+    /// Private, so Instance is the only way to get one.
+    /// </summary>
+    TetragonInput()
+    {
+
+    }
+
+    public static TetragonInput Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new TetragonInput();
+            }
+            return instance;
+        }
+    }
+        
+    public void Initialize()
+    {
+        // Each call creates a new InputManager GameObject and replaces the static reference; every
+        // forwarding method below reads that reference, so calling one before Initialize throws
+        // NullReferenceException.
+        inputManagerInstance = new GameObject("InputManager").AddComponent<MobileInputManager>();
+    }
+
+    public void RegisterInputCommand(System.Action<InputCommand, object[]> onInputCommand)
+    {
+        inputManagerInstance.RegisterInputCommand(onInputCommand);
+    }
+
+    public void RegisterFakeInputCommand(System.Action<InputCommand, object[]> onInputCommand)
+    {
+        inputManagerInstance.RegisterFakeInputCommand(onInputCommand);
+    }
+
+    public void DispatchFakeInput(InputCommand command, object[] argument)
+    {
+        inputManagerInstance.DispatchFakeInput(command, argument);
+    }
+
+    public void InitializeUIReferences(object[] parameters)
+    {
+        inputManagerInstance.InitializeUIReferences(parameters);
+    }
+
+    public bool GetMovingInputDown()
+    {
+        return inputManagerInstance.GetMovingInputDown();
+    }
+    public void SetMovingInputDown(bool isMoving)
+    {
+        inputManagerInstance.SetMovingInputDown(isMoving);
+    }
+
+    public Direction GetMovingInputDirection()
+    {
+        return inputManagerInstance.GetMovingInputDirection();
+    }
+    public void SetMovingInputDirection(Direction direction)
+    {
+        inputManagerInstance.SetMovingInputDirection(direction);
+    }
+}

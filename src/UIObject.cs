@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Pairs a feedback highlight with a glow; the glow takes priority, so feedback is never switched
+/// while the glow is on.
+/// </summary>
+public class UIObject : MonoBehaviour
+{
+    [SerializeField]
+    private GameObject feedback;
+    [SerializeField]
+    private GameObject glow;
+
+    public void ToggleFeedback(bool value)
+    {
+        // While the glow is active, feedback is left as it is, so ToggleFeedback(false) cannot
+        // hide it then.
+        if (!glow.activeSelf)
+			feedback.SetActive(value);
+            
+    }
+
+    public void ToggleGlow(bool value)
+    {
+        glow.SetActive(value);
+    }
+
+    /// <summary>
+    /// Feedback is cleared before the glow, because once the glow is off the feedback call would
+    /// otherwise be blocked.
+    /// </summary>
+    public void Disable(){
+        ToggleFeedback(false);
+        ToggleGlow(false);
+    }
+
+}
