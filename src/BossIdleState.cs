@@ -63,7 +63,7 @@ public class BossIdleState : TetragonState<IBoss>
         float worldChances = target.GetCurrentPhaseConfiguration().worldRotationChances;
         float laserChances = target.GetCurrentPhaseConfiguration().fireLaserChance;
         Debug.Log("Can the world be rotated? " + target.IsPlayerInRotablePosition());
-        TetragonRaycastResult rayResult = target.GetSingleRaycastTowardsPlayerResult();
+        RaycastHit2D rayResult = target.GetSingleRaycastTowardsPlayerResult();
         // A clear line of sight to the player, or the config flag, always forces a laser attack
         // and skips the random choices.
         if (rayResult.collider.GetComponent<PlayerController>() != null || target.GetCurrentPhaseConfiguration().notConsiderConverIA)

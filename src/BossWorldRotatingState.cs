@@ -104,8 +104,8 @@ public class BossWorldRotatingState : TetragonState<IBoss>, IGameEventListener
         // completed.
         yield return new WaitForSeconds(2f);
 
-        GameEventManager.Instance.DispatchEvent(RotationEvent.FINISH_WORLD_ROTATION, directionToRotate, 1);
-        GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_WORLD_ROTATION, directionToRotate, 0.5f, 1);
+        GameEventManager.Instance.DispatchEvent(RotationEvent.FINISH_WORLD_ROTATION, new object[] { directionToRotate, 1 });
+        GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_WORLD_ROTATION, new object[] { directionToRotate, 0.5f, 1 });
 
         // Applies the rotation through the game manager only if no matrix update event arrived
         // while rotating.

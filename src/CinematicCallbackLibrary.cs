@@ -316,7 +316,7 @@ public class CinematicCallbackLibrary : MonoBehaviour
 
     public void UpdateWorldRotation()
     {
-        gameManager.UpdateWorldRotation(Direction.RIGHT);
+        gameManager.UpdateWorldRotation(Direction.RIGHT, 1);
     }
 
     public void PlayerToUsingPowerInfinite()

@@ -243,12 +243,12 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
     /// </summary>
     /// <param name="command"></param>
     /// <param name="argument"></param>
-    public void OnInputCommand(InputCommand command, object[] argument)
+    public void OnInputCommand(InputCommand command, params object[] argument)
     {
         FilterInputCommand(command, argument);
     }
 
-    public void OnFakeInputCommand(InputCommand command, object[] argument)
+    public void OnFakeInputCommand(InputCommand command, params object[] argument)
     {
         FilterInputCommand(command, argument, true);
     }
@@ -659,7 +659,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
 
     public void PlayAmbience()
     {
-        if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FLYING_FISH)
+        if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FRUITFUL_FOREST)
         {
             if (AudioManager.Instance.IsPlaying(TetragonConstants.FMODEventsPath.eventPaths[AmbienceName.FF_AMBIENCE]) == false)
             {
@@ -816,7 +816,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
         return inputFilter;
     }
 
-    public void SetFilter(InputCommand[] filter)
+    public void SetFilter(params InputCommand[] filter)
     {
         Debug.Log("Set filters total of " + filter.Length);
         inputFilter = filter;

@@ -12,7 +12,7 @@ public interface IGame
     /// it.
     /// </summary>
     InputCommand[] GetFilter();
-    void SetFilter(InputCommand[] filter);
+    void SetFilter(params InputCommand[] filter);
 
     /// <summary>
     /// Steps counts how many rotation increments to apply in the given direction.

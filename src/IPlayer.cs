@@ -129,7 +129,7 @@ public interface IPlayer
     void UpdateTurnOnIdlePosition();
     void ResetIdleAnimationVariationTime();
     void OnFinishWorldRotation(Direction direction, float scale);
-    void UpdateIdleAnimations(bool value);
+    void UpdateIdleAnimations(bool value = false);
     /// <summary>
     /// Returns true when the player would fall, and outputs the edge position through edgePosition.
     /// </summary>

@@ -146,7 +146,7 @@ public class LevelManager: MonoBehaviour, IGameEventListener {
     #endregion
 
     private void PlayLevelThemeMusic() {
-        if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FUSUMA_FOREST) {
+        if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FRUITFUL_FOREST) {
             if (!AudioManager.Instance.IsPlaying(TetragonConstants.FMODEventsPath.eventPaths[MusicName.FF_THEME3_4_SIDES])) {
                 AudioManager.Instance.PlayMusic(TetragonConstants.FMODEventsPath.eventPaths[MusicName.FF_THEME3_4_SIDES]);
             }
@@ -169,7 +169,7 @@ public class LevelManager: MonoBehaviour, IGameEventListener {
 
 
     private void PlayEspecialLevelSounds() {
-        if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FUSUMA_FOREST) {
+        if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FRUITFUL_FOREST) {
 
         } else if (ScriptableObjectsCache.CONFIG.ambient == Ambient.GNIK_CASTLE) {
             if (name == "GC_Lv_OctopusGarden") {

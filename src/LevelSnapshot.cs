@@ -1,7 +1,6 @@
 using System.Collections;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Renders the background camera to a texture and shows it on BackgroundRenderers, fading it in and

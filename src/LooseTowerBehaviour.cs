@@ -6,7 +6,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using DG.Tweening;
-using FMODUnity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

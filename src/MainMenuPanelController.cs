@@ -1,9 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
-using Purchasing;
-using Stores;
 using System;
 using Text = UnityEngine.UI.Text;
 

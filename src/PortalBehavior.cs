@@ -197,7 +197,7 @@ public class PortalBehavior : TriggerObject
                 GameEventManager.Instance.DispatchEvent(PortalEvent.ENTER_PORTAL_START_TRIGGERED_ON_PORTAL, null);
 
                 // Picks the entry sound for the current ambient; any other ambient plays no sound.
-                if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FAIRYFOREST)
+                if (ScriptableObjectsCache.CONFIG.ambient == Ambient.FRUITFUL_FOREST)
                     AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.FF_PORTAL_IN], false);
                 else if (ScriptableObjectsCache.CONFIG.ambient == Ambient.GNIK_CASTLE)
                     AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.GC_PORTAL_IN], false);

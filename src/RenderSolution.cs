@@ -60,7 +60,7 @@ public class RenderSolution : MonoBehaviour, IGameEventListener
         }
         sceneLoadManager.CurrentScene = SceneManager.GetSceneByName(otherSceneName).GetRootGameObjects()[0];
 
-        GameEventManager.Instance.DispatchEvent(PowerUpEvent.UPDATE_POWERUP_STATE, gameManager.gameConfiguration.lantern, gameManager.gameConfiguration.superJump);
+        GameEventManager.Instance.DispatchEvent(PowerUpEvent.UPDATE_POWERUP_STATE, new object[] { gameManager.gameConfiguration.lantern, gameManager.gameConfiguration.superJump });
 
         // Input manager roots are moved into this scene, so they stay loaded when the level scene
         // is unloaded and reloaded.

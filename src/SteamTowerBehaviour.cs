@@ -4,7 +4,6 @@ using UnityEditor.SceneManagement;
 using FMOD.Studio;
 using UnityEngine;
 using System;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// The Behaviour for the Steam Tower. This tower moves periodically.
@@ -149,7 +148,7 @@ public class SteamTowerBehaviour : MonoBehaviour, IGameEventListener
 				if (towerBehaviour.IsTowerAtMaxPosition())
 					return true;
 				break;
-			case TimerTargetType.MIDDLE:
+			case TimerTargetType.INITIAL:
 				if (TetragonConstants.Constants.IsZero(transform.localPosition.magnitude) == 0)
 					return true;
 				break;
@@ -176,7 +175,7 @@ public class SteamTowerBehaviour : MonoBehaviour, IGameEventListener
 	{
 		Vector2 targetPosition;
 
-		if (targetType == TimerTargetType.MIDDLE)
+		if (targetType == TimerTargetType.INITIAL)
 		{
 			if (transform.localPosition.magnitude >= 1)
 			{

@@ -367,8 +367,8 @@ public class TetragonDebugTools : MonoBehaviour
 	IEnumerator FinishRotation(Direction direction)
 	{
 		yield return new WaitForSeconds(0.5f);
-		GameEventManager.Instance.DispatchEvent(RotationEvent.FINISH_WORLD_ROTATION, direction, 1);
-        GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_WORLD_ROTATION, direction, 0.5f, 1);
+		GameEventManager.Instance.DispatchEvent(RotationEvent.FINISH_WORLD_ROTATION, new object[] { direction, 1 });
+        GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_WORLD_ROTATION, new object[] { direction, 0.5f, 1 });
 	}
 
 	public void LoadNextLevel()

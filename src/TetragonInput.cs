@@ -52,7 +52,7 @@ public class TetragonInput : IInputManager
         inputManagerInstance.DispatchFakeInput(command, argument);
     }
 
-    public void InitializeUIReferences(object[] parameters)
+    public void InitializeUIReferences(params object[] parameters)
     {
         inputManagerInstance.InitializeUIReferences(parameters);
     }

@@ -27,7 +27,7 @@ public class TriggerSpeechBubble : TriggerGeneric
 
     public override void OnTriggerEnter2D(Collider2D other){
         base.OnTriggerEnter2D(other);
-        GameEventManager.Instance.DispatchEvent(SpeechBubbleEvent.SHOW_SPEECHBUBBLE, this.speechBubbleType, this.dialogueName, this);
+        GameEventManager.Instance.DispatchEvent(SpeechBubbleEvent.SHOW_SPEECHBUBBLE, new object[] { this.speechBubbleType, this.dialogueName, this });
     }
 
     public override void OnTriggerExit2D(Collider2D other){

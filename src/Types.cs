@@ -13,7 +13,7 @@ public enum RaycastResult { EMPTY_SPACE, DISTANT_COLLISION, INSIDE_CLIMB_EDGE_RA
 /// NONE is -1 so the first real surface keeps index 0; sound names use the same GRASS, STONE,
 /// ASSTONE suffixes.
 /// </summary>
-public enum SurfaceType { NONE = -1, GRASS, STONE, AS_STONE }
+public enum SurfaceType { NONE = -1, GRASS, STONE, AS_STONE, WOOD }
 
 public enum Languages { UNKNOWN = -1, PORTUGUESE, ENGLISH }
 

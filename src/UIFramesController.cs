@@ -156,7 +156,7 @@ public class UIFramesController : MonoBehaviour
             case Ambient.ANCIENT_STONES:
                 AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.AS_FRAME_OPENING]);
                 break;
-            case Ambient.FACTORY:
+            case Ambient.FRUITFUL_FOREST:
                 AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.FF_FRAME_OPENING]);
                 break;
             case Ambient.NIGHT_FOREST:

@@ -1,5 +1,4 @@
 using Ease;
-using ScriptableObjects;
 using System;
 using UnityEngine;
 using UnityEngine.Events;

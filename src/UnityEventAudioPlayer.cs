@@ -17,7 +17,7 @@ public class UnityEventAudioPlayer : MonoBehaviour
     {
         // The play flag matters only for looping effects and music; a one-shot effect always
         // plays.
-        if (audioType == AudioCathegory.SOUND_EFFECT)
+        if (audioType == AudioCathegory.SFX)
         {
             if (looping)
             {

@@ -60,7 +60,7 @@ namespace UnityEngine.Timeline
         /// </summary>
         public override void OnBehaviourPlay(Playable playable, FrameData info)
         {
-            if (audioType == AudioCathegory.SOUND_EFFECTS)
+            if (audioType == AudioCathegory.SFX)
             {
                 if (looping)
                 {

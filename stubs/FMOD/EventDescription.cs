@@ -1,0 +1,41 @@
+// Stand-in for FMOD.Studio.EventDescription: an event found by path, from which instances are made.
+using System;
+
+namespace FMOD.Studio
+{
+    public struct EventDescription
+    {
+        public IntPtr handle;
+        internal StudioSystemState system;
+        internal string path;
+
+        internal EventDescription(StudioSystemState system, string path, IntPtr handle)
+        {
+            this.handle = handle;
+            this.system = system;
+            this.path = path;
+        }
+
+        public bool isValid()
+        {
+            return system != null && system.initialized && !system.released && path != null;
+        }
+
+        public RESULT getPath(out string path)
+        {
+            path = isValid() ? this.path : null;
+            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+        }
+
+        public RESULT createInstance(out EventInstance instance)
+        {
+            instance = new EventInstance();
+            if (!isValid())
+            {
+                return RESULT.ERR_INVALID_HANDLE;
+            }
+            instance = new EventInstance(new EventInstanceState(this));
+            return RESULT.OK;
+        }
+    }
+}

@@ -1,0 +1,136 @@
+// Stand-in for FMOD.Studio.System: loads banks, finds events by path (any "event:/" path once initialized) and keeps global parameters; silent.
+using System;
+
+namespace FMOD.Studio
+{
+    public struct System
+    {
+        public IntPtr handle;
+        internal StudioSystemState state;
+
+        internal System(StudioSystemState state)
+        {
+            handle = state.handle;
+            this.state = state;
+        }
+
+        public static RESULT create(out System system)
+        {
+            system = new System(new StudioSystemState());
+            return RESULT.OK;
+        }
+
+        public bool isValid()
+        {
+            return state != null && !state.released;
+        }
+
+        public RESULT initialize(int maxchannels, INITFLAGS studioflags, FMOD.INITFLAGS flags, IntPtr extradriverdata)
+        {
+            if (!isValid())
+            {
+                return RESULT.ERR_INVALID_HANDLE;
+            }
+            if (state.initialized)
+            {
+                return RESULT.ERR_INITIALIZED;
+            }
+            state.initialized = true;
+            return RESULT.OK;
+        }
+
+        public RESULT release()
+        {
+            if (!isValid())
+            {
+                return RESULT.ERR_INVALID_HANDLE;
+            }
+            state.released = true;
+            state.banks.Clear();
+            return RESULT.OK;
+        }
+
+        public RESULT update()
+        {
+            return CheckReady();
+        }
+
+        public RESULT loadBankMemory(byte[] buffer, LOAD_BANK_FLAGS flags, out Bank bank)
+        {
+            bank = new Bank();
+            RESULT result = CheckReady();
+            if (result != RESULT.OK)
+            {
+                return result;
+            }
+            if (buffer == null)
+            {
+                return RESULT.ERR_INVALID_PARAM;
+            }
+            bank = new Bank(state, StudioSystemState.NewHandle());
+            state.banks.Add(bank.handle);
+            return RESULT.OK;
+        }
+
+        public RESULT getEvent(string path, out EventDescription _event)
+        {
+            _event = new EventDescription();
+            RESULT result = CheckReady();
+            if (result != RESULT.OK)
+            {
+                return result;
+            }
+            if (path == null || !path.StartsWith("event:/", StringComparison.Ordinal))
+            {
+                return RESULT.ERR_EVENT_NOTFOUND;
+            }
+            IntPtr eventHandle;
+            if (!state.eventHandles.TryGetValue(path, out eventHandle))
+            {
+                eventHandle = StudioSystemState.NewHandle();
+                state.eventHandles[path] = eventHandle;
+            }
+            _event = new EventDescription(state, path, eventHandle);
+            return RESULT.OK;
+        }
+
+        public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
+        {
+            RESULT result = CheckReady();
+            if (result != RESULT.OK)
+            {
+                return result;
+            }
+            if (name == null)
+            {
+                return RESULT.ERR_INVALID_PARAM;
+            }
+            state.parameters[name] = value;
+            return RESULT.OK;
+        }
+
+        public RESULT getParameterByName(string name, out float value)
+        {
+            value = 0f;
+            RESULT result = CheckReady();
+            if (result != RESULT.OK)
+            {
+                return result;
+            }
+            if (name == null || !state.parameters.TryGetValue(name, out value))
+            {
+                return RESULT.ERR_EVENT_NOTFOUND;
+            }
+            return RESULT.OK;
+        }
+
+        private RESULT CheckReady()
+        {
+            if (!isValid())
+            {
+                return RESULT.ERR_INVALID_HANDLE;
+            }
+            return state.initialized ? RESULT.OK : RESULT.ERR_STUDIO_UNINITIALIZED;
+        }
+    }
+}

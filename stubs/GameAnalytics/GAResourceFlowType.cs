@@ -1,0 +1,10 @@
+// Stand-in for GameAnalyticsSDK.GAResourceFlowType: whether a resource event gains or spends.
+namespace GameAnalyticsSDK
+{
+    public enum GAResourceFlowType
+    {
+        Undefined = 0,
+        Source = 1,
+        Sink = 2
+    }
+}

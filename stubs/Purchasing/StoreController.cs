@@ -1,0 +1,76 @@
+// Stand-in for the store behind UnityEngine.Purchasing.IStoreController: it answers unpaid, so every purchase it is asked for fails.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Purchasing
+{
+    internal class StoreController : IStoreController, IExtensionProvider
+    {
+        private readonly ProductCollection collection = new ProductCollection();
+
+        internal StoreController(IStoreListener listener, IEnumerable<ProductDefinition> definitions)
+        {
+            this.listener = listener;
+            foreach (ProductDefinition definition in definitions)
+            {
+                collection.Add(definition);
+            }
+        }
+
+        internal IStoreListener listener { get; private set; }
+
+        public ProductCollection products
+        {
+            get { return collection; }
+        }
+
+        public void InitiatePurchase(Product product, string payload)
+        {
+            InitiatePurchase(product);
+        }
+
+        public void InitiatePurchase(string productId, string payload)
+        {
+            InitiatePurchase(productId);
+        }
+
+        public void InitiatePurchase(Product product)
+        {
+            if (product == null)
+            {
+                Debug.LogWarning("Trying to purchase null Product");
+                return;
+            }
+            InitiatePurchase(product.definition.id);
+        }
+
+        public void InitiatePurchase(string productId)
+        {
+            Product product = collection.WithID(productId);
+            if (product == null)
+            {
+                var unknown = new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata());
+                unknown.availableToPurchase = false;
+                listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable);
+                return;
+            }
+            listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+        }
+
+        public void FetchAdditionalProducts(HashSet<ProductDefinition> additionalProducts, Action successCallback, Action<InitializationFailureReason> failCallback)
+        {
+            foreach (ProductDefinition definition in additionalProducts)
+            {
+                collection.Add(definition);
+            }
+            if (successCallback != null)
+            {
+                successCallback();
+            }
+        }
+
+        public void ConfirmPendingPurchase(Product product)
+        {
+        }
+    }
+}

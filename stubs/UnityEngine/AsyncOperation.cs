@@ -1,0 +1,65 @@
+// Stand-in for UnityEngine.AsyncOperation: a background operation that a coroutine can wait for.
+using System;
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        internal bool done;
+        internal float progressValue;
+        private Action<AsyncOperation> completedHandlers;
+
+        public bool isDone
+        {
+            get { return IsDone(); }
+        }
+
+        public virtual float progress
+        {
+            get { return progressValue; }
+        }
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (IsDone())
+                {
+                    value(this);
+                }
+                else
+                {
+                    completedHandlers += value;
+                }
+            }
+            remove
+            {
+                completedHandlers -= value;
+            }
+        }
+
+        internal virtual bool IsDone()
+        {
+            return done;
+        }
+
+        internal void Complete()
+        {
+            done = true;
+            progressValue = 1f;
+            RaiseCompleted();
+        }
+
+        internal void RaiseCompleted()
+        {
+            Action<AsyncOperation> handlers = completedHandlers;
+            completedHandlers = null;
+            if (handlers != null)
+            {
+                handlers(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.CachedAssetBundle: the name and version hash a bundle is cached under.
+namespace UnityEngine
+{
+    public struct CachedAssetBundle
+    {
+        private string bundleName;
+        private Hash128 bundleHash;
+
+        public CachedAssetBundle(string name, Hash128 hash)
+        {
+            bundleName = name;
+            bundleHash = hash;
+        }
+
+        public string name
+        {
+            get { return bundleName; }
+            set { bundleName = value; }
+        }
+
+        public Hash128 hash
+        {
+            get { return bundleHash; }
+            set { bundleHash = value; }
+        }
+    }
+}

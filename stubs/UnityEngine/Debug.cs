@@ -1,0 +1,66 @@
+// Stand-in for UnityEngine.Debug: log calls raise Application.logMessageReceived; drawing is a no-op.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        private static string Text(object message)
+        {
+            return message == null ? "Null" : message.ToString();
+        }
+
+        public static void Log(object message)
+        {
+            Application.RaiseLog(Text(message), "", LogType.Log);
+        }
+
+        public static void Log(object message, Object context)
+        {
+            Log(message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Application.RaiseLog(Text(message), "", LogType.Warning);
+        }
+
+        public static void LogWarning(object message, Object context)
+        {
+            LogWarning(message);
+        }
+
+        public static void LogError(object message)
+        {
+            Application.RaiseLog(Text(message), Environment.StackTrace, LogType.Error);
+        }
+
+        public static void LogError(object message, Object context)
+        {
+            LogError(message);
+        }
+
+        public static void LogException(Exception exception)
+        {
+            string text = exception.GetType().Name + ": " + exception.Message;
+            Application.RaiseLog(text, exception.StackTrace ?? "", LogType.Exception);
+        }
+
+        public static void LogException(Exception exception, Object context)
+        {
+            LogException(exception);
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir)
+        {
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+        {
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)
+        {
+        }
+    }
+}

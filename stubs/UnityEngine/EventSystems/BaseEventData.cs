@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.EventSystems.BaseEventData: the data every UI event carries.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+    }
+}

@@ -1,0 +1,83 @@
+// Stand-in for UnityEngine.Hash128: a 128-bit hash; Compute derives it deterministically from a string.
+using System;
+using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Hash128 : IEquatable<Hash128>, IComparable<Hash128>
+    {
+        private ulong u64_0;
+        private ulong u64_1;
+
+        public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3)
+        {
+            u64_0 = ((ulong)u32_1 << 32) | u32_0;
+            u64_1 = ((ulong)u32_3 << 32) | u32_2;
+        }
+
+        public Hash128(ulong u64_0, ulong u64_1)
+        {
+            this.u64_0 = u64_0;
+            this.u64_1 = u64_1;
+        }
+
+        public bool isValid => u64_0 != 0 || u64_1 != 0;
+
+        public static Hash128 Compute(string data)
+        {
+            byte[] bytes = MD5.HashData(Encoding.UTF8.GetBytes(data ?? string.Empty));
+            return new Hash128(BitConverter.ToUInt64(bytes, 0), BitConverter.ToUInt64(bytes, 8));
+        }
+
+        public static Hash128 Parse(string hashString)
+        {
+            string s = (hashString ?? string.Empty).PadRight(32, '0');
+            byte[] bytes = new byte[16];
+            for (int i = 0; i < 16; i++)
+            {
+                bytes[i] = byte.Parse(s.Substring(i * 2, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+            }
+            return new Hash128(BitConverter.ToUInt64(bytes, 0), BitConverter.ToUInt64(bytes, 8));
+        }
+
+        public override string ToString()
+        {
+            byte[] bytes = new byte[16];
+            BitConverter.GetBytes(u64_0).CopyTo(bytes, 0);
+            BitConverter.GetBytes(u64_1).CopyTo(bytes, 8);
+            StringBuilder sb = new StringBuilder(32);
+            for (int i = 0; i < 16; i++)
+            {
+                sb.Append(bytes[i].ToString("x2", CultureInfo.InvariantCulture));
+            }
+            return sb.ToString();
+        }
+
+        public static bool operator ==(Hash128 a, Hash128 b) => a.u64_0 == b.u64_0 && a.u64_1 == b.u64_1;
+        public static bool operator !=(Hash128 a, Hash128 b) => !(a == b);
+
+        public override bool Equals(object obj)
+        {
+            return obj is Hash128 h && Equals(h);
+        }
+
+        public bool Equals(Hash128 other)
+        {
+            return this == other;
+        }
+
+        public int CompareTo(Hash128 other)
+        {
+            int c = u64_0.CompareTo(other.u64_0);
+            return c != 0 ? c : u64_1.CompareTo(other.u64_1);
+        }
+
+        public override int GetHashCode()
+        {
+            return u64_0.GetHashCode() ^ u64_1.GetHashCode();
+        }
+    }
+}

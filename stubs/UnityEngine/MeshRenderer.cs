@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.MeshRenderer: a plain renderer.
+namespace UnityEngine
+{
+    public class MeshRenderer : Renderer
+    {
+    }
+}

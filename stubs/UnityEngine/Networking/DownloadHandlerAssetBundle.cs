@@ -1,0 +1,87 @@
+// Stand-in for UnityEngine.Networking.DownloadHandlerAssetBundle: gives a downloaded bundle, named after the last part of the URL path, with placeholder assets.
+using System;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandlerAssetBundle : DownloadHandler
+    {
+        private volatile string bundleName;
+        private AssetBundle bundle;
+
+        public DownloadHandlerAssetBundle(string url, uint crc)
+        {
+        }
+
+        public DownloadHandlerAssetBundle(string url, uint version, uint crc)
+        {
+        }
+
+        public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc)
+        {
+        }
+
+        public DownloadHandlerAssetBundle(string url, CachedAssetBundle cachedBundle, uint crc)
+        {
+        }
+
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (bundle == null && bundleName != null)
+                {
+                    bundle = new AssetBundle(bundleName);
+                }
+                return bundle;
+            }
+        }
+
+        public static AssetBundle GetContent(UnityWebRequest www)
+        {
+            if (www == null)
+            {
+                throw new NullReferenceException("Cannot get content from a null UnityWebRequest object");
+            }
+            if (!www.isDone)
+            {
+                throw new InvalidOperationException("Cannot get content from an unfinished UnityWebRequest object");
+            }
+            if (www.isNetworkError)
+            {
+                throw new InvalidOperationException(www.error);
+            }
+            var handler = www.downloadHandler as DownloadHandlerAssetBundle;
+            if (handler == null)
+            {
+                throw new InvalidOperationException("The UnityWebRequest has no DownloadHandlerAssetBundle");
+            }
+            return handler.assetBundle;
+        }
+
+        protected override byte[] GetData()
+        {
+            throw new NotSupportedException("Raw data access is not supported for asset bundles");
+        }
+
+        protected override string GetText()
+        {
+            throw new NotSupportedException("String access is not supported for asset bundles");
+        }
+
+        internal override void Receive(byte[] body, string url)
+        {
+            if (url != null)
+            {
+                bundleName = LastPathPart(url);
+            }
+        }
+
+        private static string LastPathPart(string url)
+        {
+            Uri uri;
+            string path = Uri.TryCreate(url, UriKind.Absolute, out uri) ? uri.AbsolutePath : url;
+            string[] parts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            return parts.Length > 0 ? Uri.UnescapeDataString(parts[parts.Length - 1]) : string.Empty;
+        }
+    }
+}

@@ -1,0 +1,96 @@
+// Stand-in for UnityEngine.Playables.PlayableExtensions: speed, time and inputs of any playable.
+namespace UnityEngine.Playables
+{
+    public static class PlayableExtensions
+    {
+        public static bool IsValid<U>(this U playable) where U : struct, IPlayable
+        {
+            return playable.GetHandle().IsValid();
+        }
+
+        public static void SetSpeed<U>(this U playable, double value) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            if (node != null)
+            {
+                node.speed = value;
+            }
+        }
+
+        public static double GetSpeed<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            return node == null ? 0.0 : node.speed;
+        }
+
+        public static void SetTime<U>(this U playable, double value) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            if (node != null)
+            {
+                node.time = value;
+            }
+        }
+
+        public static double GetTime<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            return node == null ? 0.0 : node.time;
+        }
+
+        public static int GetInputCount<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            return node == null ? 0 : node.inputs.Count;
+        }
+
+        public static Playable GetInput<U>(this U playable, int inputIndex) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            if (node == null || inputIndex < 0 || inputIndex >= node.inputs.Count || node.inputs[inputIndex] == null)
+            {
+                return Playable.Null;
+            }
+            return new Playable(new PlayableHandle(node.inputs[inputIndex]));
+        }
+
+        public static void SetInputCount<U>(this U playable, int value) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            if (node == null)
+            {
+                return;
+            }
+            while (node.inputs.Count < value)
+            {
+                node.inputs.Add(null);
+            }
+            if (node.inputs.Count > value)
+            {
+                node.inputs.RemoveRange(value, node.inputs.Count - value);
+            }
+        }
+
+        public static void ConnectInput<U, V>(this U playable, int inputIndex, V sourcePlayable, int sourceOutputIndex)
+            where U : struct, IPlayable
+            where V : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            if (node == null || inputIndex < 0)
+            {
+                return;
+            }
+            if (inputIndex >= node.inputs.Count)
+            {
+                playable.SetInputCount(inputIndex + 1);
+            }
+            node.inputs[inputIndex] = sourcePlayable.GetHandle().node;
+        }
+
+        public static PlayableGraph GetGraph<U>(this U playable) where U : struct, IPlayable
+        {
+            PlayableNode node = playable.GetHandle().node;
+            return node == null ? default(PlayableGraph) : new PlayableGraph(node.graph);
+        }
+    }
+}
