@@ -83,8 +83,6 @@ public class PotaTween : MonoBehaviour
     // stopped the tween.
     private int run;
 
-    public int Id { get { return id; } }
-
     public bool IsPlaying { get { return playing; } }
 
     /// <summary>
@@ -581,7 +579,7 @@ public class PotaTween : MonoBehaviour
             CaptureBases();
         }
 
-        float e = curve != null ? curve.Evaluate(t) : easeEquation.Evaluate(t);
+        float e = curve != null && curve.length > 0 ? curve.Evaluate(t) : easeEquation.Evaluate(t);
 
         Float.Value = Float.From + (Float.To - Float.From) * e;
 
