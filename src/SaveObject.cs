@@ -41,8 +41,8 @@ public class SaveObject : ScriptableObject
         {
             if (!PlayerPrefs.HasKey(TetragonConstants.TextConstants.GAME_SAVE_STRUCTURE))
             {
-                ResetLevelUnlockStatus();
                 saveStructure.SetLanguage(Languages.ENGLISH);
+                ResetLevelUnlockStatus();
                 StringTable.SetLanguage(Languages.ENGLISH, default(bool));
             }
 

@@ -14,8 +14,11 @@ public abstract class EngineTest : IDisposable
 {
     protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+    protected readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+
     protected EngineTest()
     {
+        Application.logMessageReceived += OnLog;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saveFolder);
         EngineHost.Reset();
         ResetStatic(typeof(GameEventManager), "instance");
@@ -25,8 +28,17 @@ public abstract class EngineTest : IDisposable
         ResetStatic(typeof(ScriptableObjectsCache), "PLAYERGLOBALSTATE_OBJECT");
     }
 
+    private void OnLog(string condition, string stackTrace, LogType type)
+    {
+        if (type == LogType.Exception || type == LogType.Error)
+        {
+            errors.Add(condition + "\n" + stackTrace);
+        }
+    }
+
     public virtual void Dispose()
     {
+        Application.logMessageReceived -= OnLog;
         EngineHost.Reset();
         if (Directory.Exists(saveFolder))
         {

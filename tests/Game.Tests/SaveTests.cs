@@ -25,6 +25,7 @@ public class SaveTests : EngineTest
         Assert.True(save.IsUnlocked("FF_Lv_01"));
         Assert.False(save.IsUnlocked("FF_Lv_02"));
         Assert.Equal(UnlockStatus.LOCKED, save.levelUnlockStatusDictionary["GC_Lv_Dungeon"]);
+        Assert.Equal(Languages.ENGLISH, save.saveStructure.GetLanguage());
 
         save.UnlockLevel(Ambient.FRUITFUL_FOREST, 1);
         save.RegisterLevelData(Ambient.FRUITFUL_FOREST, 0, 40, 6);
@@ -34,6 +35,7 @@ public class SaveTests : EngineTest
         Assert.True(save.IsUnlocked("FF_Lv_02"));
         Assert.Equal(40, save.GetBestTimeInSeconds(Ambient.FRUITFUL_FOREST, 0));
         Assert.Equal(3, save.levelLessMovementCountDictionary["FF_Lv_01"]);
+        Assert.Equal(Languages.ENGLISH, save.saveStructure.GetLanguage());
     }
 
     [Fact]
