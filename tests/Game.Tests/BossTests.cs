@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Playables;
+using Xunit;
+
+/// <summary>
+/// The boss in a closed arena of tower walls, with the player on the floor.
+/// </summary>
+public class BossTests : EngineTest, IGameEventListener
+{
+    private readonly List<Enum> heard = new List<Enum>();
+    private readonly List<object> arguments = new List<object>();
+    private readonly Enum[] events = { GameEvent.KILL_PLAYER, BossEvent.BOSS_TAKE_DAMAGE, CinematicEvent.START_CINEMATIC };
+    private Boss boss;
+    private PlayerController player;
+
+    public void Register()
+    {
+        GameEventManager.Instance.RegisterListener(events, this);
+    }
+
+    public void Unregister()
+    {
+    }
+
+    public bool IsListening()
+    {
+        return true;
+    }
+
+    public void OnEvent(Enum gameEvent, object argument = null)
+    {
+        heard.Add(gameEvent);
+        arguments.Add(argument);
+    }
+
+    private static void Wall(Vector2 center, Vector2 size)
+    {
+        GameObject wall = new GameObject("Wall");
+        wall.layer = LayerMask.NameToLayer(TetragonConstants.Layers.TOWER_LAYER);
+        wall.transform.position = center;
+        wall.AddComponent<BoxCollider2D>().size = size;
+    }
+
+    private static BossConfigurationObject Configuration(bool ignoreCover = false)
+    {
+        BossConfigurationObject configuration = ScriptableObject.CreateInstance<BossConfigurationObject>();
+        configuration.startTime = 0.5f;
+        configuration.timeToAttack = 0.5f;
+        configuration.LaserChargeTime = 0.5f;
+        configuration.laserShootTime = 1f;
+        configuration.ultimateLaserShootTime = 3f;
+        configuration.timeInStunAfterDamage = 0.5f;
+        configuration.deathTransitionToCenterTime = 1f;
+        configuration.RotationChargeTime = 30f;
+        configuration.maxBounce = 5;
+        configuration.speed = 30f;
+        configuration.fireLaserChance = 1f;
+        configuration.notConsiderConverIA = ignoreCover;
+        return configuration;
+    }
+
+    /// <summary>Arena, player at playerX on the floor, optional cover between them, then the boss.</summary>
+    private void Arena(float playerX, bool cover, int lasersBeforeUltimate, PlayableDirector finale, params BossConfigurationObject[] phases)
+    {
+        DirectionOperations.SetWorldRotationMatrix(DirectionOperations.DOWN_MATRIX);
+        Register();
+        Wall(new Vector2(0, -1.5f), new Vector2(18, 1));
+        Wall(new Vector2(0, 8), new Vector2(18, 1));
+        Wall(new Vector2(-8, 0), new Vector2(1, 18));
+        Wall(new Vector2(8, 0), new Vector2(1, 18));
+        if (cover)
+        {
+            Wall(new Vector2(3, 1), new Vector2(1, 4));
+        }
+
+        GameObject body = new GameObject("Player");
+        body.tag = "Player";
+        body.layer = LayerMask.NameToLayer(TetragonConstants.Layers.PLAYER_LAYER);
+        body.transform.position = new Vector2(playerX, -0.75f);
+        BoxCollider2D box = body.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(0.5f, 1f);
+        box.offset = new Vector2(0, 0.25f);
+        player = body.AddComponent<PlayerController>();
+        EngineHost.Frame();
+        player.BeginLevelAction();
+
+        GameObject bossObject = new GameObject("Boss");
+        bossObject.SetActive(false);
+        bossObject.tag = "Boss";
+        bossObject.layer = LayerMask.NameToLayer(TetragonConstants.Layers.BOSS_LAYER);
+        bossObject.AddComponent<CircleCollider2D>().radius = 0.5f;
+        bossObject.transform.position = new Vector3(0, -0.75f, 0);
+        boss = bossObject.AddComponent<Boss>();
+        Set(boss, "phases", Array.ConvertAll(phases, c => new BossPhase { life = 1, configuration = c }));
+        Set(boss, "ultimateLaserChargeCount", lasersBeforeUltimate);
+        Set(boss, "movementSpeed", 0f);
+        if (finale != null)
+        {
+            BossVisualEffects effects = default(BossVisualEffects);
+            effects.timeline_01 = finale;
+            Set(boss, "visualEffects", effects);
+        }
+        bossObject.SetActive(true);
+    }
+
+    private List<string> Run(float seconds, Func<bool> until = null)
+    {
+        List<string> states = new List<string>();
+        for (float t = 0; t < seconds && (until == null || !until()); t += 1f / 60f)
+        {
+            EngineHost.Frame();
+            string state = Get<TetragonStateMachine<IBoss>>(boss, "stateMachine").CurrentState.GetType().Name;
+            if (states.Count == 0 || states[states.Count - 1] != state)
+            {
+                states.Add(state);
+            }
+        }
+        return states;
+    }
+
+    [Fact]
+    public void CyclesFromIdleToChargingToFiring()
+    {
+        Arena(5, true, 3, null, Configuration());
+
+        List<string> states = Run(6f);
+
+        int idle = states.IndexOf("BossIdleState");
+        Assert.Equal("BossStartingState", states[0]);
+        Assert.Equal(new[] { "BossIdleState", "BossChargingLaserState", "BossFiringLaserState", "BossIdleState" }, states.GetRange(idle, 4));
+        Assert.DoesNotContain(GameEvent.KILL_PLAYER, heard);
+        Assert.True(boss.GetLaserAttackCount() >= 1);
+    }
+
+    [Fact]
+    public void ALaserThatReachesThePlayerKillsIt()
+    {
+        Arena(4, false, 3, null, Configuration());
+
+        Run(4f, () => heard.Contains(GameEvent.KILL_PLAYER));
+        EngineHost.Frames(3);
+
+        Assert.Contains(GameEvent.KILL_PLAYER, heard);
+        Assert.StartsWith("PlayerDeathState", player.GetStateMachine().CurrentState.GetType().Name);
+        Assert.True(Vector2.Distance(boss.AimTargetDirection(), Vector2.right) < 0.01f);
+    }
+
+    [Fact]
+    public void AReflectedUltimateLaserDamagesTheBossIntoItsNextPhase()
+    {
+        Arena(5, true, 0, null, Configuration(true), Configuration());
+
+        List<string> states = Run(6f, () => boss.GetBossCurrentPhaseIndex() == 1);
+
+        Assert.Contains("BossFiringUltimateLaserState", states);
+        Assert.Contains("BossTakingDamageState", states);
+        Assert.Equal(1, arguments[heard.IndexOf(BossEvent.BOSS_TAKE_DAMAGE)]);
+        Assert.Equal(1, boss.GetBossCurrentPhaseIndex());
+        Assert.DoesNotContain(GameEvent.KILL_PLAYER, heard);
+    }
+
+    [Fact]
+    public void TheLastPhasesEndStartsTheFinalCinematic()
+    {
+        PlayableDirector finale = new GameObject("Finale").AddComponent<PlayableDirector>();
+        Arena(5, true, 0, finale, Configuration(true));
+
+        List<string> states = Run(10f, () => heard.Contains(CinematicEvent.START_CINEMATIC));
+
+        Assert.Contains("BossDyingState", states);
+        Assert.Same(finale, ((object[])arguments[heard.IndexOf(CinematicEvent.START_CINEMATIC)])[0]);
+    }
+}
