@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Networking.UnityWebRequest: an HTTP request run on HttpClient in a background task (HttpClient honours http_proxy).
+// Stand-in for UnityEngine.Networking.UnityWebRequest: an HTTP request run on HttpClient in a background task, through the http_proxy read at each request.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,7 +13,7 @@ namespace UnityEngine.Networking
     {
         public const string kHttpVerbGET = "GET";
 
-        private static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        private static readonly ConcurrentDictionary<string, HttpClient> clients = new ConcurrentDictionary<string, HttpClient>();
 
         private readonly object gate = new object();
         private CancellationTokenSource abortSource;
@@ -129,11 +131,12 @@ namespace UnityEngine.Networking
             int requestTimeout = timeout;
             DownloadHandler handler = downloadHandler;
             CancellationToken abortToken = abortSource.Token;
-            Task.Run(() => Run(requestUrl, requestMethod, requestTimeout, handler, abortToken));
+            HttpClient client = clients.GetOrAdd(Environment.GetEnvironmentVariable("http_proxy") ?? string.Empty, proxy => new HttpClient(proxy.Length > 0 ? new HttpClientHandler { Proxy = new WebProxy(proxy) } : new HttpClientHandler()) { Timeout = Timeout.InfiniteTimeSpan });
+            Task.Run(() => Run(client, requestUrl, requestMethod, requestTimeout, handler, abortToken));
             return operation;
         }
 
-        private async Task Run(string requestUrl, string requestMethod, int requestTimeout, DownloadHandler handler, CancellationToken abortToken)
+        private async Task Run(HttpClient client, string requestUrl, string requestMethod, int requestTimeout, DownloadHandler handler, CancellationToken abortToken)
         {
             using (var timeoutSource = new CancellationTokenSource())
             using (var linked = CancellationTokenSource.CreateLinkedTokenSource(abortToken, timeoutSource.Token))
