@@ -231,11 +231,11 @@ public class CinematicCallbackLibrary : MonoBehaviour
         leftFramePotaTween.Clear();
         // Slides each frame 500 local units off its own side, left going negative x and right
         // going positive.
-        leftFramePotaTween.SetPosition(TweenAxis.X, leftFrameInitialPosition.x, leftFrameInitialPosition.x - 500);
+        leftFramePotaTween.SetPosition(TweenAxis.X, leftFrameInitialPosition.x, leftFrameInitialPosition.x - 500, true);
         leftFramePotaTween.SetDuration(1);
         leftFramePotaTween.Play();
         rightFramePotaTween.Clear();
-        rightFramePotaTween.SetPosition(TweenAxis.X, rightFrameInitialPosition.x, rightFrameInitialPosition.x + 500);
+        rightFramePotaTween.SetPosition(TweenAxis.X, rightFrameInitialPosition.x, rightFrameInitialPosition.x + 500, true);
         rightFramePotaTween.SetDuration(1);
         rightFramePotaTween.Play();
     }
@@ -244,11 +244,11 @@ public class CinematicCallbackLibrary : MonoBehaviour
     {
         leftFramePotaTween.Clear();
         // Starts from the current position, so calling this mid-slide does not jump.
-        leftFramePotaTween.SetPosition(TweenAxis.X, leftFrameReference.transform.localPosition.x, leftFrameInitialPosition.x);
+        leftFramePotaTween.SetPosition(TweenAxis.X, leftFrameReference.transform.localPosition.x, leftFrameInitialPosition.x, true);
         leftFramePotaTween.SetDuration(1);
         leftFramePotaTween.Play();
         rightFramePotaTween.Clear();
-        rightFramePotaTween.SetPosition(TweenAxis.X, rightFrameReference.transform.localPosition.x, rightFrameInitialPosition.x);
+        rightFramePotaTween.SetPosition(TweenAxis.X, rightFrameReference.transform.localPosition.x, rightFrameInitialPosition.x, true);
         rightFramePotaTween.SetDuration(1);
         rightFramePotaTween.Play();
     }

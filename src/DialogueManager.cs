@@ -286,7 +286,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
 
         topBlackBarPotaTween.Clear();
         topBlackBarPotaTween.SetDuration(1f);
-        topBlackBarPotaTween.SetPosition(outOfScreenPosition, inScreenPosition);
+        topBlackBarPotaTween.SetPosition(outOfScreenPosition, inScreenPosition, true);
         topBlackBarPotaTween.SetEaseEquation(Ease.Equation.EaseOutCubic);
 
         if (callback != null)
@@ -301,7 +301,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
 
         bottomBlackBarPotaTween.Clear();
         bottomBlackBarPotaTween.SetDuration(1f);
-        bottomBlackBarPotaTween.SetPosition(-outOfScreenPosition, -inScreenPosition);
+        bottomBlackBarPotaTween.SetPosition(-outOfScreenPosition, -inScreenPosition, true);
         bottomBlackBarPotaTween.SetEaseEquation(Ease.Equation.EaseOutCubic);
         bottomBlackBarPotaTween.Play();
     }
@@ -317,7 +317,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
 
         topBlackBarPotaTween.Clear();
         topBlackBarPotaTween.SetDuration(1f);
-        topBlackBarPotaTween.SetPosition(inScreenPosition, outOfScreenPosition);
+        topBlackBarPotaTween.SetPosition(inScreenPosition, outOfScreenPosition, true);
         topBlackBarPotaTween.SetEaseEquation(Ease.Equation.EaseInCubic);
 
         if (callback != null)
@@ -331,7 +331,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
 
         bottomBlackBarPotaTween.Clear();
         bottomBlackBarPotaTween.SetDuration(1f);
-        bottomBlackBarPotaTween.SetPosition(-inScreenPosition, -outOfScreenPosition);
+        bottomBlackBarPotaTween.SetPosition(-inScreenPosition, -outOfScreenPosition, true);
         bottomBlackBarPotaTween.SetEaseEquation(Ease.Equation.EaseInCubic);
         bottomBlackBarPotaTween.Play();
     }

@@ -466,7 +466,7 @@ public class LevelSelectionController : MonoBehaviour, IGameEventListener
                     colorizedObjectsLayer1.Add(sliderInstantiate);
 
                     levelState = (UnlockStatus)(saveObject.IsUnlocked(ambientOrderData[j].scenes[i].name) ? 1 : 0);
-                    levelDisplayISelectable.SetState(i, levelState);
+                    levelDisplayISelectable.SetState(levelTotal + i, levelState);
                 }
                 levelTotal += ambientOrderData[j].scenes.Length;
             }

@@ -31,10 +31,11 @@ public class TetragonInput : IInputManager
         
     public void Initialize()
     {
-        // Each call creates a new InputManager GameObject and replaces the static reference; every
-        // forwarding method below reads that reference, so calling one before Initialize throws
+        // A DesktopInputManager placed in the scene is used; otherwise each call creates a new
+        // MobileInputManager GameObject. Either replaces the static reference; every forwarding
+        // method below reads that reference, so calling one before Initialize throws
         // NullReferenceException.
-        inputManagerInstance = new GameObject("InputManager").AddComponent<MobileInputManager>();
+        inputManagerInstance = (IInputManager)Object.FindObjectOfType<DesktopInputManager>() ?? new GameObject("InputManager").AddComponent<MobileInputManager>();
     }
 
     public void RegisterInputCommand(System.Action<InputCommand, object[]> onInputCommand)

@@ -249,7 +249,6 @@ public class TowerManager : LevelActor
 
         currentTower = null;
         currentTowerPitch = 0;
-        firstToweMovement = true;
 
         int index = towers.IndexOf(tower);
 
@@ -264,10 +263,11 @@ public class TowerManager : LevelActor
             }
         }
 
-        if (Vector2.Distance(towerInicialPosition, tower.transform.position) > 0.5f)
+        if (!firstToweMovement && Vector2.Distance(towerInicialPosition, tower.transform.position) > 0.5f)
         {
             GameEventManager.Instance.DispatchEvent(TowerEvent.COUNT_TOWER_MOVE, null);
         }
+        firstToweMovement = true;
 
         GameEventManager.Instance.DispatchEvent(TowerEvent.FINISHED_TOWER_MOVE, tower);
 

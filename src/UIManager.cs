@@ -116,7 +116,9 @@ public class UIManager : MonoBehaviour, IGameEventListener
         CinematicEvent.HIDE_FRAMES,
         CinematicEvent.SHOW_FRAMES,
         BossEvent.OPEN_BOSS_LIFEBAR,
-        BossEvent.BOSS_TAKE_DAMAGE
+        BossEvent.BOSS_TAKE_DAMAGE,
+        UIEvent.SHOW_BLACK_SCREEN,
+        UIEvent.SHOW_WHITE_SCREEN
     };
 
     Color[] sliderLevelColors = {
@@ -884,6 +886,11 @@ public class UIManager : MonoBehaviour, IGameEventListener
         else if (EnumUtils.IsEquals(gameEvent, CinematicEvent.SHOW_FRAMES))
         {
             ShowFrames();
+        }
+        else if (EnumUtils.IsEquals(gameEvent, UIEvent.SHOW_BLACK_SCREEN) || EnumUtils.IsEquals(gameEvent, UIEvent.SHOW_WHITE_SCREEN))
+        {
+            // The sender is the callback to run once the screen is covered.
+            ((Action)sender)();
         }
     }
     #endregion
