@@ -406,6 +406,14 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
         else if (gameEvent.IsEquals(PlayerEvent.EXIT_LEVER_INTERACTION_ANIMATION))
         {
             StartLeverInteractExitAnimation();
+            // Back from a hidden level: the portal closed behind the player, who stands idle again.
+            if (InState<PlayerPortalEnterState<IPlayer>>())
+            {
+                stateMachine.FinishMachine();
+                stateMachine = new TetragonStateMachine<IPlayer>(this, new PlayerIdleState<IPlayer>());
+                machineStarted = false;
+                StartMachine();
+            }
         }
         else if (gameEvent.IsEquals(PlayerEvent.ENTER_COLLECT_GEM_FRAGMENT) || gameEvent.IsEquals(PlayerEvent.EXIT_COLLECT_GEM_FRAGMENT))
         {

@@ -1,0 +1,195 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Portals and the level exit: the player stands in a portal's trigger in a level of the game
+/// scene; the animation events that the enter-portal clip would send come from the test.
+/// </summary>
+public class PortalTests : EngineTest
+{
+    private GameSceneHarness game;
+
+    private static GameObject Child(GameObject parent, string name, Vector3 position)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform, false);
+        child.transform.position = position;
+        return child;
+    }
+
+    /// <summary>A portal as the scene holds it (trigger circle, door frame, mask, gate, particles, anchor), above grid cell (col, 1).</summary>
+    private static T Portal<T>(GameObject level, int col) where T : TriggerObject
+    {
+        Vector3 position = new Vector3(col * GameSceneHarness.TILE, 1.25f, 0f);
+        GameObject portalObject = Child(level, typeof(T).Name, position);
+        portalObject.SetActive(false);
+        T portal = portalObject.AddComponent<T>();
+        CircleCollider2D circle = portalObject.GetComponent<CircleCollider2D>();
+        circle.isTrigger = true;
+        circle.radius = 0.7f;
+        portal.playerInteractingAnchorPosition = Child(portalObject, "Anchor", position).transform;
+        foreach (string part in new[] { "doorFrame", "mask", "gate" })
+        {
+            Child(Child(portalObject, part, position), "Part", position);
+            if (typeof(T).GetField(part, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
+            {
+                Set(portal, part, portalObject.transform.Find(part).gameObject);
+            }
+        }
+        if (typeof(T).GetField("particle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
+        {
+            Set(portal, "particle", Child(portalObject, "Particles", position).AddComponent<ParticleSystem>());
+        }
+        portalObject.SetActive(true);
+        return portal;
+    }
+
+    private void Animation(string animationEvent)
+    {
+        game.Player.transform.Find("Model").gameObject.SendMessage("OnAnimationEvent", animationEvent);
+    }
+
+    /// <summary>Runs until the player, drawn into the focused portal, plays its enter animation; then the clip's events.</summary>
+    private void EnterPortal()
+    {
+        GameSceneHarness.RunUntil(() => game.Player.GetStateMachine().CurrentState.GetType().Name.StartsWith("PlayerPortalEnterState"), 5f);
+        EngineHost.Frames(2);
+        Animation(AnimationEventName.START_ENTERING_PORTAL);
+        EngineHost.Frames(2);
+        Animation(AnimationEventName.FINISHED_ENTERING_PORTAL);
+    }
+
+    [Fact]
+    public void ThePlayerEntersThePortalAndTheNextLevelLoadsWithTheTimeRecorded()
+    {
+        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0, level =>
+        {
+            GameSceneHarness.Floor(level, -4, 4);
+            if (level.name == "FF_Lv_01")
+            {
+                Portal<PortalBehavior>(level, 1);
+            }
+        });
+        // The level clock is the wall clock: the player has been in the level for 5 s.
+        Set(game.Level, "levelStartTime", DateTime.Now.AddSeconds(-5));
+        EnterPortal();
+        GameSceneHarness.RunUntil(() => game.Events.Count(GameEvent.EXIT_TRANSITION) > 0, 10f);
+
+        Assert.Equal("FF_Lv_02", game.CurrentScene.name);
+        Assert.Equal(1, ScriptableObjectsCache.CONFIG.levelIndex);
+        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("FF_Lv_02"));
+        Assert.True(ScriptableObjectsCache.SAVE.GetBestTimeInSeconds(Ambient.FRUITFUL_FOREST, 0) >= 5);
+        Assert.True(AudioManager.Instance.IsPlaying(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.FF_PORTAL_IN]));
+        Assert.Empty(errors);
+    }
+
+    /// <summary>The last level of the forest, with the ambient portal beside the player.</summary>
+    private void StartAtTheAmbientPortal(bool premium)
+    {
+        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 3, level =>
+        {
+            GameSceneHarness.Floor(level, -4, 4);
+            if (level.name == "FF_Lv_03")
+            {
+                Portal<AmbientPortalBehavior>(level, 1);
+            }
+        });
+        if (premium)
+        {
+            ScriptableObjectsCache.SAVE.SetPremium();
+            ScriptableObjectsCache.SAVE.SaveDataToMemory();
+        }
+        EnterPortal();
+        EngineHost.RunFor(3f);
+    }
+
+    [Fact]
+    public void APremiumPlayerLeavesTheAmbientForTheMenuWithTheNextAmbientUnlocked()
+    {
+        StartAtTheAmbientPortal(true);
+
+        Assert.Equal(SceneNames.MAIN_MENU, SceneManager.GetActiveScene().name);
+        Assert.Equal(Ambient.GNIK_CASTLE, ScriptableObjectsCache.CONFIG.ambient);
+        Assert.Equal(0, ScriptableObjectsCache.CONFIG.levelIndex);
+        Assert.Equal(MainMenuScreenType.AMBIENT_UNLOCKED, ScriptableObjectsCache.CONFIG.initialScreenType);
+        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked(Ambient.GNIK_CASTLE));
+        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("GC_Lv_OctopusGarden"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ADemoPlayerEndsAtTheDemoEndCinematic()
+    {
+        StartAtTheAmbientPortal(false);
+
+        Assert.Equal(SceneNames.DEMO_END_CINEMATIC, SceneManager.GetActiveScene().name);
+        Assert.Equal(MainMenuScreenType.BUY_GAME, ScriptableObjectsCache.CONFIG.initialScreenType);
+        Assert.False(ScriptableObjectsCache.SAVE.saveStructure.GetPremiumVersion());
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AHiddenLevelIsEnteredBehindABlackFadeAndLeftThroughItsReturnPortal()
+    {
+        HiddenLevelPortalBehaviour way = null, back = null;
+        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 1, level =>
+        {
+            GameSceneHarness.Floor(level, -4, 4);
+            if (level.name == "FF_Lv_02")
+            {
+                way = Portal<HiddenLevelPortalBehaviour>(level, 1);
+            }
+            else if (level.name == "FF_Lv_Hidden")
+            {
+                back = Portal<HiddenLevelPortalBehaviour>(level, 1);
+                Set(back, "goToHiddenLevel", false);
+            }
+        });
+        EnterPortal();
+        EngineHost.RunFor(1f);
+        Assert.True(game.BlackScreen.activeSelf);
+        Assert.Equal("FF_Lv_02", game.CurrentScene.name);
+        EngineHost.RunFor(2.5f);
+
+        Assert.Equal("FF_Lv_Hidden", game.CurrentScene.name);
+        Assert.Equal(2, ScriptableObjectsCache.CONFIG.levelIndex);
+        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("FF_Lv_Hidden"));
+        Assert.False(game.BlackScreen.activeSelf);
+
+        EnterPortal();
+        EngineHost.RunFor(3.5f);
+        Assert.Equal("FF_Lv_02", game.CurrentScene.name);
+        Assert.Equal(1, ScriptableObjectsCache.CONFIG.levelIndex);
+        // The way in is used once: back beside it, it takes no focus again.
+        EngineHost.RunFor(1f);
+        Assert.False(Get<bool>(way, "hasFocus"));
+        Assert.StartsWith("PlayerIdleState", game.Player.GetStateMachine().CurrentState.GetType().Name);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TheEndOfLevelTriggerRecordsTheTimeWithoutLeavingTheLevel()
+    {
+        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0, level =>
+        {
+            GameSceneHarness.Floor(level, -4, 4);
+            if (level.name == "FF_Lv_01")
+            {
+                GameObject end = Child(level, "EndLevel", new Vector3(3f, 1f, 0f));
+                end.AddComponent<BoxCollider2D>().isTrigger = true;
+                end.AddComponent<EndLevelDetector>();
+            }
+        });
+        Set(game.Level, "levelStartTime", DateTime.Now.AddSeconds(-7));
+        EngineHost.Frames(3);
+        Assert.Equal(0, ScriptableObjectsCache.SAVE.GetBestTimeInSeconds(Ambient.FRUITFUL_FOREST, 0));
+
+        game.Player.transform.position = new Vector3(3f, 0.5f, 0f);
+        EngineHost.Frames(3);
+        Assert.Equal(7, ScriptableObjectsCache.SAVE.GetBestTimeInSeconds(Ambient.FRUITFUL_FOREST, 0));
+        Assert.Equal("FF_Lv_01", game.CurrentScene.name);
+        Assert.Equal(0, ScriptableObjectsCache.CONFIG.levelIndex);
+    }
+}
