@@ -797,6 +797,7 @@ public class UIManager : MonoBehaviour, IGameEventListener
         }
         else if (EnumUtils.IsEquals(gameEvent, RotationEvent.STOP_ROTATION))
         {
+            worldRotationStopped = true;
             SetWorldRotationSlider(false, null);
 
             if (hasSuperJump)
