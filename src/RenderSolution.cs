@@ -38,7 +38,7 @@ public class RenderSolution : MonoBehaviour, IGameEventListener
         sceneLoadManager.enabled = false;
         loadScreenController.enabled = false;
         loadScreenController.gameObject.SetActive(false);
-        gameManager.levelEditMode = true;
+        gameManager.levelEditMode = GameManager.LEVEL_EDIT_MODE = true;
         SceneManager.sceneUnloaded += OnSceneUnloaded;
         Register();
         SetMyScene();

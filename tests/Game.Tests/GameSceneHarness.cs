@@ -91,6 +91,29 @@ public sealed class GameSceneHarness
         return game;
     }
 
+    /// <summary>
+    /// Registers the ambient's level scenes as Build does, and a scene (e.g. the "RenderSolution"
+    /// editing scene) holding a T object, added first so it starts first, then what MAIN holds;
+    /// wire links T to MAIN's parts before Awake. Loads nothing.
+    /// </summary>
+    public static GameSceneHarness RegisterMainAs<T>(string sceneName, Ambient ambient, Action<GameSceneHarness, T> wire) where T : Component
+    {
+        ScriptableObjectsCache.SAVE.InitializeData();
+        GameSceneHarness game = new GameSceneHarness();
+        foreach (AmbientSceneData scene in AmbientsDataUtils.LoadAmbientsData(ambient).scenes)
+        {
+            string name = scene.name;
+            EngineHost.RegisterScene(name, () => BuildLevel(name, null));
+        }
+        EngineHost.RegisterScene(sceneName, () =>
+        {
+            T own = new GameObject(sceneName).AddComponent<T>();
+            game.BuildMain();
+            wire(game, own);
+        });
+        return game;
+    }
+
     /// <summary>The loading timeline's part: LoadScreenReady, then START_GAME once RESUME_LOADING came.</summary>
     public void Load()
     {
