@@ -13,20 +13,5 @@ namespace FMOD.Studio
             this.handle = handle;
             this.system = system;
         }
-
-        public bool isValid()
-        {
-            return system != null && !system.released && system.banks.Contains(handle);
-        }
-
-        public RESULT unload()
-        {
-            if (!isValid())
-            {
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            system.banks.Remove(handle);
-            return RESULT.OK;
-        }
     }
 }

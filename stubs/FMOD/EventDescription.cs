@@ -16,7 +16,7 @@ namespace FMOD.Studio
             this.path = path;
         }
 
-        public bool isValid()
+        internal bool isValid()
         {
             return system != null && system.initialized && !system.released && path != null;
         }

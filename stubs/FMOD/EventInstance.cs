@@ -8,12 +8,6 @@ namespace FMOD.Studio
         public IntPtr handle;
         internal EventInstanceState state;
 
-        public EventInstance(IntPtr ptr)
-        {
-            handle = ptr;
-            state = null;
-        }
-
         internal EventInstance(EventInstanceState state)
         {
             handle = state.handle;
@@ -81,20 +75,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getParameterByName(string name, out float value)
-        {
-            value = 0f;
-            if (!isValid())
-            {
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            if (name == null || !state.parameters.TryGetValue(name, out value))
-            {
-                return RESULT.ERR_EVENT_NOTFOUND;
-            }
-            return RESULT.OK;
-        }
-
         public RESULT setVolume(float volume)
         {
             if (!isValid())
@@ -103,12 +83,6 @@ namespace FMOD.Studio
             }
             state.volume = volume;
             return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = isValid() ? state.volume : 0f;
-            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
     }
 }

@@ -1,9 +1,8 @@
-// Stand-in for FMOD.Studio.STOP_MODE: how an event instance stops (with or without its fade-out).
+// Stand-in for FMOD.Studio.STOP_MODE: how an event instance stops.
 namespace FMOD.Studio
 {
     public enum STOP_MODE
     {
-        ALLOWFADEOUT,
-        IMMEDIATE
+        ALLOWFADEOUT
     }
 }

@@ -109,21 +109,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getParameterByName(string name, out float value)
-        {
-            value = 0f;
-            RESULT result = CheckReady();
-            if (result != RESULT.OK)
-            {
-                return result;
-            }
-            if (name == null || !state.parameters.TryGetValue(name, out value))
-            {
-                return RESULT.ERR_EVENT_NOTFOUND;
-            }
-            return RESULT.OK;
-        }
-
         private RESULT CheckReady()
         {
             if (!isValid())

@@ -16,7 +16,7 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder();
         }
 
-        public HashSet<ProductDefinition> products
+        internal HashSet<ProductDefinition> products
         {
             get { return definitions; }
         }

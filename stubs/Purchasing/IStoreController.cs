@@ -17,7 +17,5 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(string productId);
 
         void FetchAdditionalProducts(HashSet<ProductDefinition> products, Action successCallback, Action<InitializationFailureReason> failCallback);
-
-        void ConfirmPendingPurchase(Product product);
     }
 }

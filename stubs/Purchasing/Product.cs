@@ -10,19 +10,14 @@ namespace UnityEngine.Purchasing
             availableToPurchase = true;
         }
 
-        public ProductDefinition definition { get; private set; }
+        internal ProductDefinition definition { get; private set; }
 
         public ProductMetadata metadata { get; internal set; }
 
-        public bool availableToPurchase { get; internal set; }
+        internal bool availableToPurchase { get; set; }
 
-        public string transactionID { get; internal set; }
+        internal string transactionID { get; set; }
 
         public string receipt { get; internal set; }
-
-        public bool hasReceipt
-        {
-            get { return !string.IsNullOrEmpty(receipt); }
-        }
     }
 }

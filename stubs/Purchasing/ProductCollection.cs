@@ -11,33 +11,11 @@ namespace UnityEngine.Purchasing
         {
         }
 
-        public Product[] all
-        {
-            get { return products.ToArray(); }
-        }
-
-        public HashSet<Product> set
-        {
-            get { return new HashSet<Product>(products); }
-        }
-
         public Product WithID(string id)
         {
             foreach (Product product in products)
             {
                 if (product.definition.id == id)
-                {
-                    return product;
-                }
-            }
-            return null;
-        }
-
-        public Product WithStoreSpecificID(string id)
-        {
-            foreach (Product product in products)
-            {
-                if (product.definition.storeSpecificId == id)
                 {
                     return product;
                 }

@@ -14,11 +14,11 @@ namespace UnityEngine.Purchasing
             this.type = type;
         }
 
-        public string id { get; private set; }
+        internal string id { get; private set; }
 
-        public string storeSpecificId { get; private set; }
+        internal string storeSpecificId { get; private set; }
 
-        public ProductType type { get; private set; }
+        internal ProductType type { get; private set; }
 
         public override bool Equals(object obj)
         {

@@ -3,11 +3,11 @@ namespace UnityEngine.Purchasing
 {
     public class ProductMetadata
     {
-        public ProductMetadata() : this(string.Empty, string.Empty, string.Empty, string.Empty, 0m)
+        internal ProductMetadata() : this(string.Empty, string.Empty, string.Empty, string.Empty, 0m)
         {
         }
 
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        internal ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
         {
             localizedPriceString = priceString ?? string.Empty;
             localizedTitle = title ?? string.Empty;
@@ -20,10 +20,10 @@ namespace UnityEngine.Purchasing
 
         public string localizedTitle { get; internal set; }
 
-        public string localizedDescription { get; internal set; }
+        internal string localizedDescription { get; set; }
 
-        public string isoCurrencyCode { get; internal set; }
+        internal string isoCurrencyCode { get; set; }
 
-        public decimal localizedPrice { get; internal set; }
+        internal decimal localizedPrice { get; set; }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine.Purchasing
         ProductUnavailable,
         SignatureInvalid,
         UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 }

@@ -5,7 +5,7 @@ namespace UnityEngine.Purchasing
 {
     public static class PurchasingHost
     {
-        public const string TestReceipt = "test-receipt";
+        internal const string TestReceipt = "test-receipt";
 
         public static PurchaseProcessingResult GrantPurchase(string productId)
         {
@@ -25,7 +25,7 @@ namespace UnityEngine.Purchasing
         }
 
         // Called by EngineHost.Reset: forgets the initialized store and its listener.
-        public static void HostReset()
+        internal static void HostReset()
         {
             UnityPurchasing.controller = null;
         }

@@ -68,9 +68,5 @@ namespace UnityEngine.Purchasing
                 successCallback();
             }
         }
-
-        public void ConfirmPendingPurchase(Product product)
-        {
-        }
     }
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
         }
 
         [JsonIgnore]
-        public Keyframe[] keys
+        internal Keyframe[] keys
         {
             get
             {
@@ -36,15 +36,6 @@ namespace UnityEngine
 
         [JsonIgnore]
         public int length => m_Curve.Count;
-
-        public Keyframe this[int index]
-        {
-            get
-            {
-                Sort();
-                return m_Curve[index];
-            }
-        }
 
         private void Sort()
         {
@@ -98,47 +89,6 @@ namespace UnityEngine
             float h01 = -2f * s3 + 3f * s2;
             float h11 = s3 - s2;
             return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            Sort();
-            for (int i = 0; i < m_Curve.Count; i++)
-            {
-                if (m_Curve[i].time == key.time)
-                {
-                    return -1;
-                }
-            }
-            int index = 0;
-            while (index < m_Curve.Count && m_Curve[index].time < key.time)
-            {
-                index++;
-            }
-            m_Curve.Insert(index, key);
-            return index;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Curve.RemoveAt(index);
-            int newIndex = AddKey(key);
-            return newIndex;
-        }
-
-        public void RemoveKey(int index)
-        {
-            m_Curve.RemoveAt(index);
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

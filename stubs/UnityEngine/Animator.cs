@@ -50,7 +50,7 @@ namespace UnityEngine
             }
         }
 
-        public static int StringToHash(string name)
+        internal static int StringToHash(string name)
         {
             return (int)Crc32.Compute(name ?? string.Empty);
         }
@@ -80,7 +80,7 @@ namespace UnityEngine
             return GetBool(StringToHash(name));
         }
 
-        public bool GetBool(int id)
+        internal bool GetBool(int id)
         {
             bool value;
             return Data.bools.TryGetValue(id, out value) && value;
@@ -96,17 +96,6 @@ namespace UnityEngine
             Data.bools[id] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            return GetFloat(StringToHash(name));
-        }
-
-        public float GetFloat(int id)
-        {
-            float value;
-            return Data.floats.TryGetValue(id, out value) ? value : 0f;
-        }
-
         public void SetFloat(string name, float value)
         {
             SetFloat(StringToHash(name), value);
@@ -115,17 +104,6 @@ namespace UnityEngine
         public void SetFloat(int id, float value)
         {
             Data.floats[id] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            return GetInteger(StringToHash(name));
-        }
-
-        public int GetInteger(int id)
-        {
-            int value;
-            return Data.ints.TryGetValue(id, out value) ? value : 0;
         }
 
         public void SetInteger(string name, int value)

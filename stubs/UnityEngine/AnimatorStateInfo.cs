@@ -18,11 +18,7 @@ namespace UnityEngine
 
         public int fullPathHash => hash;
 
-        public int shortNameHash => hash;
-
         public float normalizedTime => time;
-
-        public float length => stateLength;
 
         public bool IsName(string name)
         {

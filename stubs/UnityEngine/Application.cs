@@ -9,11 +9,14 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback logMessageReceived;
-        public static event Action quitting;
-
         internal static bool quitRequested;
 
         public static string version { get; internal set; } = "1.0.0";
+
+        public static void Quit()
+        {
+            quitRequested = true;
+        }
 
         public static string dataPath
         {
@@ -36,20 +39,6 @@ namespace UnityEngine
                     path = Path.Combine(home, ".local", "share", "unity-standin");
                 }
                 return path;
-            }
-        }
-
-        public static void Quit()
-        {
-            if (quitRequested)
-            {
-                return;
-            }
-            quitRequested = true;
-            Action handler = quitting;
-            if (handler != null)
-            {
-                handler();
             }
         }
 

@@ -88,21 +88,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects)
-            {
-                foreach (Object asset in loadedAssets)
-                {
-                    if (asset)
-                    {
-                        DestroyImmediate(asset);
-                    }
-                }
-            }
-            loadedAssets.Clear();
-        }
-
         internal static Object CreatePlaceholder(string assetName, Type type)
         {
             Object placeholder;

@@ -9,7 +9,7 @@ namespace UnityEngine
         internal float progressValue;
         private Action<AsyncOperation> completedHandlers;
 
-        public bool isDone
+        internal bool isDone
         {
             get { return IsDone(); }
         }
@@ -20,25 +20,6 @@ namespace UnityEngine
         }
 
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (IsDone())
-                {
-                    value(this);
-                }
-                else
-                {
-                    completedHandlers += value;
-                }
-            }
-            remove
-            {
-                completedHandlers -= value;
-            }
-        }
 
         internal virtual bool IsDone()
         {

@@ -11,17 +11,5 @@ namespace UnityEngine
             bundleName = name;
             bundleHash = hash;
         }
-
-        public string name
-        {
-            get { return bundleName; }
-            set { bundleName = value; }
-        }
-
-        public Hash128 hash
-        {
-            get { return bundleHash; }
-            set { bundleHash = value; }
-        }
     }
 }

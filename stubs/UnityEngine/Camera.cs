@@ -11,7 +11,7 @@ namespace UnityEngine
 
         public float fieldOfView { get; set; } = 60f;
 
-        public float nearClipPlane { get; set; } = 0.3f;
+        internal float nearClipPlane { get; set; } = 0.3f;
 
         public float farClipPlane { get; set; } = 1000f;
 
@@ -19,19 +19,14 @@ namespace UnityEngine
 
         public RenderTexture targetTexture { get; set; }
 
-        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        internal int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
 
-        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+        internal int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
 
         public float aspect
         {
             get { return customAspect > 0f ? customAspect : (float)pixelWidth / pixelHeight; }
             set { customAspect = value; }
-        }
-
-        public void ResetAspect()
-        {
-            customAspect = -1f;
         }
 
         public static Camera main
@@ -68,7 +63,7 @@ namespace UnityEngine
             return new Vector3(x, y, local.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
+        internal Vector3 ScreenToWorldPoint(Vector3 position)
         {
             float halfHeight = HalfHeightAt(position.z);
             float halfWidth = halfHeight * aspect;

@@ -19,13 +19,7 @@ namespace UnityEngine
             set { assignedCamera = value; UpdateScreenSpacePlacement(); }
         }
 
-        public float planeDistance
-        {
-            get { return distance; }
-            set { distance = value; UpdateScreenSpacePlacement(); }
-        }
-
-        public bool isRootCanvas
+        internal bool isRootCanvas
         {
             get
             {

@@ -18,7 +18,7 @@ namespace UnityEngine
             set { m_Offset = value; }
         }
 
-        public Rigidbody2D attachedRigidbody
+        internal Rigidbody2D attachedRigidbody
         {
             get
             {
@@ -34,23 +34,6 @@ namespace UnityEngine
                 }
                 return null;
             }
-        }
-
-        public bool OverlapPoint(Vector2 point)
-        {
-            Physics2D.Shape shape = GetShape();
-            return shape != null && shape.Contains(point);
-        }
-
-        public bool IsTouching(Collider2D collider)
-        {
-            if (collider == null)
-            {
-                return false;
-            }
-            Physics2D.Shape a = GetShape();
-            Physics2D.Shape b = collider.GetShape();
-            return a != null && b != null && Physics2D.Shape.Overlap(a, b);
         }
 
         internal virtual Physics2D.Shape GetShape()

@@ -82,24 +82,9 @@ namespace UnityEngine
             return gameObjectRef.GetComponentInParent<T>(includeInactive);
         }
 
-        public void SendMessage(string methodName)
-        {
-            gameObjectRef.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             gameObjectRef.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            gameObjectRef.SendMessage(methodName, null, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            gameObjectRef.SendMessage(methodName, value, options);
         }
 
         internal override void DestroyNow()

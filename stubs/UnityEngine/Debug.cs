@@ -40,13 +40,13 @@ namespace UnityEngine
             LogError(message);
         }
 
-        public static void LogException(Exception exception)
+        internal static void LogException(Exception exception)
         {
             string text = exception.GetType().Name + ": " + exception.Message;
             Application.RaiseLog(text, exception.StackTrace ?? "", LogType.Exception);
         }
 
-        public static void LogException(Exception exception, Object context)
+        internal static void LogException(Exception exception, Object context)
         {
             LogException(exception);
         }

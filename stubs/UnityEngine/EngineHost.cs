@@ -128,11 +128,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SetApplicationVersion(string version)
-        {
-            Application.version = version;
-        }
-
         public static void SetKey(KeyCode key, bool pressed)
         {
             Input.HostSetKey(key, pressed);

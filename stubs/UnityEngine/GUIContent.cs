@@ -5,16 +5,16 @@ namespace UnityEngine
     {
         public static GUIContent none = new GUIContent(string.Empty);
 
-        public GUIContent()
+        internal GUIContent()
         {
             text = string.Empty;
         }
 
-        public GUIContent(string text)
+        internal GUIContent(string text)
         {
             this.text = text;
         }
 
-        public string text { get; set; }
+        internal string text { get; set; }
     }
 }

@@ -504,12 +504,7 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
+        internal T GetComponentInParent<T>(bool includeInactive)
         {
             for (Transform t = transformRef; (object)t != null; t = t.parentRef)
             {

@@ -12,34 +12,15 @@ namespace UnityEngine
         private ulong u64_0;
         private ulong u64_1;
 
-        public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3)
-        {
-            u64_0 = ((ulong)u32_1 << 32) | u32_0;
-            u64_1 = ((ulong)u32_3 << 32) | u32_2;
-        }
-
-        public Hash128(ulong u64_0, ulong u64_1)
+        internal Hash128(ulong u64_0, ulong u64_1)
         {
             this.u64_0 = u64_0;
             this.u64_1 = u64_1;
         }
 
-        public bool isValid => u64_0 != 0 || u64_1 != 0;
-
         public static Hash128 Compute(string data)
         {
             byte[] bytes = MD5.HashData(Encoding.UTF8.GetBytes(data ?? string.Empty));
-            return new Hash128(BitConverter.ToUInt64(bytes, 0), BitConverter.ToUInt64(bytes, 8));
-        }
-
-        public static Hash128 Parse(string hashString)
-        {
-            string s = (hashString ?? string.Empty).PadRight(32, '0');
-            byte[] bytes = new byte[16];
-            for (int i = 0; i < 16; i++)
-            {
-                bytes[i] = byte.Parse(s.Substring(i * 2, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            }
             return new Hash128(BitConverter.ToUInt64(bytes, 0), BitConverter.ToUInt64(bytes, 8));
         }
 

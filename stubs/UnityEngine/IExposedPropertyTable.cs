@@ -3,10 +3,6 @@ namespace UnityEngine
 {
     public interface IExposedPropertyTable
     {
-        void SetReferenceValue(string id, Object value);
-
         Object GetReferenceValue(string id, out bool idValid);
-
-        void ClearReferenceValue(string id);
     }
 }

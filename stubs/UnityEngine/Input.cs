@@ -21,24 +21,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => frameMousePosition;
 
-        public static int touchCount => frameTouches.Length;
-
         public static Touch[] touches => (Touch[])frameTouches.Clone();
-
-        public static Touch GetTouch(int index)
-        {
-            return frameTouches[index];
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return keys.Contains(key);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return keys.Contains(key) && !previousKeys.Contains(key);
-        }
 
         public static bool GetKeyUp(KeyCode key)
         {
@@ -53,11 +36,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button)
         {
             return GetMouseButton(button) && !previousMouseButtons[button];
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button >= 0 && button < mouseButtons.Length && !mouseButtons[button] && previousMouseButtons[button];
         }
 
         public static float GetAxis(string axisName)

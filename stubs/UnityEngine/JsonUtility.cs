@@ -25,7 +25,7 @@ namespace UnityEngine
             return ToJson(obj, false);
         }
 
-        public static string ToJson(object obj, bool prettyPrint)
+        internal static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null)
             {
@@ -72,7 +72,7 @@ namespace UnityEngine
             }
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        internal static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (string.IsNullOrEmpty(json))
             {

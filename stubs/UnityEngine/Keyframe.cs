@@ -29,28 +29,28 @@ namespace UnityEngine
         }
 
         [JsonIgnore]
-        public float time
+        internal float time
         {
             get { return m_Time; }
             set { m_Time = value; }
         }
 
         [JsonIgnore]
-        public float value
+        internal float value
         {
             get { return m_Value; }
             set { m_Value = value; }
         }
 
         [JsonIgnore]
-        public float inTangent
+        internal float inTangent
         {
             get { return m_InTangent; }
             set { m_InTangent = value; }
         }
 
         [JsonIgnore]
-        public float outTangent
+        internal float outTangent
         {
             get { return m_OutTangent; }
             set { m_OutTangent = value; }

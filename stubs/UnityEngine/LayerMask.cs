@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.LayerMask: layer names and bit masks; each new layer name takes the next free user layer from 8.
 using System;
-using Newtonsoft.Json;
 
 namespace UnityEngine
 {
@@ -8,14 +7,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         private static readonly string[] names = CreateNames();
-
-        [SerializeField, JsonProperty("m_Bits")] private int m_Mask;
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
 
         private static string[] CreateNames()
         {
@@ -26,15 +17,6 @@ namespace UnityEngine
             n[4] = "Water";
             n[5] = "UI";
             return n;
-        }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask = default;
-            mask.m_Mask = intVal;
-            return mask;
         }
 
         public static string LayerToName(int layer)

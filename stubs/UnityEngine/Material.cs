@@ -42,7 +42,7 @@ namespace UnityEngine
             }
         }
 
-        public Shader shader { get; set; }
+        internal Shader shader { get; set; }
 
         public Color color
         {
@@ -54,11 +54,6 @@ namespace UnityEngine
         {
             get { return GetTexture(MainTextureProperty); }
             set { SetTexture(MainTextureProperty, value); }
-        }
-
-        public bool HasProperty(string name)
-        {
-            return colors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name);
         }
 
         public void SetColor(string name, Color value)

@@ -8,37 +8,17 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
+        internal const int IgnoreRaycastLayer = 1 << 2;
+        internal const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         private const float Tolerance = 1e-5f;
 
         private static readonly int[] ignoredLayerCollisions = new int[32];
         private static List<Contact> contacts = new List<Contact>();
 
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesStartInColliders { get; set; } = true;
-        public static bool callbacksOnDisable { get; set; } = true;
-        public static bool autoSimulation { get; set; } = true;
-        public static bool autoSyncTransforms { get; set; } = true;
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+        internal static bool queriesHitTriggers { get; set; } = true;
+        internal static bool queriesStartInColliders { get; set; } = true;
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore)
-            {
-                ignoredLayerCollisions[layer1] |= 1 << layer2;
-                ignoredLayerCollisions[layer2] |= 1 << layer1;
-            }
-            else
-            {
-                ignoredLayerCollisions[layer1] &= ~(1 << layer2);
-                ignoredLayerCollisions[layer2] &= ~(1 << layer1);
-            }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+        internal static bool GetIgnoreLayerCollision(int layer1, int layer2)
         {
             return (ignoredLayerCollisions[layer1] & (1 << layer2)) != 0;
         }
@@ -109,7 +89,7 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
 
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers,
+        internal static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers,
             float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
             Quaternion rotation = Quaternion.Euler(0f, 0f, angle);
@@ -125,20 +105,13 @@ namespace UnityEngine
             return OverlapShape(Shape.Polygon(corners), layerMask, minDepth, maxDepth);
         }
 
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers,
-            float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            Collider2D[] all = OverlapCircleAll(point, radius, layerMask, minDepth, maxDepth);
-            return all.Length > 0 ? all[0] : null;
-        }
-
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers,
             float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
             return OverlapShape(Shape.Circle(point, Mathf.Max(0f, radius)), layerMask, minDepth, maxDepth);
         }
 
-        public static bool Simulate(float step)
+        internal static bool Simulate(float step)
         {
             List<Collider2D> colliders = new List<Collider2D>();
             List<Shape> shapes = new List<Shape>();

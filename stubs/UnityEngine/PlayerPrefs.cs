@@ -87,71 +87,11 @@ namespace UnityEngine
             }
         }
 
-        public static void SetInt(string key, int value)
-        {
-            lock (gate)
-            {
-                Values[key] = value;
-            }
-        }
-
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            lock (gate)
-            {
-                object value;
-                return Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
-            }
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            lock (gate)
-            {
-                Values[key] = value;
-            }
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (gate)
-            {
-                object value;
-                return Values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
-            }
-        }
-
         public static bool HasKey(string key)
         {
             lock (gate)
             {
                 return Values.ContainsKey(key);
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (gate)
-            {
-                Values.Remove(key);
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (gate)
-            {
-                Values.Clear();
             }
         }
 

@@ -6,8 +6,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min;
-        public readonly float max;
+        internal readonly float min;
+        internal readonly float max;
 
         public RangeAttribute(float min, float max)
         {

@@ -36,17 +36,7 @@ namespace UnityEngine
             set { m_Distance = value; }
         }
 
-        public float fraction
-        {
-            get { return m_Fraction; }
-            set { m_Fraction = value; }
-        }
-
-        public Vector2 centroid => m_Point;
-
         public Collider2D collider => m_Collider;
-
-        public Rigidbody2D rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
 
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
 

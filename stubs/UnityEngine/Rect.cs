@@ -36,9 +36,7 @@ namespace UnityEngine
             m_Height = source.m_Height;
         }
 
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
+        internal static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
         {
             return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
         }
@@ -51,7 +49,7 @@ namespace UnityEngine
         }
 
         [JsonIgnore]
-        public float y
+        internal float y
         {
             get { return m_YMin; }
             set { m_YMin = value; }
@@ -71,16 +69,6 @@ namespace UnityEngine
             set { m_Height = value; }
         }
 
-        public Vector2 position
-        {
-            get { return new Vector2(m_XMin, m_YMin); }
-            set
-            {
-                m_XMin = value.x;
-                m_YMin = value.y;
-            }
-        }
-
         public Vector2 size
         {
             get { return new Vector2(m_Width, m_Height); }
@@ -91,37 +79,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 center
-        {
-            get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); }
-            set
-            {
-                m_XMin = value.x - m_Width / 2f;
-                m_YMin = value.y - m_Height / 2f;
-            }
-        }
-
-        public Vector2 min
-        {
-            get { return new Vector2(xMin, yMin); }
-            set
-            {
-                xMin = value.x;
-                yMin = value.y;
-            }
-        }
-
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
-            set
-            {
-                xMax = value.x;
-                yMax = value.y;
-            }
-        }
-
-        public float xMin
+        internal float xMin
         {
             get { return Math.Min(m_XMin, m_XMin + m_Width); }
             set
@@ -132,7 +90,7 @@ namespace UnityEngine
             }
         }
 
-        public float yMin
+        internal float yMin
         {
             get { return Math.Min(m_YMin, m_YMin + m_Height); }
             set
@@ -143,37 +101,19 @@ namespace UnityEngine
             }
         }
 
-        public float xMax
+        internal float xMax
         {
             get { return Math.Max(m_XMin, m_XMin + m_Width); }
             set { m_Width = value - m_XMin; }
         }
 
-        public float yMax
+        internal float yMax
         {
             get { return Math.Max(m_YMin, m_YMin + m_Height); }
             set { m_Height = value - m_YMin; }
         }
 
-        public void Set(float x, float y, float width, float height)
-        {
-            m_XMin = x;
-            m_YMin = y;
-            m_Width = width;
-            m_Height = height;
-        }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            return Contains(new Vector2(point.x, point.y));
-        }
-
-        public bool Overlaps(Rect other)
+        internal bool Overlaps(Rect other)
         {
             return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }

@@ -94,12 +94,6 @@ namespace UnityEngine
             set { anchorMaxValue = value; }
         }
 
-        public Vector2 pivot
-        {
-            get { return pivotValue; }
-            set { pivotValue = value; }
-        }
-
         public Vector2 offsetMin
         {
             get

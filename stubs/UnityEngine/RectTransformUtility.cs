@@ -19,7 +19,7 @@ namespace UnityEngine
             return local.x >= area.x && local.x < area.x + area.width && local.y >= area.y && local.y < area.y + area.height;
         }
 
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        internal static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
             localPoint = Vector2.zero;
             Vector3 world;
@@ -37,7 +37,7 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        internal static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
         {
             worldPoint = Vector3.zero;
             Canvas.UpdateRootCanvasOf(rect);
@@ -57,7 +57,7 @@ namespace UnityEngine
             return true;
         }
 
-        public static Ray ScreenPointToRay(Camera cam, Vector2 screenPos)
+        internal static Ray ScreenPointToRay(Camera cam, Vector2 screenPos)
         {
             if (cam != null)
             {

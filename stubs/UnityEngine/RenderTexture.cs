@@ -19,9 +19,9 @@ namespace UnityEngine
 
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
+        internal int depth { get; set; }
 
-        public RenderTextureFormat format { get; set; }
+        internal RenderTextureFormat format { get; set; }
 
         internal static void HostReset()
         {

@@ -7,36 +7,13 @@ namespace UnityEngine
         private bool m_Sleeping;
 
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
-        public float gravityScale { get; set; } = 1f;
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public bool simulated { get; set; } = true;
-        public bool freezeRotation { get; set; }
-
-        public RigidbodyType2D bodyType
-        {
-            get { return m_BodyType; }
-            set { m_BodyType = value; }
-        }
+        internal float mass { get; set; } = 1f;
+        internal bool simulated { get; set; } = true;
 
         public bool isKinematic
         {
             get { return m_BodyType == RigidbodyType2D.Kinematic; }
             set { m_BodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-
-        public Vector2 position
-        {
-            get { return transform.position; }
-            set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        }
-
-        public float rotation
-        {
-            get { return transform.eulerAngles.z; }
-            set { transform.rotation = Quaternion.Euler(0f, 0f, value); }
         }
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -57,34 +34,9 @@ namespace UnityEngine
             m_Sleeping = false;
         }
 
-        public void MovePosition(Vector2 position)
-        {
-            this.position = position;
-        }
-
-        public void MoveRotation(float angle)
-        {
-            rotation = angle;
-        }
-
         public void Sleep()
         {
             m_Sleeping = true;
-        }
-
-        public void WakeUp()
-        {
-            m_Sleeping = false;
-        }
-
-        public bool IsSleeping()
-        {
-            return m_Sleeping;
-        }
-
-        public bool IsAwake()
-        {
-            return !m_Sleeping;
         }
     }
 }

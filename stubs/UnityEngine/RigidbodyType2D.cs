@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.RigidbodyType2D: the body type of a Rigidbody2D.
 namespace UnityEngine
 {
-    public enum RigidbodyType2D
+    internal enum RigidbodyType2D
     {
         Dynamic = 0,
-        Kinematic = 1,
-        Static = 2
+        Kinematic = 1
     }
 }

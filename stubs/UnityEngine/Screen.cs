@@ -20,12 +20,6 @@ namespace UnityEngine
             set { screenOrientation = value; }
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            screenWidth = width;
-            screenHeight = height;
-        }
-
         internal static void HostSetDpi(float dpi)
         {
             screenDpi = dpi;

@@ -12,18 +12,6 @@ namespace UnityEngine
         {
         }
 
-        // There are no shader files: any name gives a shader of that name (the same one each time).
-        public static Shader Find(string name)
-        {
-            Shader shader;
-            if (!shaders.TryGetValue(name, out shader) || shader == null)
-            {
-                shader = new Shader { name = name };
-                shaders[name] = shader;
-            }
-            return shader;
-        }
-
         public static void SetGlobalColor(string name, Color value)
         {
             globalColors[name] = value;

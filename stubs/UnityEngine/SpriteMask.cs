@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public class SpriteMask : Renderer
     {
-        public Sprite sprite { get; set; }
-
         public int frontSortingOrder { get; set; }
 
         public int backSortingOrder { get; set; }

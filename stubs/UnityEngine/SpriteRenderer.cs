@@ -7,8 +7,6 @@ namespace UnityEngine
 
         public Color color { get; set; } = Color.white;
 
-        public bool flipX { get; set; }
-
         public bool flipY { get; set; }
 
         internal override string DefaultMaterialName => "Sprites-Default";

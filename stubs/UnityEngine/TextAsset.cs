@@ -7,11 +7,11 @@ namespace UnityEngine
     {
         private readonly byte[] content;
 
-        public TextAsset() : this(string.Empty)
+        internal TextAsset() : this(string.Empty)
         {
         }
 
-        public TextAsset(string text)
+        internal TextAsset(string text)
         {
             content = Encoding.UTF8.GetBytes(text ?? string.Empty);
         }

@@ -23,7 +23,7 @@ namespace UnityEngine
             pixels = new Color[base.width * base.height];
         }
 
-        public TextureFormat format { get; private set; }
+        internal TextureFormat format { get; private set; }
 
         public override int width
         {
@@ -43,13 +43,6 @@ namespace UnityEngine
             {
                 pixels[y * width + x] = color;
             }
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return pixels[y * width + x];
         }
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)

@@ -50,7 +50,7 @@ namespace UnityEngine
             set { scale = value < 0f ? 0f : value; }
         }
 
-        public static int frameCount { get; internal set; }
+        internal static int frameCount { get; set; }
 
         internal static void Reset()
         {

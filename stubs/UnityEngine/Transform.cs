@@ -81,7 +81,7 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return (object)parentRef == null ? localScl : Vector3.Scale(parentRef.lossyScale, localScl); }
         }
@@ -96,32 +96,17 @@ namespace UnityEngine
             get { return rotation * Vector3.up; }
         }
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
-
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 inParent = GetLocalPosition() + localRot * Vector3.Scale(localScl, point);
             return (object)parentRef == null ? inParent : parentRef.TransformPoint(inParent);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        internal Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 inParent = (object)parentRef == null ? point : parentRef.InverseTransformPoint(point);
             Vector3 v = Quaternion.Inverse(localRot) * (inParent - GetLocalPosition());
             return new Vector3(SafeDivide(v.x, localScl.x), SafeDivide(v.y, localScl.y), SafeDivide(v.z, localScl.z));
-        }
-
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
         }
 
         private static float SafeDivide(float value, float divisor)

@@ -3,7 +3,7 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem)
+        internal BaseEventData(EventSystem eventSystem)
         {
         }
     }

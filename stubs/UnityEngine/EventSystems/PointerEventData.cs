@@ -3,33 +3,21 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton
+        internal enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
 
-        public int pointerId { get; set; }
-
         public Vector2 position { get; set; }
-
-        public Vector2 delta { get; set; }
 
         public Vector2 pressPosition { get; set; }
 
-        public int clickCount { get; set; }
-
-        public bool dragging { get; set; }
-
-        public InputButton button { get; set; }
+        internal InputButton button { get; set; }
 
         public Camera pressEventCamera { get; set; }
-
-        public Camera enterEventCamera { get; set; }
     }
 }

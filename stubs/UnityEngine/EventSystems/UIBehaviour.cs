@@ -3,7 +3,7 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive()
+        internal virtual bool IsActive()
         {
             return isActiveAndEnabled;
         }

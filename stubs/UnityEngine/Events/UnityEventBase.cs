@@ -12,7 +12,7 @@ namespace UnityEngine.Events
 
         private List<Delegate> listeners => calls ?? (calls = new List<Delegate>());
 
-        protected void AddCall(Delegate call)
+        internal void AddCall(Delegate call)
         {
             if (call != null)
             {
@@ -20,12 +20,7 @@ namespace UnityEngine.Events
             }
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            listeners.RemoveAll(existing => existing.Equals(call));
-        }
-
-        protected Delegate[] GetCalls()
+        internal Delegate[] GetCalls()
         {
             return listeners.ToArray();
         }
@@ -33,11 +28,6 @@ namespace UnityEngine.Events
         public void RemoveAllListeners()
         {
             listeners.Clear();
-        }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
         }
     }
 }

@@ -8,23 +8,23 @@ namespace UnityEngine.Networking
         private volatile string bundleName;
         private AssetBundle bundle;
 
-        public DownloadHandlerAssetBundle(string url, uint crc)
+        internal DownloadHandlerAssetBundle(string url, uint crc)
         {
         }
 
-        public DownloadHandlerAssetBundle(string url, uint version, uint crc)
+        internal DownloadHandlerAssetBundle(string url, uint version, uint crc)
         {
         }
 
-        public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc)
+        internal DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc)
         {
         }
 
-        public DownloadHandlerAssetBundle(string url, CachedAssetBundle cachedBundle, uint crc)
+        internal DownloadHandlerAssetBundle(string url, CachedAssetBundle cachedBundle, uint crc)
         {
         }
 
-        public AssetBundle assetBundle
+        internal AssetBundle assetBundle
         {
             get
             {
@@ -58,12 +58,12 @@ namespace UnityEngine.Networking
             return handler.assetBundle;
         }
 
-        protected override byte[] GetData()
+        internal override byte[] GetData()
         {
             throw new NotSupportedException("Raw data access is not supported for asset bundles");
         }
 
-        protected override string GetText()
+        internal override string GetText()
         {
             throw new NotSupportedException("String access is not supported for asset bundles");
         }

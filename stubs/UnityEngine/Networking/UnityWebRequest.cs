@@ -11,7 +11,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
+        internal const string kHttpVerbGET = "GET";
 
         private static readonly ConcurrentDictionary<string, HttpClient> clients = new ConcurrentDictionary<string, HttpClient>();
 
@@ -29,22 +29,22 @@ namespace UnityEngine.Networking
         private bool httpError;
         private long statusCode;
 
-        public UnityWebRequest()
+        internal UnityWebRequest()
         {
             method = kHttpVerbGET;
         }
 
-        public UnityWebRequest(string url) : this()
+        internal UnityWebRequest(string url) : this()
         {
             this.url = url;
         }
 
-        public UnityWebRequest(string url, string method) : this(url)
+        internal UnityWebRequest(string url, string method) : this(url)
         {
             this.method = method;
         }
 
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler) : this(url, method)
+        internal UnityWebRequest(string url, string method, DownloadHandler downloadHandler) : this(url, method)
         {
             this.downloadHandler = downloadHandler;
         }
@@ -56,7 +56,7 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
 
-        public string method { get; set; }
+        internal string method { get; set; }
 
         public int timeout { get; set; }
 
@@ -80,16 +80,6 @@ namespace UnityEngine.Networking
         public string error
         {
             get { lock (gate) { return errorText; } }
-        }
-
-        public long responseCode
-        {
-            get { lock (gate) { return statusCode; } }
-        }
-
-        public ulong downloadedBytes
-        {
-            get { return (ulong)Interlocked.Read(ref received); }
         }
 
         public float downloadProgress

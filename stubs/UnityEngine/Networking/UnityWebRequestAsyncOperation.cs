@@ -8,7 +8,7 @@ namespace UnityEngine.Networking
             webRequest = request;
         }
 
-        public UnityWebRequest webRequest { get; private set; }
+        internal UnityWebRequest webRequest { get; private set; }
 
         public override float progress
         {

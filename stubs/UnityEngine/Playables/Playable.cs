@@ -10,7 +10,7 @@ namespace UnityEngine.Playables
             this.handle = handle;
         }
 
-        public static Playable Null
+        internal static Playable Null
         {
             get { return default(Playable); }
         }

@@ -6,35 +6,15 @@ namespace UnityEngine.Playables
     [Serializable]
     public abstract class PlayableBehaviour : ICloneable
     {
-        public virtual void OnGraphStart(Playable playable)
+        internal virtual void OnPlayableCreate(Playable playable)
         {
         }
 
-        public virtual void OnGraphStop(Playable playable)
-        {
-        }
-
-        public virtual void OnPlayableCreate(Playable playable)
-        {
-        }
-
-        public virtual void OnPlayableDestroy(Playable playable)
+        internal virtual void OnPlayableDestroy(Playable playable)
         {
         }
 
         public virtual void OnBehaviourPlay(Playable playable, FrameData info)
-        {
-        }
-
-        public virtual void OnBehaviourPause(Playable playable, FrameData info)
-        {
-        }
-
-        public virtual void PrepareFrame(Playable playable, FrameData info)
-        {
-        }
-
-        public virtual void ProcessFrame(Playable playable, FrameData info, object playerData)
         {
         }
 

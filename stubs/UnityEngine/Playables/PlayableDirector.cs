@@ -13,14 +13,7 @@ namespace UnityEngine.Playables
 
         public double time { get; set; }
 
-        public double initialTime { get; set; }
-
         public PlayState state { get; private set; } = PlayState.Paused;
-
-        public double duration
-        {
-            get { return playableAsset == null ? 0.0 : playableAsset.duration; }
-        }
 
         public PlayableGraph playableGraph
         {
@@ -42,31 +35,6 @@ namespace UnityEngine.Playables
             playableAsset = asset;
             RebuildGraph();
             Play();
-        }
-
-        public void Pause()
-        {
-            state = PlayState.Paused;
-        }
-
-        public void Resume()
-        {
-            Play();
-        }
-
-        public void Stop()
-        {
-            if (graph.IsValid())
-            {
-                graph.Destroy();
-            }
-            graph = default(PlayableGraph);
-            state = PlayState.Paused;
-            time = initialTime;
-        }
-
-        public void Evaluate()
-        {
         }
 
         public void RebuildGraph()
@@ -102,14 +70,6 @@ namespace UnityEngine.Playables
             }
         }
 
-        public void ClearGenericBinding(Object key)
-        {
-            if (key != null)
-            {
-                bindings.Remove(key);
-            }
-        }
-
         public void SetReferenceValue(string id, Object value)
         {
             references[id ?? string.Empty] = value;
@@ -120,11 +80,6 @@ namespace UnityEngine.Playables
             Object value;
             idValid = references.TryGetValue(id ?? string.Empty, out value);
             return value;
-        }
-
-        public void ClearReferenceValue(string id)
-        {
-            references.Remove(id ?? string.Empty);
         }
     }
 }

@@ -3,11 +3,6 @@ namespace UnityEngine.Playables
 {
     public static class PlayableExtensions
     {
-        public static bool IsValid<U>(this U playable) where U : struct, IPlayable
-        {
-            return playable.GetHandle().IsValid();
-        }
-
         public static void SetSpeed<U>(this U playable, double value) where U : struct, IPlayable
         {
             PlayableNode node = playable.GetHandle().node;
@@ -23,27 +18,6 @@ namespace UnityEngine.Playables
             return node == null ? 0.0 : node.speed;
         }
 
-        public static void SetTime<U>(this U playable, double value) where U : struct, IPlayable
-        {
-            PlayableNode node = playable.GetHandle().node;
-            if (node != null)
-            {
-                node.time = value;
-            }
-        }
-
-        public static double GetTime<U>(this U playable) where U : struct, IPlayable
-        {
-            PlayableNode node = playable.GetHandle().node;
-            return node == null ? 0.0 : node.time;
-        }
-
-        public static int GetInputCount<U>(this U playable) where U : struct, IPlayable
-        {
-            PlayableNode node = playable.GetHandle().node;
-            return node == null ? 0 : node.inputs.Count;
-        }
-
         public static Playable GetInput<U>(this U playable, int inputIndex) where U : struct, IPlayable
         {
             PlayableNode node = playable.GetHandle().node;
@@ -54,7 +28,7 @@ namespace UnityEngine.Playables
             return new Playable(new PlayableHandle(node.inputs[inputIndex]));
         }
 
-        public static void SetInputCount<U>(this U playable, int value) where U : struct, IPlayable
+        internal static void SetInputCount<U>(this U playable, int value) where U : struct, IPlayable
         {
             PlayableNode node = playable.GetHandle().node;
             if (node == null)
@@ -71,7 +45,7 @@ namespace UnityEngine.Playables
             }
         }
 
-        public static void ConnectInput<U, V>(this U playable, int inputIndex, V sourcePlayable, int sourceOutputIndex)
+        internal static void ConnectInput<U, V>(this U playable, int inputIndex, V sourcePlayable, int sourceOutputIndex)
             where U : struct, IPlayable
             where V : struct, IPlayable
         {
@@ -85,12 +59,6 @@ namespace UnityEngine.Playables
                 playable.SetInputCount(inputIndex + 1);
             }
             node.inputs[inputIndex] = sourcePlayable.GetHandle().node;
-        }
-
-        public static PlayableGraph GetGraph<U>(this U playable) where U : struct, IPlayable
-        {
-            PlayableNode node = playable.GetHandle().node;
-            return node == null ? default(PlayableGraph) : new PlayableGraph(node.graph);
         }
     }
 }

@@ -13,12 +13,7 @@ namespace UnityEngine.Playables
             this.data = data;
         }
 
-        public static PlayableGraph Create()
-        {
-            return Create(null);
-        }
-
-        public static PlayableGraph Create(string name)
+        internal static PlayableGraph Create(string name)
         {
             return new PlayableGraph(new PlayableGraphData { name = name });
         }
@@ -28,30 +23,15 @@ namespace UnityEngine.Playables
             return data != null && !data.destroyed;
         }
 
-        public string GetEditorName()
-        {
-            return IsValid() ? data.name : null;
-        }
-
         public IExposedPropertyTable GetResolver()
         {
             return IsValid() ? data.resolver : null;
         }
 
-        public void SetResolver(IExposedPropertyTable value)
+        internal void SetResolver(IExposedPropertyTable value)
         {
             CheckValid();
             data.resolver = value;
-        }
-
-        public int GetPlayableCount()
-        {
-            return IsValid() ? data.nodes.Count : 0;
-        }
-
-        public int GetRootPlayableCount()
-        {
-            return RootNodes().Count;
         }
 
         public Playable GetRootPlayable(int index)
@@ -64,24 +44,18 @@ namespace UnityEngine.Playables
             return new Playable(new PlayableHandle(roots[index]));
         }
 
-        public bool IsPlaying()
+        internal bool IsPlaying()
         {
             return IsValid() && data.playing;
         }
 
-        public void Play()
+        internal void Play()
         {
             CheckValid();
             data.playing = true;
         }
 
-        public void Stop()
-        {
-            CheckValid();
-            data.playing = false;
-        }
-
-        public void Destroy()
+        internal void Destroy()
         {
             CheckValid();
             data.playing = false;

@@ -10,16 +10,6 @@ namespace UnityEngine.Playables
             this.node = node;
         }
 
-        public static PlayableHandle Null
-        {
-            get { return default(PlayableHandle); }
-        }
-
-        public bool IsValid()
-        {
-            return node != null && node.IsValid;
-        }
-
         public override bool Equals(object obj)
         {
             return obj is PlayableHandle && ((PlayableHandle)obj).node == node;

@@ -8,13 +8,7 @@ namespace UnityEngine.Playables
         internal PlayableGraphData graph;
         internal object behaviour;
         internal double speed = 1.0;
-        internal double time;
         internal readonly List<PlayableNode> inputs = new List<PlayableNode>();
         internal bool destroyed;
-
-        internal bool IsValid
-        {
-            get { return !destroyed && graph != null && !graph.destroyed; }
-        }
     }
 }

@@ -12,11 +12,6 @@ namespace UnityEngine.Playables
             this.handle = handle;
         }
 
-        public static ScriptPlayable<T> Null
-        {
-            get { return default(ScriptPlayable<T>); }
-        }
-
         public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0)
         {
             return Create(graph, new T(), inputCount);

@@ -17,11 +17,6 @@ namespace UnityEngine.SceneManagement
             get { return data == null ? null : data.name; }
         }
 
-        public int buildIndex
-        {
-            get { return data == null ? -1 : data.buildIndex; }
-        }
-
         public bool isLoaded
         {
             get { return data != null && data.loaded; }
@@ -48,16 +43,6 @@ namespace UnityEngine.SceneManagement
                 }
             }
             return list;
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs)
-        {
-            return lhs.data == rhs.data;
-        }
-
-        public static bool operator !=(Scene lhs, Scene rhs)
-        {
-            return lhs.data != rhs.data;
         }
 
         public override bool Equals(object other)

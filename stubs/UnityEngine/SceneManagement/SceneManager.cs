@@ -54,16 +54,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(active);
         }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.data == null || !scene.data.loaded || !loaded.Contains(scene.data))
-            {
-                return false;
-            }
-            SetActiveInternal(scene.data);
-            return true;
-        }
-
         public static Scene GetSceneAt(int index)
         {
             if (index < 0 || index >= loaded.Count)

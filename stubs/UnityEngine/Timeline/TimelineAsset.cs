@@ -24,17 +24,7 @@ namespace UnityEngine.Timeline
             }
         }
 
-        public int outputTrackCount
-        {
-            get { return tracks.Count; }
-        }
-
         public IEnumerable<TrackAsset> GetOutputTracks()
-        {
-            return tracks.ToArray();
-        }
-
-        public IEnumerable<TrackAsset> GetRootTracks()
         {
             return tracks.ToArray();
         }
@@ -49,18 +39,13 @@ namespace UnityEngine.Timeline
             return CreateTrack<T>(null, trackName);
         }
 
-        public T CreateTrack<T>(TrackAsset parent, string trackName) where T : TrackAsset, new()
+        internal T CreateTrack<T>(TrackAsset parent, string trackName) where T : TrackAsset, new()
         {
             T track = ScriptableObject.CreateInstance<T>();
             track.name = trackName ?? typeof(T).Name;
             track.timeline = this;
             tracks.Add(track);
             return track;
-        }
-
-        public bool DeleteTrack(TrackAsset track)
-        {
-            return tracks.Remove(track);
         }
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go)

@@ -12,14 +12,14 @@ namespace UnityEngine.Timeline
 
         public double start { get; set; }
 
-        public double duration { get; set; }
+        internal double duration { get; set; }
 
-        public double end
+        internal double end
         {
             get { return start + duration; }
         }
 
-        public string displayName { get; set; }
+        internal string displayName { get; set; }
 
         public TrackAsset parentTrack { get; private set; }
     }

@@ -12,12 +12,7 @@ namespace UnityEngine.Timeline
 
         internal TimelineAsset timeline;
 
-        public TimelineAsset timelineAsset
-        {
-            get { return timeline; }
-        }
-
-        public bool muted { get; set; }
+        internal bool muted { get; set; }
 
         public override double duration
         {

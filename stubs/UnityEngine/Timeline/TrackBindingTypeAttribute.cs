@@ -6,7 +6,7 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class)]
     public class TrackBindingTypeAttribute : Attribute
     {
-        public readonly Type type;
+        internal readonly Type type;
 
         public TrackBindingTypeAttribute(Type type)
         {

@@ -6,7 +6,7 @@ namespace UnityEngine.Timeline
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class TrackClipTypeAttribute : Attribute
     {
-        public readonly Type inspectedType;
+        internal readonly Type inspectedType;
 
         public TrackClipTypeAttribute(Type clipClass)
         {

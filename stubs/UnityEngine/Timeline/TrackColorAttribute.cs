@@ -12,10 +12,5 @@ namespace UnityEngine.Timeline
         {
             trackColor = new Color(r, g, b);
         }
-
-        public Color color
-        {
-            get { return trackColor; }
-        }
     }
 }

@@ -7,7 +7,7 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
 
-        public virtual bool IsInteractable()
+        internal virtual bool IsInteractable()
         {
             return interactable;
         }

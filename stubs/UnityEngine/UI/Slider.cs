@@ -7,7 +7,7 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable, IDragHandler
     {
-        public enum Direction
+        internal enum Direction
         {
             LeftToRight = 0,
             RightToLeft = 1,
@@ -26,11 +26,11 @@ namespace UnityEngine.UI
         private float current = 0f;
         private SliderEvent changed = new SliderEvent();
 
-        public RectTransform fillRect { get; set; }
+        internal RectTransform fillRect { get; set; }
 
-        public RectTransform handleRect { get; set; }
+        internal RectTransform handleRect { get; set; }
 
-        public Direction direction { get; set; } = Direction.LeftToRight;
+        internal Direction direction { get; set; } = Direction.LeftToRight;
 
         public SliderEvent onValueChanged
         {
@@ -64,26 +64,13 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get { return whole; }
-            set
-            {
-                if (whole != value)
-                {
-                    whole = value;
-                    Set(current, true);
-                }
-            }
-        }
-
         public virtual float value
         {
             get { return whole ? Mathf.Round(current) : current; }
             set { Set(value, true); }
         }
 
-        public float normalizedValue
+        internal float normalizedValue
         {
             get
             {
@@ -96,12 +83,7 @@ namespace UnityEngine.UI
             set { this.value = Mathf.Lerp(min, max, value); }
         }
 
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
-        protected virtual void Set(float input, bool sendCallback)
+        internal virtual void Set(float input, bool sendCallback)
         {
             float newValue = ClampValue(input);
             if (current == newValue)

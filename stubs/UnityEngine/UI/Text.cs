@@ -1,14 +1,7 @@
-// Stand-in for UnityEngine.UI.Text: a UI label; it keeps the string it is given.
+// Stand-in for UnityEngine.UI.Text: a UI label.
 namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
-        private string value = "";
-
-        public virtual string text
-        {
-            get { return value; }
-            set { this.value = value ?? ""; }
-        }
     }
 }

@@ -18,12 +18,6 @@ namespace UnityEngine.Video
             isPlaying = true;
         }
 
-        public void Stop()
-        {
-            isPlaying = false;
-            frame = 0;
-        }
-
         // Host side (the engine's video decoding): the video reaches its last frame and raises loopPointReached.
         internal void HostReachLoopPoint()
         {
