@@ -11,12 +11,6 @@ using Xunit;
 /// </summary>
 public class CameraTests : EngineTest
 {
-    private static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
-    }
 
     private static void RenderImage(ScreenFlash flash)
     {
@@ -117,9 +111,9 @@ public class CameraTests : EngineTest
         GameObject renderObject = new GameObject("ModelRenderer");
         renderObject.SetActive(false);
         ModelRenderer model = renderObject.AddComponent<ModelRenderer>();
-        model.spriteDisplay = Child(renderObject, "Display").AddComponent<SpriteRenderer>();
-        model.spriteDisplayClone = Child(renderObject, "Clone").AddComponent<SpriteRenderer>();
-        model.modelCamera = Child(renderObject, "ModelCamera").AddComponent<Camera>();
+        model.spriteDisplay = GameSceneHarness.Child(renderObject, "Display").AddComponent<SpriteRenderer>();
+        model.spriteDisplayClone = GameSceneHarness.Child(renderObject, "Clone").AddComponent<SpriteRenderer>();
+        model.modelCamera = GameSceneHarness.Child(renderObject, "ModelCamera").AddComponent<Camera>();
         model.spriteDisplayMaterialTemplate = new Material((Shader)null);
         model.FollowTarget = new GameObject("Player").transform;
         model.FollowTarget.position = new Vector3(2f, 3f, 0f);

@@ -477,10 +477,18 @@ public sealed class GameSceneHarness
 
     // ---- helpers ----
 
-    private static GameObject Child(GameObject parent, string name)
+    public static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
+        child.transform.SetParent(parent != null ? parent.transform : null, false);
+        return child;
+    }
+
+    /// <summary>A child of parent placed at a world position.</summary>
+    public static GameObject Child(GameObject parent, string name, Vector3 position)
+    {
+        GameObject child = Child(parent, name);
+        child.transform.position = position;
         return child;
     }
 

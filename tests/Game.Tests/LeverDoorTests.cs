@@ -14,23 +14,16 @@ public class LeverDoorTests : EngineTest
     private DoorBehaviour door;
     private int leverEvents;
 
-    private static GameObject Child(GameObject parent, string name, Vector3 position)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        child.transform.position = position;
-        return child;
-    }
 
     /// <summary>A door as the scene holds it: two sliding halves and two lockers, each with an Animator.</summary>
     private static DoorBehaviour Door(GameObject level, Vector3 position)
     {
-        GameObject doorObject = Child(level, "Door", position);
+        GameObject doorObject = GameSceneHarness.Child(level, "Door", position);
         doorObject.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 1f);
         DoorBehaviour built = doorObject.AddComponent<DoorBehaviour>();
         foreach (string part in new[] { "spritesParentBottom", "spritesParentTop", "lockerBottom", "lockerTop" })
         {
-            GameObject partObject = Child(doorObject, part, position);
+            GameObject partObject = GameSceneHarness.Child(doorObject, part, position);
             partObject.AddComponent<Animator>();
             Set(built, part, partObject);
         }
@@ -40,14 +33,14 @@ public class LeverDoorTests : EngineTest
     /// <summary>A lever (trigger circle, Rigidbody2D, Animator) at a grid cell, with an anchor and its actors.</summary>
     private static TriggerLever Lever(GameObject level, int col, int row, bool repeatable, params Behaviour[] actors)
     {
-        GameObject leverObject = Child(level, "Lever", new Vector3(col * GameSceneHarness.TILE, row * GameSceneHarness.TILE, 0f));
+        GameObject leverObject = GameSceneHarness.Child(level, "Lever", new Vector3(col * GameSceneHarness.TILE, row * GameSceneHarness.TILE, 0f));
         leverObject.SetActive(false);
         TriggerLever built = leverObject.AddComponent<TriggerLever>();
         leverObject.GetComponent<CircleCollider2D>().isTrigger = true;
         leverObject.GetComponent<CircleCollider2D>().radius = 0.3f;
-        built.playerInteractingAnchorPosition = Child(leverObject, "Anchor", leverObject.transform.position).transform;
+        built.playerInteractingAnchorPosition = GameSceneHarness.Child(leverObject, "Anchor", leverObject.transform.position).transform;
         built.interactEvents = new UnityEvent();
-        Set(built, "triggerLeverAnimator", Child(leverObject, "Model", leverObject.transform.position).AddComponent<Animator>());
+        Set(built, "triggerLeverAnimator", GameSceneHarness.Child(leverObject, "Model", leverObject.transform.position).AddComponent<Animator>());
         Set(built, "registeredActors", new List<Behaviour>(actors));
         Set(built, "repeatableAction", repeatable);
         leverObject.SetActive(true);
@@ -127,9 +120,9 @@ public class LeverDoorTests : EngineTest
             GameSceneHarness.Floor(level, -4, 4);
             if (level.name == "FF_Lv_01")
             {
-                GameObject octopusObject = Child(level, "Octopus", Vector3.zero);
+                GameObject octopusObject = GameSceneHarness.Child(level, "Octopus", Vector3.zero);
                 octopus = octopusObject.AddComponent<OctopusBehaviour>();
-                Set(octopus, "octopusReference", Child(octopusObject, "Tentacles", Vector3.zero));
+                Set(octopus, "octopusReference", GameSceneHarness.Child(octopusObject, "Tentacles", Vector3.zero));
                 Get<GameObject>(octopus, "octopusReference").AddComponent<Animator>();
                 door = Door(level, new Vector3(1.5f, 1f, 0f));
                 lever = Lever(level, 1, 1, true, octopus, octopusObject.AddComponent<Animator>(), door);

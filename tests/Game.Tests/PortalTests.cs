@@ -11,28 +11,21 @@ public class PortalTests : EngineTest
 {
     private GameSceneHarness game;
 
-    private static GameObject Child(GameObject parent, string name, Vector3 position)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        child.transform.position = position;
-        return child;
-    }
 
     /// <summary>A portal as the scene holds it (trigger circle, door frame, mask, gate, particles, anchor), above grid cell (col, 1).</summary>
     private static T Portal<T>(GameObject level, int col) where T : TriggerObject
     {
         Vector3 position = new Vector3(col * GameSceneHarness.TILE, 1.25f, 0f);
-        GameObject portalObject = Child(level, typeof(T).Name, position);
+        GameObject portalObject = GameSceneHarness.Child(level, typeof(T).Name, position);
         portalObject.SetActive(false);
         T portal = portalObject.AddComponent<T>();
         CircleCollider2D circle = portalObject.GetComponent<CircleCollider2D>();
         circle.isTrigger = true;
         circle.radius = 0.7f;
-        portal.playerInteractingAnchorPosition = Child(portalObject, "Anchor", position).transform;
+        portal.playerInteractingAnchorPosition = GameSceneHarness.Child(portalObject, "Anchor", position).transform;
         foreach (string part in new[] { "doorFrame", "mask", "gate" })
         {
-            Child(Child(portalObject, part, position), "Part", position);
+            GameSceneHarness.Child(GameSceneHarness.Child(portalObject, part, position), "Part", position);
             if (typeof(T).GetField(part, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
             {
                 Set(portal, part, portalObject.transform.Find(part).gameObject);
@@ -40,7 +33,7 @@ public class PortalTests : EngineTest
         }
         if (typeof(T).GetField("particle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
         {
-            Set(portal, "particle", Child(portalObject, "Particles", position).AddComponent<ParticleSystem>());
+            Set(portal, "particle", GameSceneHarness.Child(portalObject, "Particles", position).AddComponent<ParticleSystem>());
         }
         portalObject.SetActive(true);
         return portal;
@@ -177,7 +170,7 @@ public class PortalTests : EngineTest
             GameSceneHarness.Floor(level, -4, 4);
             if (level.name == "FF_Lv_01")
             {
-                GameObject end = Child(level, "EndLevel", new Vector3(3f, 1f, 0f));
+                GameObject end = GameSceneHarness.Child(level, "EndLevel", new Vector3(3f, 1f, 0f));
                 end.AddComponent<BoxCollider2D>().isTrigger = true;
                 end.AddComponent<EndLevelDetector>();
             }

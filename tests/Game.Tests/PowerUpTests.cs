@@ -14,13 +14,6 @@ public class PowerUpTests : EngineTest
 {
     private GameSceneHarness game;
 
-    private static GameObject Child(GameObject parent, string name, Vector3 position)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        child.transform.position = position;
-        return child;
-    }
 
     private string PlayerState()
     {
@@ -43,9 +36,9 @@ public class PowerUpTests : EngineTest
             if (level.name == "FF_Lv_01")
             {
                 level.GetComponent<LevelManager>().canUseLantern = false;
-                lantern = Child(level, "Lantern", new Vector3(1f, 0.75f, 0f));
+                lantern = GameSceneHarness.Child(level, "Lantern", new Vector3(1f, 0.75f, 0f));
                 lantern.AddComponent<Rigidbody2D>();
-                GameObject trigger = Child(lantern, "PickUp", lantern.transform.position);
+                GameObject trigger = GameSceneHarness.Child(lantern, "PickUp", lantern.transform.position);
                 trigger.AddComponent<BoxCollider2D>().isTrigger = true;
                 itemScreen = trigger.AddComponent<PlayableDirector>();
                 itemScreen.playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
@@ -89,13 +82,13 @@ public class PowerUpTests : EngineTest
         {
             GameSceneHarness.Floor(level, -4, 4);
             GameSceneHarness.Tower(level, 1, 1, 5);
-            GameObject feedbackObject = Child(level, "SuperJumpFeedback", Vector3.zero);
+            GameObject feedbackObject = GameSceneHarness.Child(level, "SuperJumpFeedback", Vector3.zero);
             SuperJumpFeedback feedback = feedbackObject.AddComponent<SuperJumpFeedback>();
-            cues[level.name] = Child(feedbackObject, "Cue", Vector3.zero);
+            cues[level.name] = GameSceneHarness.Child(feedbackObject, "Cue", Vector3.zero);
             cues[level.name].SetActive(false);
             Set(feedback, "feedback", cues[level.name]);
-            Set(feedback, "jumpBurstParticle", Child(feedbackObject, "Burst", Vector3.zero));
-            SuperJumpController controller = Child(level, "SuperJump", Vector3.zero).AddComponent<SuperJumpController>();
+            Set(feedback, "jumpBurstParticle", GameSceneHarness.Child(feedbackObject, "Burst", Vector3.zero));
+            SuperJumpController controller = GameSceneHarness.Child(level, "SuperJump", Vector3.zero).AddComponent<SuperJumpController>();
             controller.OnSuperJumpAlreadyEnabled = new UnityEvent();
             string name = level.name;
             alreadyEnabled[name] = 0;
@@ -134,18 +127,18 @@ public class PowerUpTests : EngineTest
             GameSceneHarness.Floor(level, -4, 4);
             if (level.name == "FF_Lv_01")
             {
-                gem = Child(level, "GemFragment", new Vector3(0.5f, 0.75f, 0f));
+                gem = GameSceneHarness.Child(level, "GemFragment", new Vector3(0.5f, 0.75f, 0f));
             }
         });
-        GameObject hud = Child(game.UI.gameObject, "GemHud", Vector3.zero);
+        GameObject hud = GameSceneHarness.Child(game.UI.gameObject, "GemHud", Vector3.zero);
         hud.SetActive(false);
         UIGemFragmentController counter = hud.AddComponent<UIGemFragmentController>();
         Set(counter, "gameConfiguration", ScriptableObjectsCache.CONFIG);
-        Set(counter, "HUD", Child(hud, "Panel", Vector3.zero));
-        TextMeshProUGUI text = Child(hud, "Count", Vector3.zero).AddComponent<TextMeshProUGUI>();
+        Set(counter, "HUD", GameSceneHarness.Child(hud, "Panel", Vector3.zero));
+        TextMeshProUGUI text = GameSceneHarness.Child(hud, "Count", Vector3.zero).AddComponent<TextMeshProUGUI>();
         Set(counter, "text", text);
-        Set(counter, "gemFragmentIcon", Child(hud, "Icon", new Vector3(3f, 3f, 0f)));
-        GameObject fragment = Child(hud, "Fragment", Vector3.zero);
+        Set(counter, "gemFragmentIcon", GameSceneHarness.Child(hud, "Icon", new Vector3(3f, 3f, 0f)));
+        GameObject fragment = GameSceneHarness.Child(hud, "Fragment", Vector3.zero);
         fragment.SetActive(false);
         Set(counter, "gemFragment", fragment);
         hud.SetActive(true);

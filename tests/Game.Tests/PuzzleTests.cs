@@ -10,23 +10,13 @@ using Xunit;
 /// </summary>
 public class PuzzleTests : EngineTest
 {
-    private static GameObject Child(GameObject parent, string name, Vector3 position)
-    {
-        GameObject child = new GameObject(name);
-        if (parent != null)
-        {
-            child.transform.SetParent(parent.transform, false);
-        }
-        child.transform.position = position;
-        return child;
-    }
 
     private static SymbolCastle Symbol(GameObject parent, Vector3 position, bool dispatchEvent)
     {
-        GameObject symbolObject = Child(parent, "Symbol", position);
+        GameObject symbolObject = GameSceneHarness.Child(parent, "Symbol", position);
         symbolObject.SetActive(false);
         SymbolCastle symbol = symbolObject.AddComponent<SymbolCastle>();
-        Set(symbol, "glowFeedback", Child(symbolObject, "Glow", position));
+        Set(symbol, "glowFeedback", GameSceneHarness.Child(symbolObject, "Glow", position));
         Set(symbol, "dispatchEvent", dispatchEvent);
         symbolObject.SetActive(true);
         return symbol;
@@ -52,13 +42,13 @@ public class PuzzleTests : EngineTest
         castle.SetActive(false);
         FruitfulForestCastleBehaviour gate = castle.AddComponent<FruitfulForestCastleBehaviour>();
         FixedRotationBehaviour fixedRotation = castle.AddComponent<FixedRotationBehaviour>();
-        PlayableDirector cinematic = Child(castle, "OpenGate", Vector3.zero).AddComponent<PlayableDirector>();
+        PlayableDirector cinematic = GameSceneHarness.Child(castle, "OpenGate", Vector3.zero).AddComponent<PlayableDirector>();
         cinematic.playableAsset = ScriptableObject.CreateInstance<TimelineAsset>();
         Set(gate, "openGateCinematic", cinematic);
         SymbolCastle slot1 = Symbol(castle, new Vector3(0f, 2f, 0f), false);
         SymbolCastle slot2 = Symbol(castle, new Vector3(2f, 2f, 0f), false);
-        GameObject tower1 = Child(null, "Tower1", Vector3.zero);
-        GameObject tower2 = Child(null, "Tower2", new Vector3(2f, 0f, 0f));
+        GameObject tower1 = GameSceneHarness.Child(null, "Tower1", Vector3.zero);
+        GameObject tower2 = GameSceneHarness.Child(null, "Tower2", new Vector3(2f, 0f, 0f));
         Set(gate, "symbolTowers", new[] { tower1.AddComponent<TowerBehaviour>(), tower2.AddComponent<TowerBehaviour>() });
         SymbolCastle mark1 = Symbol(tower1, new Vector3(0f, 0f, 0f), true);
         SymbolCastle mark2 = Symbol(tower2, new Vector3(2f, 0f, 0f), true);
@@ -109,8 +99,8 @@ public class PuzzleTests : EngineTest
         SymbolsDungeon[] marks = new SymbolsDungeon[2];
         for (int i = 0; i < 2; i++)
         {
-            slots[i] = Child(control, "Slot" + i, new Vector3(i * 2f, 2f, 0f)).AddComponent<SymbolsDungeon>();
-            marks[i] = Child(null, "Mark" + i, new Vector3(i * 2f, 0f, 0f)).AddComponent<SymbolsDungeon>();
+            slots[i] = GameSceneHarness.Child(control, "Slot" + i, new Vector3(i * 2f, 2f, 0f)).AddComponent<SymbolsDungeon>();
+            marks[i] = GameSceneHarness.Child(null, "Mark" + i, new Vector3(i * 2f, 0f, 0f)).AddComponent<SymbolsDungeon>();
             Set(slots[i], "matchSymbol", marks[i]);
             Set(marks[i], "matchSymbol", slots[i]);
             Set(marks[i], "dispatchEvent", true);
@@ -142,12 +132,12 @@ public class PuzzleTests : EngineTest
     /// <summary>A temple slot: a trigger box with its match particles.</summary>
     private static TempleSymbolDetector Slot(int index)
     {
-        GameObject slotObject = Child(null, "Slot" + index, new Vector3(index * 2f, 0f, 0f));
+        GameObject slotObject = GameSceneHarness.Child(null, "Slot" + index, new Vector3(index * 2f, 0f, 0f));
         slotObject.AddComponent<BoxCollider2D>().isTrigger = true;
         TempleSymbolDetector detector = slotObject.AddComponent<TempleSymbolDetector>();
         detector.OnSymbolSelected = new UnityEvent();
         detector.OnSymbolUnselected = new UnityEvent();
-        detector.matchParticle = Child(slotObject, "Match", slotObject.transform.position).AddComponent<ParticleSystem>();
+        detector.matchParticle = GameSceneHarness.Child(slotObject, "Match", slotObject.transform.position).AddComponent<ParticleSystem>();
         detector.matchParticle.gameObject.SetActive(false);
         return detector;
     }
@@ -155,7 +145,7 @@ public class PuzzleTests : EngineTest
     /// <summary>A temple symbol of a type on a moving block (collider and Rigidbody2D), away from the slots.</summary>
     private static TempleSymbol TempleSymbolOf(TempleSymbolType type, Sprite selected, Sprite deselected, Sprite match)
     {
-        GameObject symbolObject = Child(null, "Symbol" + type, new Vector3(0f, 10f, 0f));
+        GameObject symbolObject = GameSceneHarness.Child(null, "Symbol" + type, new Vector3(0f, 10f, 0f));
         symbolObject.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
         symbolObject.AddComponent<Rigidbody2D>();
         symbolObject.AddComponent<SpriteRenderer>();

@@ -34,33 +34,26 @@ public class WorldRotationTests : EngineTest
         base.Dispose();
     }
 
-    private static GameObject Child(GameObject parent, string name, Vector3 position)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        child.transform.position = position;
-        return child;
-    }
 
     /// <summary>A totem as the scene holds it: trigger circle, anchor, a Glow child with its tween, the break animator.</summary>
     private static RotationTotem Totem(GameObject level, Vector3 position, bool rotate180, bool breakable, bool[] buttons)
     {
-        GameObject totemObject = Child(level, "Totem", position);
+        GameObject totemObject = GameSceneHarness.Child(level, "Totem", position);
         totemObject.SetActive(false);
-        GameObject glow = Child(totemObject, "Glow", position);
+        GameObject glow = GameSceneHarness.Child(totemObject, "Glow", position);
         glow.AddComponent<SpriteRenderer>();
         PotaTween.Create(glow).SetAlpha(0f, 1f, "_Color").SetDuration(0.2f);
         RotationTotem built = totemObject.AddComponent<RotationTotem>();
         totemObject.GetComponent<CircleCollider2D>().isTrigger = true;
         totemObject.GetComponent<CircleCollider2D>().radius = 0.4f;
-        built.playerInteractingAnchorPosition = Child(totemObject, "Anchor", position).transform;
+        built.playerInteractingAnchorPosition = GameSceneHarness.Child(totemObject, "Anchor", position).transform;
         built.ValidButons = buttons;
         totemObject.GetComponent<WorldOrientationTrigger>().onOrientationEnter = new UnityEngine.Events.UnityEvent();
         totemObject.GetComponent<WorldOrientationTrigger>().onOrientationExit = new UnityEngine.Events.UnityEvent();
         Set(built, "glowColor", Color.cyan);
         Set(built, "rotate180", rotate180);
         Set(built, "breakableTotem", breakable);
-        Set(built, "breakableAnimator", Child(totemObject, "Model", position).AddComponent<Animator>());
+        Set(built, "breakableAnimator", GameSceneHarness.Child(totemObject, "Model", position).AddComponent<Animator>());
         totemObject.SetActive(true);
         return built;
     }
@@ -68,7 +61,7 @@ public class WorldRotationTests : EngineTest
     /// <summary>A trigger zone around the fixed-rotation body that passes on only bodies turned like itself.</summary>
     private static TriggerRotationFilter Filter(GameObject level, string name, float z, Action enter, Action exit)
     {
-        GameObject zone = Child(level, name, new Vector3(-1.5f, 2f, 0f));
+        GameObject zone = GameSceneHarness.Child(level, name, new Vector3(-1.5f, 2f, 0f));
         zone.transform.eulerAngles = new Vector3(0f, 0f, z);
         zone.AddComponent<BoxCollider2D>().isTrigger = true;
         zone.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
@@ -92,19 +85,19 @@ public class WorldRotationTests : EngineTest
             }
             GameSceneHarness.Tower(level, 2, 1, 4);
             totem = Totem(level, new Vector3(0.5f, 0.5f, 0f), rotate180, breakable, buttons ?? new[] { true, true });
-            GameObject sign = Child(level, "RightSign", new Vector3(-1f, 2f, 0f));
+            GameObject sign = GameSceneHarness.Child(level, "RightSign", new Vector3(-1f, 2f, 0f));
             facingRight = sign.AddComponent<WorldOrientationTrigger>();
             facingRight.Orientation = Direction.RIGHT;
             facingRight.onOrientationEnter = new UnityEngine.Events.UnityEvent();
             facingRight.onOrientationExit = new UnityEngine.Events.UnityEvent();
             facingRight.onOrientationEnter.AddListener(() => rightEnter++);
             facingRight.onOrientationExit.AddListener(() => rightExit++);
-            WorldOrientationTrigger facingDown = Child(level, "DownSign", new Vector3(-1f, 2f, 0f)).AddComponent<WorldOrientationTrigger>();
+            WorldOrientationTrigger facingDown = GameSceneHarness.Child(level, "DownSign", new Vector3(-1f, 2f, 0f)).AddComponent<WorldOrientationTrigger>();
             facingDown.onOrientationEnter = new UnityEngine.Events.UnityEvent();
             facingDown.onOrientationExit = new UnityEngine.Events.UnityEvent();
             facingDown.onOrientationEnter.AddListener(() => downEnter++);
             facingDown.onOrientationExit.AddListener(() => downExit++);
-            GameObject body = Child(level, "Lantern", new Vector3(-1.5f, 2f, 0f));
+            GameObject body = GameSceneHarness.Child(level, "Lantern", new Vector3(-1.5f, 2f, 0f));
             body.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
             body.AddComponent<Rigidbody2D>();
             fixedRotation = body.AddComponent<FixedRotationBehaviour>();
