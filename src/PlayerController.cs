@@ -1368,6 +1368,11 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
     public void OnFixedUpdateRotatingWorld()
     {
         ValidateWorldRotation();
+        // INVALID_ROTATION takes the slider away, so no ON_ROTATE_WORLD comes to stop the rotation: it is stopped here.
+        if (!validWorldRotation && !PotaTween.Create(gameObject, WORLD_ROTATION_TWEEN_ID).IsPlaying)
+        {
+            OnStopWorldRotation();
+        }
     }
 
     public void OnExitRotatingWorld()
@@ -1420,8 +1425,12 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
     public void OnStopWorldRotation()
     {
         GameEventManager.Instance.DispatchEvent(RotationEvent.STOP_ROTATION);
-        SetGravityDirection(gravityDirection);
-        Send(TetragonMessageType.STOP_WORLD_ROTATION);
+        // STOP_ROTATION's cancel turns the player back; the rotation ends when that turn does.
+        if (!PotaTween.Create(gameObject, WORLD_ROTATION_TWEEN_ID).IsPlaying)
+        {
+            SetGravityDirection(gravityDirection);
+            Send(TetragonMessageType.STOP_WORLD_ROTATION);
+        }
     }
 
     #endregion IPlayer: World Rotation

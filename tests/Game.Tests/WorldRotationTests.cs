@@ -277,6 +277,7 @@ public class WorldRotationTests : EngineTest
         EngineHost.RunFor(0.5f);
         DragTo(0.3f);
         GameObject wall = game.CurrentScene.transform.Find("Tower2_1").gameObject;
+        Vector3 wallPlace = wall.transform.position;
         wall.transform.position = game.Player.transform.position;
         EngineHost.Frames(3);
 
@@ -285,6 +286,25 @@ public class WorldRotationTests : EngineTest
         Assert.False(game.RotationSlider.gameObject.activeInHierarchy);
         Release();
         Assert.Equal(Direction.DOWN, DirectionOperations.WorldDirection());
+
+        // The player stops the rotation as a cancel does: world and player turn back, then the player leaves the
+        // rotation; the tower holds it up at the totem.
+        Assert.Equal(1, game.Events.Count(RotationEvent.STOP_ROTATION));
+        Assert.Equal(1, game.Events.Count(RotationEvent.CANCEL_WORLD_ROTATION));
+        Assert.Equal(0f, Z(game.SceneCamera.transform));
+        Assert.Equal(0f, Z(game.Player.transform));
+        Assert.StartsWith("PlayerLeverInteractState", PlayerState());
+        Assert.True(game.Player.GetInputEnabled());
+
+        // The tower goes back: the player drops to the floor, lands and turns at a touch of the arrow.
+        wall.transform.position = wallPlace;
+        EngineHost.RunFor(0.5f);
+        Assert.StartsWith("PlayerLandingState", PlayerState());
+        game.Player.transform.Find("Model").gameObject.SendMessage("OnAnimationEvent", "AnimationEnded");
+        EngineHost.SetTouches(GameSceneHarness.Finger(1, game.ScreenOf(game.ArrowLeft)));
+        EngineHost.RunFor(1f);
+        Assert.StartsWith("PlayerTurningSideState", PlayerState());
+        Assert.Equal(Direction.LEFT, game.Player.GetCurrentFacingDirection());
         Assert.Empty(errors);
     }
 }
