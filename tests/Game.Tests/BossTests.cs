@@ -7,33 +7,11 @@ using Xunit;
 /// <summary>
 /// The boss in a closed arena of tower walls, with the player on the floor.
 /// </summary>
-public class BossTests : EngineTest, IGameEventListener
+public class BossTests : EngineTest
 {
-    private readonly List<Enum> heard = new List<Enum>();
-    private readonly List<object> arguments = new List<object>();
-    private readonly Enum[] events = { GameEvent.KILL_PLAYER, BossEvent.BOSS_TAKE_DAMAGE, CinematicEvent.START_CINEMATIC };
+    private readonly GameEventRecorder recorder = new GameEventRecorder();
     private Boss boss;
     private PlayerController player;
-
-    public void Register()
-    {
-        GameEventManager.Instance.RegisterListener(events, this);
-    }
-
-    public void Unregister()
-    {
-    }
-
-    public bool IsListening()
-    {
-        return true;
-    }
-
-    public void OnEvent(Enum gameEvent, object argument = null)
-    {
-        heard.Add(gameEvent);
-        arguments.Add(argument);
-    }
 
     private static void Wall(Vector2 center, Vector2 size)
     {
@@ -65,7 +43,7 @@ public class BossTests : EngineTest, IGameEventListener
     private void Arena(float playerX, bool cover, int lasersBeforeUltimate, PlayableDirector finale, params BossConfigurationObject[] phases)
     {
         DirectionOperations.SetWorldRotationMatrix(DirectionOperations.DOWN_MATRIX);
-        Register();
+        recorder.Listen(GameEvent.KILL_PLAYER, BossEvent.BOSS_TAKE_DAMAGE, CinematicEvent.START_CINEMATIC);
         Wall(new Vector2(0, -1.5f), new Vector2(18, 1));
         Wall(new Vector2(0, 8), new Vector2(18, 1));
         Wall(new Vector2(-8, 0), new Vector2(1, 18));
@@ -130,7 +108,7 @@ public class BossTests : EngineTest, IGameEventListener
         int idle = states.IndexOf("BossIdleState");
         Assert.Equal("BossStartingState", states[0]);
         Assert.Equal(new[] { "BossIdleState", "BossChargingLaserState", "BossFiringLaserState", "BossIdleState" }, states.GetRange(idle, 4));
-        Assert.DoesNotContain(GameEvent.KILL_PLAYER, heard);
+        Assert.Equal(0, recorder.Count(GameEvent.KILL_PLAYER));
         Assert.True(boss.GetLaserAttackCount() >= 1);
     }
 
@@ -139,10 +117,10 @@ public class BossTests : EngineTest, IGameEventListener
     {
         Arena(4, false, 3, null, Configuration());
 
-        Run(4f, () => heard.Contains(GameEvent.KILL_PLAYER));
+        Run(4f, () => recorder.Count(GameEvent.KILL_PLAYER) > 0);
         EngineHost.Frames(3);
 
-        Assert.Contains(GameEvent.KILL_PLAYER, heard);
+        Assert.True(recorder.Count(GameEvent.KILL_PLAYER) > 0);
         Assert.StartsWith("PlayerDeathState", player.GetStateMachine().CurrentState.GetType().Name);
         Assert.True(Vector2.Distance(boss.AimTargetDirection(), Vector2.right) < 0.01f);
     }
@@ -156,9 +134,9 @@ public class BossTests : EngineTest, IGameEventListener
 
         Assert.Contains("BossFiringUltimateLaserState", states);
         Assert.Contains("BossTakingDamageState", states);
-        Assert.Equal(1, arguments[heard.IndexOf(BossEvent.BOSS_TAKE_DAMAGE)]);
+        Assert.Equal(1, recorder.Received.Find(e => e.Key.IsEquals(BossEvent.BOSS_TAKE_DAMAGE)).Value);
         Assert.Equal(1, boss.GetBossCurrentPhaseIndex());
-        Assert.DoesNotContain(GameEvent.KILL_PLAYER, heard);
+        Assert.Equal(0, recorder.Count(GameEvent.KILL_PLAYER));
     }
 
     [Fact]
@@ -167,9 +145,9 @@ public class BossTests : EngineTest, IGameEventListener
         PlayableDirector finale = new GameObject("Finale").AddComponent<PlayableDirector>();
         Arena(5, true, 0, finale, Configuration(true));
 
-        List<string> states = Run(10f, () => heard.Contains(CinematicEvent.START_CINEMATIC));
+        List<string> states = Run(10f, () => recorder.Count(CinematicEvent.START_CINEMATIC) > 0);
 
         Assert.Contains("BossDyingState", states);
-        Assert.Same(finale, ((object[])arguments[heard.IndexOf(CinematicEvent.START_CINEMATIC)])[0]);
+        Assert.Same(finale, ((object[])recorder.Received.Find(e => e.Key.IsEquals(CinematicEvent.START_CINEMATIC)).Value)[0]);
     }
 }
