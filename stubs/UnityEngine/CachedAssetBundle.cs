@@ -11,5 +11,15 @@ namespace UnityEngine
             bundleName = name;
             bundleHash = hash;
         }
+
+        internal string name
+        {
+            get { return bundleName; }
+        }
+
+        internal Hash128 hash
+        {
+            get { return bundleHash; }
+        }
     }
 }

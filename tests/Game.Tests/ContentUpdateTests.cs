@@ -160,6 +160,51 @@ public class ContentUpdateTests : EngineTest
         Assert.Empty(errors);
     }
 
+    [Fact]
+    public void SkipWithTheServerDownLoadsTheBundlesTheFirstStartCached()
+    {
+        ContentServer server = Serve();
+        Boot();
+        RunUntil(() => scenes.Contains(SceneNames.QUALITY_ADJUST));
+        server.Dispose();
+
+        // A new start, with the server down.
+        SavedStructure();
+        AssetBundleCache.requests.Clear();
+        AssetBundleCache.loadedGeneralBundle = false;
+        scenes.Clear();
+        Scenes.RegisterBootScenes();
+        SceneManager.sceneLoaded += (scene, mode) => scenes.Add(scene.name);
+        Boot();
+        RunUntil(() => Panel("errorPanel").activeSelf);
+        Click("errorPanelProceedButtonText");
+        RunUntil(() => scenes.Contains(SceneNames.QUALITY_ADJUST));
+
+        Assert.Equal(new[] { Scenes.FirstScene, SceneNames.LOAD_GENERAL_ASSET_BUNDLE, SceneNames.QUALITY_ADJUST }, scenes);
+        Assert.Equal("general", AssetBundleCache.generalAssetBundle.name);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void ALevelStartedFromLevelSelectionLoadsItsAmbientsBundleThenTheGameScene()
+    {
+        EngineHost.RegisterScene(SceneNames.MAIN, () => new GameObject("GameManager"));
+        Serve();
+        Boot();
+        ScriptableObjectsCache.SAVE.SetPlayedIntro();
+        RunUntil(() => scenes.Contains(SceneNames.MAIN_MENU));
+        EngineHost.Frame();
+
+        GameObject canvas = GameObject.Find("Canvas");
+        canvas.GetComponentsInChildren<Button>(true).First(button => button.name == "ContinueButton").OnPointerClick(new PointerEventData(null));
+        EngineHost.RunFor(2.5f);
+        canvas.GetComponentInChildren<LevelSelectionController>().OnStartLevel();
+        RunUntil(() => scenes.Contains(SceneNames.MAIN));
+
+        Assert.Equal(new[] { SceneNames.MAIN_MENU, SceneNames.LOAD_ASSET_BUNDLE, SceneNames.MAIN }, scenes.SkipWhile(name => name != SceneNames.MAIN_MENU));
+        Assert.Empty(errors);
+    }
+
     private ContentServer Serve(string data = null, int port = 0, float delay = 0f, string delayPath = "/")
     {
         ContentServer server = new ContentServer(port, data, delay, delayPath);

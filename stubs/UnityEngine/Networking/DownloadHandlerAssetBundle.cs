@@ -1,5 +1,8 @@
 // Stand-in for UnityEngine.Networking.DownloadHandlerAssetBundle: gives a downloaded bundle, named after the last part of the URL path, with placeholder assets.
+// A request for a CachedAssetBundle keeps what it downloaded in the bundle cache (a file per name and hash under Application.persistentDataPath),
+// and a later request for the same name and hash is answered from there, without the network.
 using System;
+using System.IO;
 
 namespace UnityEngine.Networking
 {
@@ -7,6 +10,8 @@ namespace UnityEngine.Networking
     {
         private volatile string bundleName;
         private AssetBundle bundle;
+        private readonly string cachedName;
+        private readonly string cachePath;
 
         internal DownloadHandlerAssetBundle(string url, uint crc)
         {
@@ -22,6 +27,8 @@ namespace UnityEngine.Networking
 
         internal DownloadHandlerAssetBundle(string url, CachedAssetBundle cachedBundle, uint crc)
         {
+            cachedName = cachedBundle.name;
+            cachePath = Path.Combine(Application.persistentDataPath, "UnityCache", cachedBundle.name, cachedBundle.hash.ToString());
         }
 
         internal AssetBundle assetBundle
@@ -68,10 +75,25 @@ namespace UnityEngine.Networking
             throw new NotSupportedException("String access is not supported for asset bundles");
         }
 
+        internal override bool ReceiveFromCache()
+        {
+            if (cachePath == null || !File.Exists(cachePath))
+            {
+                return false;
+            }
+            bundleName = cachedName;
+            return true;
+        }
+
         internal override void Receive(byte[] body, string url)
         {
             if (url != null)
             {
+                if (cachePath != null)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(cachePath));
+                    File.WriteAllBytes(cachePath, body);
+                }
                 bundleName = LastPathPart(url);
             }
         }

@@ -115,6 +115,11 @@ namespace UnityEngine.Networking
             }
             started = true;
             operation = new UnityWebRequestAsyncOperation(this);
+            if (downloadHandler != null && downloadHandler.ReceiveFromCache())
+            {
+                done = true;
+                return operation;
+            }
             abortSource = new CancellationTokenSource();
             string requestUrl = url;
             string requestMethod = method;
