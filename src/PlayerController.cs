@@ -435,6 +435,11 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
         }
         else if (gameEvent.IsEquals(PlayerEvent.EXIT_SOFTFALLING_TUNNEL))
         {
+            // Below the tunnel the slow descent ends and gravity takes over.
+            if (InState<PlayerSoftFallingTunnelState<IPlayer>>())
+            {
+                GetPotaTween().Stop();
+            }
             Send(TetragonMessageType.FALLING);
         }
         else if (gameEvent.IsEquals(PlayerEvent.ON_TOUCH_SPIKE))

@@ -72,6 +72,36 @@ public class DeathTests : EngineTest
     }
 
     [Fact]
+    public void ASoftFallingTunnelCarriesTheFallerDownAndItFallsAgainOnLeavingIt()
+    {
+        GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0, level =>
+        {
+            GameSceneHarness.Floor(level, -4, 1);
+            GameSceneHarness.Tower(level, 2, -16, -12);
+            GameObject tunnel = GameSceneHarness.Child(level, "SoftFallingTunnel", new Vector3(1f, -2.25f, 0f));
+            tunnel.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 3f);
+            tunnel.GetComponent<BoxCollider2D>().isTrigger = true;
+            tunnel.AddComponent<SoftFallingTunnelArea>();
+            level.GetComponentInChildren<PlayerController>().transform.position = new Vector3(0.5f, 0.5f, 0f);
+        });
+
+        EngineHost.SetTouches(GameSceneHarness.Finger(1, game.ScreenOf(game.ArrowRight)));
+        EngineHost.RunFor(0.5f);
+        EngineHost.SetTouches();
+        game.Player.GetComponentInChildren<Animator>().SendMessage("OnAnimationEvent", "ApplyGravity");
+        GameSceneHarness.RunUntil(() => PlayerState(game.Player).StartsWith("PlayerSoftFallingTunnelState"), 2f);
+        GameSceneHarness.RunUntil(() => PlayerState(game.Player).StartsWith("PlayerFallingState"), 6f);
+        Assert.InRange(game.Player.GetPosition().y, -5f, -4f);
+
+        // Below the tunnel the player falls the rest of the way, from the tunnel's end: a drop that
+        // would kill from the edge does not.
+        EngineHost.RunFor(3f);
+        Assert.Equal(-5.5f, game.Player.GetPosition().y, 2);
+        Assert.Equal(0, game.Events.Count(PlayerEvent.PLAYER_DEATH));
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Fact]
     public void GameOverCallerLoadsGameOverOnceTheScreenIsCovered()
     {
         GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0);

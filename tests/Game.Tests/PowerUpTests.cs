@@ -127,7 +127,10 @@ public class PowerUpTests : EngineTest
             GameSceneHarness.Floor(level, -4, 4);
             if (level.name == "FF_Lv_01")
             {
-                gem = GameSceneHarness.Child(level, "GemFragment", new Vector3(0.5f, 0.75f, 0f));
+                gem = GameSceneHarness.Child(level, "GemFragment", new Vector3(1.5f, 0.75f, 0f));
+                gem.AddComponent<BoxCollider2D>().size = new Vector2(1f, 0.5f);
+                gem.GetComponent<BoxCollider2D>().isTrigger = true;
+                gem.AddComponent<GemFragmentArea>();
             }
         });
         GameObject hud = GameSceneHarness.Child(game.UI.gameObject, "GemHud", Vector3.zero);
@@ -144,13 +147,14 @@ public class PowerUpTests : EngineTest
         hud.SetActive(true);
         Assert.Equal("0/" + ScriptableObjectsCache.CONFIG.totalGems, text.text);
 
-        // The gem's own trigger script is not in src: the test sends what it would, the player inside its area.
-        GameEventManager.Instance.DispatchEvent(PlayerEvent.ENTER_COLLECT_GEM_FRAGMENT, gem);
-        EngineHost.Frames(3);
-        Assert.StartsWith("PlayerCollectGemState", PlayerState());
+        // The player walks into the gem's area and stands there.
+        EngineHost.SetTouches(GameSceneHarness.Finger(1, game.ScreenOf(game.ArrowRight)));
+        EngineHost.RunFor(0.6f);
+        EngineHost.SetTouches();
+        GameSceneHarness.RunUntil(() => PlayerState().StartsWith("PlayerCollectGemState"), 3f);
         EngineHost.RunFor(1f);
         Assert.False(gem.activeSelf);
-        Assert.Equal(0.5f, game.Player.GetPosition().x, 2);
+        Assert.Equal(1.5f, game.Player.GetPosition().x, 2);
         Assert.Equal(new[] { "FF_Lv_01" }, ScriptableObjectsCache.SAVE.saveStructure.GetCollectedGemFragments());
         Assert.True(AudioManager.Instance.IsPlaying(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.ITEM_PICKUP]));
         Assert.Equal("1/" + ScriptableObjectsCache.CONFIG.totalGems, text.text);
