@@ -343,7 +343,7 @@ public class TetragonDebugTools : MonoBehaviour
 
 		GameManagerReference.CurrentLevelManager.canSuperJump = powersUnlockState;
         ScriptableObjectsCache.CONFIG.superJump = powersUnlockState;
-		GameManagerReference.CurrentLevelManager.canSuperJump = powersUnlockState;
+		GameManagerReference.CurrentLevelManager.canUseLantern = powersUnlockState;
 		ScriptableObjectsCache.CONFIG.lantern = powersUnlockState;
 		if (powersUnlockState)
 			GameEventManager.Instance.DispatchEvent(PowerUpEvent.ANIMATE_SHOW_SWIPE);

@@ -55,6 +55,10 @@ public class UIManager : MonoBehaviour, IGameEventListener
     [Header("Dialogue Reference")]
     [SerializeField] RectTransform skipRectTransform;
 
+    [Header("Screen Fades")]
+    [SerializeField] Image blackScreen;
+    [SerializeField] Image whiteScreen;
+
     Canvas canvas;
     UIFramesController framesController;
     GameManager gameManager;
@@ -598,6 +602,18 @@ public class UIManager : MonoBehaviour, IGameEventListener
         rightAnim.Play();
     }
 
+    /// <summary>
+    /// Fades the full-screen image in; the callback runs once it covers the view.
+    /// </summary>
+    void ShowScreen(Image screen, Action onCovered)
+    {
+        screen.gameObject.SetActive(true);
+        PotaTween tween = PotaTween.Create(screen.gameObject);
+        tween.SetAlpha(0f, 1f);
+        tween.SetDuration(1.5f);
+        tween.Play(onCovered);
+    }
+
     #region Event Register and Manage Methods
     public void Register()
     {
@@ -891,7 +907,7 @@ public class UIManager : MonoBehaviour, IGameEventListener
         else if (EnumUtils.IsEquals(gameEvent, UIEvent.SHOW_BLACK_SCREEN) || EnumUtils.IsEquals(gameEvent, UIEvent.SHOW_WHITE_SCREEN))
         {
             // The sender is the callback to run once the screen is covered.
-            ((Action)sender)();
+            ShowScreen(EnumUtils.IsEquals(gameEvent, UIEvent.SHOW_BLACK_SCREEN) ? blackScreen : whiteScreen, (Action)sender);
         }
     }
     #endregion

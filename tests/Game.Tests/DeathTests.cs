@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -107,39 +108,13 @@ public class DeathTests : EngineTest
         GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0);
 
         game.CurrentScene.AddComponent<GameOverCaller>().GameOver();
-        EngineHost.Frame();
+        Image black = Get<Image>(game.UI, "blackScreen");
+        EngineHost.RunFor(1f);
+        Assert.True(black.gameObject.activeInHierarchy);
+        Assert.InRange(black.color.a, 0.5f, 0.9f);
+        Assert.Equal(SceneNames.MAIN, SceneManager.GetActiveScene().name);
 
-        Assert.Equal(SceneNames.GAME_OVER, SceneManager.GetActiveScene().name);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
-    }
-
-    [Fact]
-    public void GameOverPortalLoadsGameOverWhenThePlayerHasEnteredIt()
-    {
-        GameOverPortal portal = null;
-        GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0, level =>
-        {
-            GameSceneHarness.Floor(level, -4, 4);
-            if (level.name != "FF_Lv_01")
-            {
-                return;
-            }
-            GameObject portalObject = new GameObject("GameOverPortal");
-            portalObject.transform.SetParent(level.transform, false);
-            portalObject.transform.position = new Vector3(1.5f, 1f, 0f);
-            portal = portalObject.AddComponent<GameOverPortal>();
-            foreach (string part in new[] { "doorFrame", "mask" })
-            {
-                GameObject partObject = new GameObject(part);
-                partObject.transform.SetParent(portalObject.transform, false);
-                typeof(PortalBehavior).GetField(part, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(portal, partObject);
-            }
-        });
-
-        portal.OnFocus();
-        GameEventManager.Instance.DispatchEvent(PlayerEvent.ENTER_PORTAL_ANIMATION_FINISHED);
-        EngineHost.Frame();
-
+        EngineHost.RunFor(0.6f);
         Assert.Equal(SceneNames.GAME_OVER, SceneManager.GetActiveScene().name);
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }

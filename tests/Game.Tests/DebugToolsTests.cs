@@ -68,9 +68,12 @@ public class DebugToolsTests : EngineTest
 
         tools.ToggleUnlockTowers();
         Assert.All(Object.FindObjectsOfType<TowerBehaviour>(), tower => Assert.True(tower.editModeEnabled));
+        // In a level without the lantern, towers move once the powers are unlocked.
+        game.Level.canUseLantern = false;
         tools.ToggleUnlockPowers();
         Assert.True(ScriptableObjectsCache.CONFIG.superJump && ScriptableObjectsCache.CONFIG.lantern);
         Assert.True(game.Level.canSuperJump);
+        Assert.True(game.GameManager.CanMoveTower());
 
         tools.LoadNextLevel();
         Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("FF_Lv_02"));

@@ -382,6 +382,12 @@ public sealed class GameSceneHarness
         Set(UI, "skipRectTransform", Skip);
         Set(UI, "bossLifeBar", Child(ui, "BossLifeBar").AddComponent<Animator>());
         Set(UI, "lanternScreen", Child(ui, "LanternScreen"));
+        foreach (string screen in new[] { "blackScreen", "whiteScreen" })
+        {
+            GameObject image = Child(ui, screen);
+            image.SetActive(false);
+            Set(UI, screen, image.AddComponent<Image>());
+        }
 
         GameObject sliderContainer = RectChild(ui, "SliderContainer", new Vector2(3f, 0f), Vector2.one);
         GameObject sliderObject = RectChild(sliderContainer, "Slider", Vector2.zero, new Vector2(1f, 4f));

@@ -128,7 +128,7 @@ public class LevelLoadingTests : EngineTest
         Restart();
         game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 3);
         GameEventManager.Instance.DispatchEvent(GameEvent.LOAD_NEXT_AMBIENT);
-        EngineHost.Frame();
+        EngineHost.RunFor(1.6f);
         Assert.Equal(SceneNames.DEMO_END_CINEMATIC, SceneManager.GetActiveScene().name);
         Assert.Equal(Ambient.GNIK_CASTLE, ScriptableObjectsCache.CONFIG.ambient);
         Assert.Equal(0, ScriptableObjectsCache.CONFIG.levelIndex);

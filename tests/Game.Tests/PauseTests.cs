@@ -35,6 +35,7 @@ public class PauseTests : EngineTest
         Assert.True(game.PauseMenuObject.activeSelf);
         Assert.False(game.PauseButton.gameObject.activeSelf);
         Assert.Equal("I.", Get<TextMeshProUGUI>(game.PauseMenu, "levelNumberText").text);
+        Assert.Equal("<br>The Clearing", Get<TextMeshProUGUI>(game.PauseMenu, "levelNameText").text);
         Assert.Equal("Fruitful Forest", Get<TextMeshProUGUI>(game.PauseMenu, "ambientNameText").text);
 
         game.PauseMenu.ChangeToOptions();

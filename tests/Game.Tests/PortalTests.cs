@@ -23,18 +23,14 @@ public class PortalTests : EngineTest
         circle.isTrigger = true;
         circle.radius = 0.7f;
         portal.playerInteractingAnchorPosition = GameSceneHarness.Child(portalObject, "Anchor", position).transform;
+        // A portal that derives from PortalBehavior holds these parts in its base class.
+        Type owner = typeof(PortalBehavior).IsAssignableFrom(typeof(T)) ? typeof(PortalBehavior) : typeof(T);
         foreach (string part in new[] { "doorFrame", "mask", "gate" })
         {
             GameSceneHarness.Child(GameSceneHarness.Child(portalObject, part, position), "Part", position);
-            if (typeof(T).GetField(part, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
-            {
-                Set(portal, part, portalObject.transform.Find(part).gameObject);
-            }
+            owner.GetField(part, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.SetValue(portal, portalObject.transform.Find(part).gameObject);
         }
-        if (typeof(T).GetField("particle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
-        {
-            Set(portal, "particle", GameSceneHarness.Child(portalObject, "Particles", position).AddComponent<ParticleSystem>());
-        }
+        owner.GetField("particle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.SetValue(portal, GameSceneHarness.Child(portalObject, "Particles", position).AddComponent<ParticleSystem>());
         portalObject.SetActive(true);
         return portal;
     }
@@ -184,5 +180,26 @@ public class PortalTests : EngineTest
         Assert.Equal(7, ScriptableObjectsCache.SAVE.GetBestTimeInSeconds(Ambient.FRUITFUL_FOREST, 0));
         Assert.Equal("FF_Lv_01", game.CurrentScene.name);
         Assert.Equal(0, ScriptableObjectsCache.CONFIG.levelIndex);
+    }
+
+    [Fact]
+    public void GameOverPortalLoadsGameOverWhenThePlayerHasEnteredIt()
+    {
+        GameOverPortal portal = null;
+        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0, level =>
+        {
+            GameSceneHarness.Floor(level, -4, 4);
+            if (level.name == "FF_Lv_01")
+            {
+                portal = Portal<GameOverPortal>(level, 3);
+            }
+        });
+
+        portal.OnFocus();
+        GameEventManager.Instance.DispatchEvent(PlayerEvent.ENTER_PORTAL_ANIMATION_FINISHED);
+        EngineHost.RunFor(1.6f);
+
+        Assert.Equal(SceneNames.GAME_OVER, SceneManager.GetActiveScene().name);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 }
