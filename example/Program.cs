@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 // The start: plays the engine's part. It loads the first scene, tells the engine what each scene
 // of the boot chain holds, runs frames at 60 per second of real time (web requests take real time)
 // and prints each scene load and each log line. It stops after a set game time (seconds, first
-// argument, 10 by default) or when the game quits.
+// argument, 10 by default).
 const float FrameTime = 1f / 60f;
 float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 10f;
 
@@ -26,7 +26,7 @@ Scenes.RegisterBootScenes();
 EngineHost.LoadScene(Scenes.FirstScene);
 
 Stopwatch clock = Stopwatch.StartNew();
-for (int frame = 1; frame * FrameTime <= seconds + 1e-4f && !EngineHost.QuitRequested; frame++)
+for (int frame = 1; frame * FrameTime <= seconds + 1e-4f; frame++)
 {
     EngineHost.Frame(FrameTime);
     TimeSpan ahead = TimeSpan.FromSeconds(frame * FrameTime) - clock.Elapsed;
@@ -36,4 +36,4 @@ for (int frame = 1; frame * FrameTime <= seconds + 1e-4f && !EngineHost.QuitRequ
     }
 }
 
-Console.WriteLine($"[{Time.unscaledTime,6:0.00}s] {(EngineHost.QuitRequested ? "quit" : "stopped")} in scene {SceneManager.GetActiveScene().name}");
+Console.WriteLine($"[{Time.unscaledTime,6:0.00}s] stopped in scene {SceneManager.GetActiveScene().name}");

@@ -1,17 +1,13 @@
 // Stand-in for FMOD.Studio.EventDescription: an event found by path, from which instances are made.
-using System;
-
 namespace FMOD.Studio
 {
     public struct EventDescription
     {
-        public IntPtr handle;
         internal StudioSystemState system;
         internal string path;
 
-        internal EventDescription(StudioSystemState system, string path, IntPtr handle)
+        internal EventDescription(StudioSystemState system, string path)
         {
-            this.handle = handle;
             this.system = system;
             this.path = path;
         }

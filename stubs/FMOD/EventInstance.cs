@@ -1,16 +1,12 @@
 // Stand-in for FMOD.Studio.EventInstance: an event instance; silent, but copies share its state (playing until stopped, parameters, volume) so it reads back.
-using System;
-
 namespace FMOD.Studio
 {
     public struct EventInstance
     {
-        public IntPtr handle;
         internal EventInstanceState state;
 
         internal EventInstance(EventInstanceState state)
         {
-            handle = state.handle;
             this.state = state;
         }
 

@@ -1,12 +1,10 @@
 // Stand-in internals for FMOD.Studio.EventInstance: the state shared by every copy of an instance handle (event, playback state, parameters, volume).
-using System;
 using System.Collections.Generic;
 
 namespace FMOD.Studio
 {
     internal class EventInstanceState
     {
-        internal readonly IntPtr handle = StudioSystemState.NewHandle();
         internal EventDescription description;
         internal PLAYBACK_STATE playbackState = PLAYBACK_STATE.STOPPED;
         internal float volume = 1f;

@@ -5,12 +5,10 @@ namespace FMOD.Studio
 {
     public struct System
     {
-        public IntPtr handle;
         internal StudioSystemState state;
 
         internal System(StudioSystemState state)
         {
-            handle = state.handle;
             this.state = state;
         }
 
@@ -46,7 +44,6 @@ namespace FMOD.Studio
                 return RESULT.ERR_INVALID_HANDLE;
             }
             state.released = true;
-            state.banks.Clear();
             return RESULT.OK;
         }
 
@@ -67,8 +64,6 @@ namespace FMOD.Studio
             {
                 return RESULT.ERR_INVALID_PARAM;
             }
-            bank = new Bank(state, StudioSystemState.NewHandle());
-            state.banks.Add(bank.handle);
             return RESULT.OK;
         }
 
@@ -84,13 +79,7 @@ namespace FMOD.Studio
             {
                 return RESULT.ERR_EVENT_NOTFOUND;
             }
-            IntPtr eventHandle;
-            if (!state.eventHandles.TryGetValue(path, out eventHandle))
-            {
-                eventHandle = StudioSystemState.NewHandle();
-                state.eventHandles[path] = eventHandle;
-            }
-            _event = new EventDescription(state, path, eventHandle);
+            _event = new EventDescription(state, path);
             return RESULT.OK;
         }
 

@@ -51,16 +51,6 @@ namespace GameAnalyticsSDK
             events.Add("progression:" + progressionStatus + ":" + progression01);
         }
 
-        public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01, string progression02)
-        {
-            events.Add("progression:" + progressionStatus + ":" + progression01 + ":" + progression02);
-        }
-
-        public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01, string progression02, string progression03)
-        {
-            events.Add("progression:" + progressionStatus + ":" + progression01 + ":" + progression02 + ":" + progression03);
-        }
-
         public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId)
         {
             events.Add("resource:" + flowType + ":" + currency + ":" + Number(amount) + ":" + itemType + ":" + itemId);

@@ -8,12 +8,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
 
-        void InitiatePurchase(Product product, string payload);
-
-        void InitiatePurchase(string productId, string payload);
-
-        void InitiatePurchase(Product product);
-
         void InitiatePurchase(string productId);
 
         void FetchAdditionalProducts(HashSet<ProductDefinition> products, Action successCallback, Action<InitializationFailureReason> failCallback);

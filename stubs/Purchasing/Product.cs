@@ -7,16 +7,11 @@ namespace UnityEngine.Purchasing
         {
             this.definition = definition;
             this.metadata = metadata;
-            availableToPurchase = true;
         }
 
         internal ProductDefinition definition { get; private set; }
 
         public ProductMetadata metadata { get; internal set; }
-
-        internal bool availableToPurchase { get; set; }
-
-        internal string transactionID { get; set; }
 
         public string receipt { get; internal set; }
     }

@@ -20,7 +20,6 @@ namespace UnityEngine.Purchasing
                 throw new InvalidOperationException("Unknown product: " + productId);
             }
             product.receipt = TestReceipt;
-            product.transactionID = "test-transaction-" + Guid.NewGuid().ToString("N");
             return controller.listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
 

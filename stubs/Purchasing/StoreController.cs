@@ -24,34 +24,12 @@ namespace UnityEngine.Purchasing
             get { return collection; }
         }
 
-        public void InitiatePurchase(Product product, string payload)
-        {
-            InitiatePurchase(product);
-        }
-
-        public void InitiatePurchase(string productId, string payload)
-        {
-            InitiatePurchase(productId);
-        }
-
-        public void InitiatePurchase(Product product)
-        {
-            if (product == null)
-            {
-                Debug.LogWarning("Trying to purchase null Product");
-                return;
-            }
-            InitiatePurchase(product.definition.id);
-        }
-
         public void InitiatePurchase(string productId)
         {
             Product product = collection.WithID(productId);
             if (product == null)
             {
-                var unknown = new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata());
-                unknown.availableToPurchase = false;
-                listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable);
+                listener.OnPurchaseFailed(new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata()), PurchaseFailureReason.ProductUnavailable);
                 return;
             }
             listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);

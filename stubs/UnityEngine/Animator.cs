@@ -57,63 +57,33 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            SetTrigger(StringToHash(name));
-        }
-
-        public void SetTrigger(int id)
-        {
-            Data.bools[id] = true;
+            Data.bools[StringToHash(name)] = true;
         }
 
         public void ResetTrigger(string name)
         {
-            ResetTrigger(StringToHash(name));
-        }
-
-        public void ResetTrigger(int id)
-        {
-            Data.bools[id] = false;
+            Data.bools[StringToHash(name)] = false;
         }
 
         public bool GetBool(string name)
         {
-            return GetBool(StringToHash(name));
-        }
-
-        internal bool GetBool(int id)
-        {
             bool value;
-            return Data.bools.TryGetValue(id, out value) && value;
+            return Data.bools.TryGetValue(StringToHash(name), out value) && value;
         }
 
         public void SetBool(string name, bool value)
         {
-            SetBool(StringToHash(name), value);
-        }
-
-        public void SetBool(int id, bool value)
-        {
-            Data.bools[id] = value;
+            Data.bools[StringToHash(name)] = value;
         }
 
         public void SetFloat(string name, float value)
         {
-            SetFloat(StringToHash(name), value);
-        }
-
-        public void SetFloat(int id, float value)
-        {
-            Data.floats[id] = value;
+            Data.floats[StringToHash(name)] = value;
         }
 
         public void SetInteger(string name, int value)
         {
-            SetInteger(StringToHash(name), value);
-        }
-
-        public void SetInteger(int id, int value)
-        {
-            Data.ints[id] = value;
+            Data.ints[StringToHash(name)] = value;
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: paths, version, quitting and the log event.
+// Stand-in for UnityEngine.Application: paths, version and the log event.
 using System;
 using System.IO;
 
@@ -9,14 +9,8 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback logMessageReceived;
-        internal static bool quitRequested;
 
         public static string version { get; internal set; } = "1.0.0";
-
-        public static void Quit()
-        {
-            quitRequested = true;
-        }
 
         public static string dataPath
         {

@@ -26,16 +26,6 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            return (T)LoadAsset(name, typeof(T));
-        }
-
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset(name, typeof(Object));
-        }
-
-        public Object LoadAsset(string name, Type type)
-        {
             if (name == null)
             {
                 throw new NullReferenceException("The input asset name cannot be null.");
@@ -44,48 +34,21 @@ namespace UnityEngine
             {
                 throw new ArgumentException("The input asset name cannot be empty.");
             }
-            if (type == null)
-            {
-                throw new NullReferenceException("The input type cannot be null.");
-            }
             foreach (Object asset in loadedAssets)
             {
-                if (asset && asset.name == name && type.IsInstanceOfType(asset))
+                if (asset && asset.name == name && asset is T)
                 {
-                    return asset;
+                    return (T)asset;
                 }
             }
-            Object placeholder = CreatePlaceholder(name, type);
+            Object placeholder = CreatePlaceholder(name, typeof(T));
             loadedAssets.Add(placeholder);
-            return placeholder;
+            return (T)placeholder;
         }
 
         public Object[] LoadAllAssets()
         {
-            return LoadAllAssets(typeof(Object));
-        }
-
-        public T[] LoadAllAssets<T>() where T : Object
-        {
-            var result = new List<T>();
-            foreach (Object asset in LoadAllAssets(typeof(T)))
-            {
-                result.Add((T)asset);
-            }
-            return result.ToArray();
-        }
-
-        public Object[] LoadAllAssets(Type type)
-        {
-            var result = new List<Object>();
-            foreach (Object asset in loadedAssets)
-            {
-                if (asset && type.IsInstanceOfType(asset))
-                {
-                    result.Add(asset);
-                }
-            }
-            return result.ToArray();
+            return loadedAssets.FindAll(asset => asset).ToArray();
         }
 
         internal static Object CreatePlaceholder(string assetName, Type type)

@@ -77,11 +77,6 @@ namespace UnityEngine
             return gameObjectRef.GetComponentInParent<T>(false);
         }
 
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            return gameObjectRef.GetComponentInParent<T>(includeInactive);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             gameObjectRef.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);

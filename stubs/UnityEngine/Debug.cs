@@ -15,19 +15,9 @@ namespace UnityEngine
             Application.RaiseLog(Text(message), "", LogType.Log);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
         public static void LogWarning(object message)
         {
             Application.RaiseLog(Text(message), "", LogType.Warning);
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-            LogWarning(message);
         }
 
         public static void LogError(object message)
@@ -35,28 +25,10 @@ namespace UnityEngine
             Application.RaiseLog(Text(message), Environment.StackTrace, LogType.Error);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
-        }
-
         internal static void LogException(Exception exception)
         {
             string text = exception.GetType().Name + ": " + exception.Message;
             Application.RaiseLog(text, exception.StackTrace ?? "", LogType.Exception);
-        }
-
-        internal static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
         }
 
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration)

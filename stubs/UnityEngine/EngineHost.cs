@@ -7,11 +7,6 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        public static bool QuitRequested
-        {
-            get { return Application.quitRequested; }
-        }
-
         public static void Frame(float deltaTime = 1f / 60f)
         {
             if (deltaTime < 0f)
@@ -64,7 +59,7 @@ namespace UnityEngine
 
         public static void Frames(int count, float deltaTime = 1f / 60f)
         {
-            for (int i = 0; i < count && !Application.quitRequested; i++)
+            for (int i = 0; i < count; i++)
             {
                 Frame(deltaTime);
             }
@@ -105,7 +100,6 @@ namespace UnityEngine
             Object.ResetPending();
             SceneManager.ResetAll();
             Time.Reset();
-            Application.quitRequested = false;
             Input.HostReset();
             Physics2D.Reset();
             CallOtherHostResets();

@@ -27,14 +27,6 @@ namespace UnityEngine
         {
         }
 
-        public static void Box(Rect position, string text)
-        {
-        }
-
-        public static void Label(Rect position, string text)
-        {
-        }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
         }

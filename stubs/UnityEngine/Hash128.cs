@@ -7,7 +7,7 @@ using System.Text;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Hash128 : IEquatable<Hash128>, IComparable<Hash128>
+    public struct Hash128
     {
         private ulong u64_0;
         private ulong u64_1;
@@ -35,30 +35,6 @@ namespace UnityEngine
                 sb.Append(bytes[i].ToString("x2", CultureInfo.InvariantCulture));
             }
             return sb.ToString();
-        }
-
-        public static bool operator ==(Hash128 a, Hash128 b) => a.u64_0 == b.u64_0 && a.u64_1 == b.u64_1;
-        public static bool operator !=(Hash128 a, Hash128 b) => !(a == b);
-
-        public override bool Equals(object obj)
-        {
-            return obj is Hash128 h && Equals(h);
-        }
-
-        public bool Equals(Hash128 other)
-        {
-            return this == other;
-        }
-
-        public int CompareTo(Hash128 other)
-        {
-            int c = u64_0.CompareTo(other.u64_0);
-            return c != 0 ? c : u64_1.CompareTo(other.u64_1);
-        }
-
-        public override int GetHashCode()
-        {
-            return u64_0.GetHashCode() ^ u64_1.GetHashCode();
         }
     }
 }

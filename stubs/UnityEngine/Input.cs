@@ -41,24 +41,7 @@ namespace UnityEngine
         public static float GetAxis(string axisName)
         {
             float value;
-            if (axes.TryGetValue(axisName, out value))
-            {
-                return value;
-            }
-            if (axisName == "Horizontal")
-            {
-                return KeyAxis(KeyCode.D, KeyCode.RightArrow) - KeyAxis(KeyCode.A, KeyCode.LeftArrow);
-            }
-            if (axisName == "Vertical")
-            {
-                return KeyAxis(KeyCode.W, KeyCode.UpArrow) - KeyAxis(KeyCode.S, KeyCode.DownArrow);
-            }
-            return 0f;
-        }
-
-        private static float KeyAxis(KeyCode first, KeyCode second)
-        {
-            return keys.Contains(first) || keys.Contains(second) ? 1f : 0f;
+            return axes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
         internal static void HostBeginFrame()
@@ -74,10 +57,6 @@ namespace UnityEngine
 
         internal static void HostSetKey(KeyCode key, bool pressed)
         {
-            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
-            {
-                hostMouseButtons[key - KeyCode.Mouse0] = pressed;
-            }
             if (pressed)
             {
                 hostKeys.Add(key);
@@ -101,7 +80,7 @@ namespace UnityEngine
         internal static void HostSetMouse(Vector3 position, bool leftButtonPressed)
         {
             hostMousePosition = position;
-            HostSetKey(KeyCode.Mouse0, leftButtonPressed);
+            hostMouseButtons[0] = leftButtonPressed;
         }
 
         internal static void HostReset()

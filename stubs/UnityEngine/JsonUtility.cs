@@ -22,11 +22,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        internal static string ToJson(object obj, bool prettyPrint)
-        {
             if (obj == null)
             {
                 return string.Empty;
@@ -35,8 +30,6 @@ namespace UnityEngine
             using (var text = new StringWriter())
             using (var writer = new JsonTextWriter(text))
             {
-                writer.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
-                writer.Indentation = 4;
                 serializer.Serialize(writer, obj);
                 writer.Flush();
                 return text.ToString();
@@ -45,26 +38,17 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            return (T)FromJson(json, typeof(T));
-        }
-
-        public static object FromJson(string json, Type type)
-        {
             if (string.IsNullOrEmpty(json))
             {
-                return null;
+                return default(T);
             }
-            if (type == null)
+            if (typeof(Object).IsAssignableFrom(typeof(T)))
             {
-                throw new ArgumentNullException("type");
-            }
-            if (typeof(Object).IsAssignableFrom(type))
-            {
-                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
+                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
             }
             try
             {
-                return JsonConvert.DeserializeObject(json, type, settings);
+                return JsonConvert.DeserializeObject<T>(json, settings);
             }
             catch (JsonException e)
             {

@@ -15,12 +15,6 @@ namespace UnityEngine
         Q = 113,
         S = 115,
         W = 119,
-        Z = 122,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        Mouse0 = 323,
-        Mouse2 = 325
+        Z = 122
     }
 }

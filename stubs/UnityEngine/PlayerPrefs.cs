@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: string/int/float keys kept in memory and written as JSON to Application.persistentDataPath on Save.
+// Stand-in for UnityEngine.PlayerPrefs: string keys kept in memory and written as JSON to Application.persistentDataPath on Save.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -11,14 +11,14 @@ namespace UnityEngine
         private const string FileName = "playerprefs.json";
 
         private static readonly object gate = new object();
-        private static Dictionary<string, object> values;
+        private static Dictionary<string, string> values;
 
         private static string FilePath
         {
             get { return Path.Combine(Application.persistentDataPath, FileName); }
         }
 
-        private static Dictionary<string, object> Values
+        private static Dictionary<string, string> Values
         {
             get
             {
@@ -30,9 +30,9 @@ namespace UnityEngine
             }
         }
 
-        private static Dictionary<string, object> LoadFile()
+        private static Dictionary<string, string> LoadFile()
         {
-            var result = new Dictionary<string, object>();
+            var result = new Dictionary<string, string>();
             string path = FilePath;
             if (!File.Exists(path))
             {
@@ -49,17 +49,9 @@ namespace UnityEngine
             }
             foreach (var pair in root)
             {
-                switch (pair.Value.Type)
+                if (pair.Value.Type == JTokenType.String)
                 {
-                    case JTokenType.Integer:
-                        result[pair.Key] = pair.Value.Value<int>();
-                        break;
-                    case JTokenType.Float:
-                        result[pair.Key] = pair.Value.Value<float>();
-                        break;
-                    case JTokenType.String:
-                        result[pair.Key] = pair.Value.Value<string>();
-                        break;
+                    result[pair.Key] = pair.Value.Value<string>();
                 }
             }
             return result;
@@ -75,15 +67,10 @@ namespace UnityEngine
 
         public static string GetString(string key)
         {
-            return GetString(key, string.Empty);
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
             lock (gate)
             {
-                object value;
-                return Values.TryGetValue(key, out value) && value is string ? (string)value : defaultValue;
+                string value;
+                return Values.TryGetValue(key, out value) ? value : string.Empty;
             }
         }
 
@@ -99,14 +86,9 @@ namespace UnityEngine
         {
             lock (gate)
             {
-                var root = new JObject();
-                foreach (var pair in Values)
-                {
-                    root[pair.Key] = JToken.FromObject(pair.Value);
-                }
                 string path = FilePath;
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, root.ToString(Formatting.Indented));
+                File.WriteAllText(path, JsonConvert.SerializeObject(Values, Formatting.Indented));
             }
         }
 

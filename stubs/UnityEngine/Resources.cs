@@ -19,31 +19,17 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object
         {
-            return (T)Load(path, typeof(T));
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
-        public static Object Load(string path, Type systemTypeInstance)
-        {
             if (path == null)
             {
                 throw new ArgumentNullException("path");
             }
-            if (systemTypeInstance == null)
-            {
-                throw new ArgumentNullException("systemTypeInstance");
-            }
-            string key = systemTypeInstance.FullName + "|" + path;
+            string key = typeof(T).FullName + "|" + path;
             Object cached;
             if (loaded.TryGetValue(key, out cached) && cached)
             {
-                return cached;
+                return (T)cached;
             }
-            Object asset = LoadUncached(path, systemTypeInstance);
+            Object asset = LoadUncached(path, typeof(T));
             if (asset)
             {
                 loaded[key] = asset;
@@ -52,7 +38,7 @@ namespace UnityEngine
             {
                 loaded.Remove(key);
             }
-            return asset;
+            return (T)asset;
         }
 
         private static Object LoadUncached(string path, Type type)

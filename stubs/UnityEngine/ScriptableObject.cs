@@ -55,7 +55,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, this);
+                    Debug.LogException(e);
                 }
                 return;
             }

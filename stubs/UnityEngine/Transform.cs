@@ -1,12 +1,11 @@
 // Stand-in for UnityEngine.Transform: hierarchy and local/world position, rotation and scale.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentRef;
         internal readonly List<Transform> children = new List<Transform>();
@@ -115,16 +114,6 @@ namespace UnityEngine
         }
 
         // ---- movement ----
-
-        public void Rotate(Vector3 eulers)
-        {
-            localRot = Quaternion.Normalize(localRot * Quaternion.Euler(eulers));
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle));
-        }
 
         public void Rotate(Vector3 axis, float angle)
         {
@@ -300,11 +289,6 @@ namespace UnityEngine
             {
                 gameObjectRef.sceneData.roots.Remove(gameObjectRef);
             }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(children).GetEnumerator();
         }
     }
 }

@@ -34,7 +34,7 @@ public class BootChainTests : EngineTest
     public void GeneralBundleInitializesAudioThenQualityAdjustLoads()
     {
         ContentServer.Start();
-        UnityWebRequest request = UnityWebRequestAssetBundle.GetAssetBundle("http://content-server.example:8080/production/bundle/android/general");
+        UnityWebRequest request = UnityWebRequestAssetBundle.GetAssetBundle("http://content-server.example:8080/production/bundle/android/general", new CachedAssetBundle("general", Hash128.Compute("1.0.0")), 0);
         request.SendWebRequest();
         Assert.True(SpinWait.SpinUntil(() => request.isDone, 10000));
         AssetBundleCache.requests[TetragonConstants.TextConstants.GENERAL] = request;

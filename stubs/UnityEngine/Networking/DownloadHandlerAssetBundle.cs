@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Networking.DownloadHandlerAssetBundle: gives a downloaded bundle, named after the last part of the URL path, with placeholder assets.
-// A request for a CachedAssetBundle keeps what it downloaded in the bundle cache (a file per name and hash under Application.persistentDataPath),
-// and a later request for the same name and hash is answered from there, without the network.
+// Stand-in for UnityEngine.Networking.DownloadHandlerAssetBundle: gives a downloaded bundle, under its cached name, with placeholder assets.
+// What it downloaded is kept in the bundle cache (a file per name and hash under Application.persistentDataPath), and a later request
+// for the same name and hash is answered from there, without the network.
 using System;
 using System.IO;
 
@@ -12,18 +12,6 @@ namespace UnityEngine.Networking
         private AssetBundle bundle;
         private readonly string cachedName;
         private readonly string cachePath;
-
-        internal DownloadHandlerAssetBundle(string url, uint crc)
-        {
-        }
-
-        internal DownloadHandlerAssetBundle(string url, uint version, uint crc)
-        {
-        }
-
-        internal DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc)
-        {
-        }
 
         internal DownloadHandlerAssetBundle(string url, CachedAssetBundle cachedBundle, uint crc)
         {
@@ -77,7 +65,7 @@ namespace UnityEngine.Networking
 
         internal override bool ReceiveFromCache()
         {
-            if (cachePath == null || !File.Exists(cachePath))
+            if (!File.Exists(cachePath))
             {
                 return false;
             }
@@ -89,21 +77,10 @@ namespace UnityEngine.Networking
         {
             if (url != null)
             {
-                if (cachePath != null)
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(cachePath));
-                    File.WriteAllBytes(cachePath, body);
-                }
-                bundleName = LastPathPart(url);
+                Directory.CreateDirectory(Path.GetDirectoryName(cachePath));
+                File.WriteAllBytes(cachePath, body);
+                bundleName = cachedName;
             }
-        }
-
-        private static string LastPathPart(string url)
-        {
-            Uri uri;
-            string path = Uri.TryCreate(url, UriKind.Absolute, out uri) ? uri.AbsolutePath : url;
-            string[] parts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            return parts.Length > 0 ? Uri.UnescapeDataString(parts[parts.Length - 1]) : string.Empty;
         }
     }
 }

@@ -24,10 +24,5 @@ namespace UnityEngine.Playables
         {
             return handle;
         }
-
-        public bool Equals(Playable other)
-        {
-            return handle == other.handle;
-        }
     }
 }

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine.Playables
 {
     [Serializable]
-    public abstract class PlayableBehaviour : ICloneable
+    public abstract class PlayableBehaviour
     {
         internal virtual void OnPlayableCreate(Playable playable)
         {
@@ -16,11 +16,6 @@ namespace UnityEngine.Playables
 
         public virtual void OnBehaviourPlay(Playable playable, FrameData info)
         {
-        }
-
-        public virtual object Clone()
-        {
-            return MemberwiseClone();
         }
     }
 }

@@ -30,13 +30,6 @@ namespace UnityEngine.Playables
             state = PlayState.Playing;
         }
 
-        public void Play(PlayableAsset asset)
-        {
-            playableAsset = asset;
-            RebuildGraph();
-            Play();
-        }
-
         public void RebuildGraph()
         {
             bool wasPlaying = graph.IsValid() && graph.IsPlaying();

@@ -9,25 +9,5 @@ namespace UnityEngine.Playables
         {
             this.node = node;
         }
-
-        public override bool Equals(object obj)
-        {
-            return obj is PlayableHandle && ((PlayableHandle)obj).node == node;
-        }
-
-        public override int GetHashCode()
-        {
-            return node == null ? 0 : node.GetHashCode();
-        }
-
-        public static bool operator ==(PlayableHandle x, PlayableHandle y)
-        {
-            return x.node == y.node;
-        }
-
-        public static bool operator !=(PlayableHandle x, PlayableHandle y)
-        {
-            return x.node != y.node;
-        }
     }
 }

@@ -14,12 +14,7 @@ namespace UnityEngine.Playables
 
         public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0)
         {
-            return Create(graph, new T(), inputCount);
-        }
-
-        public static ScriptPlayable<T> Create(PlayableGraph graph, T template, int inputCount = 0)
-        {
-            T behaviour = template == null ? new T() : (T)template.Clone();
+            T behaviour = new T();
             var playable = new ScriptPlayable<T>(graph.CreateNode(behaviour, inputCount));
             behaviour.OnPlayableCreate(playable);
             return playable;
@@ -33,11 +28,6 @@ namespace UnityEngine.Playables
         public T GetBehaviour()
         {
             return handle.node == null ? null : handle.node.behaviour as T;
-        }
-
-        public bool Equals(ScriptPlayable<T> other)
-        {
-            return handle == other.handle;
         }
 
         public static implicit operator Playable(ScriptPlayable<T> playable)

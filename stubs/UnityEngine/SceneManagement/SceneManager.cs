@@ -121,11 +121,6 @@ namespace UnityEngine.SceneManagement
             pendingLoads.Add(pending);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             PendingOperation pending = new PendingOperation();

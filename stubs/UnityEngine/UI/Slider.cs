@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Slider: a value kept between minValue and maxValue (whole numbers if asked); onValueChanged runs only when the value changes; dragging sets the value from the pointer's place along the slider.
+// Stand-in for UnityEngine.UI.Slider: a value kept between minValue and maxValue; onValueChanged runs only when the value changes; dragging sets the value from the pointer's place along the slider, left to right.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -7,14 +7,6 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable, IDragHandler
     {
-        internal enum Direction
-        {
-            LeftToRight = 0,
-            RightToLeft = 1,
-            BottomToTop = 2,
-            TopToBottom = 3
-        }
-
         [Serializable]
         public class SliderEvent : UnityEvent<float>
         {
@@ -22,15 +14,8 @@ namespace UnityEngine.UI
 
         private float min = 0f;
         private float max = 1f;
-        private bool whole = false;
         private float current = 0f;
         private SliderEvent changed = new SliderEvent();
-
-        internal RectTransform fillRect { get; set; }
-
-        internal RectTransform handleRect { get; set; }
-
-        internal Direction direction { get; set; } = Direction.LeftToRight;
 
         public SliderEvent onValueChanged
         {
@@ -66,21 +51,8 @@ namespace UnityEngine.UI
 
         public virtual float value
         {
-            get { return whole ? Mathf.Round(current) : current; }
+            get { return current; }
             set { Set(value, true); }
-        }
-
-        internal float normalizedValue
-        {
-            get
-            {
-                if (Mathf.Approximately(min, max))
-                {
-                    return 0f;
-                }
-                return Mathf.Clamp01((value - min) / (max - min));
-            }
-            set { this.value = Mathf.Lerp(min, max, value); }
         }
 
         internal virtual void Set(float input, bool sendCallback)
@@ -99,8 +71,7 @@ namespace UnityEngine.UI
 
         private float ClampValue(float input)
         {
-            float clamped = Mathf.Clamp(input, Mathf.Min(min, max), Mathf.Max(min, max));
-            return whole ? Mathf.Round(clamped) : clamped;
+            return Mathf.Clamp(input, Mathf.Min(min, max), Mathf.Max(min, max));
         }
 
         public virtual void OnDrag(PointerEventData eventData)
@@ -109,7 +80,7 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            RectTransform area = DragArea();
+            RectTransform area = transform as RectTransform;
             if (area == null)
             {
                 return;
@@ -120,29 +91,11 @@ namespace UnityEngine.UI
                 return;
             }
             Rect bounds = area.rect;
-            bool vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
-            float size = vertical ? bounds.height : bounds.width;
-            if (size == 0f)
+            if (bounds.width == 0f)
             {
                 return;
             }
-            float along = vertical ? local.y - bounds.y : local.x - bounds.x;
-            float fraction = Mathf.Clamp01(along / size);
-            bool reversed = direction == Direction.RightToLeft || direction == Direction.TopToBottom;
-            normalizedValue = reversed ? 1f - fraction : fraction;
-        }
-
-        private RectTransform DragArea()
-        {
-            if (handleRect != null && handleRect.parent is RectTransform handleContainer)
-            {
-                return handleContainer;
-            }
-            if (fillRect != null && fillRect.parent is RectTransform fillContainer)
-            {
-                return fillContainer;
-            }
-            return transform as RectTransform;
+            value = Mathf.Lerp(min, max, Mathf.Clamp01((local.x - bounds.x) / bounds.width));
         }
     }
 }
