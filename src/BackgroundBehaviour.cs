@@ -36,18 +36,6 @@ public class BackgroundBehaviour : MonoBehaviour
         }
     }
 
-    private LevelTransitionSettingsObject Settings
-    {
-        get
-        {
-            if (settings == null)
-            {
-                settings = ScriptableObject.CreateInstance<LevelTransitionSettingsObject>();
-            }
-            return settings;
-        }
-    }
-
     private void Awake()
     {
         TakeInitialRotation();
@@ -57,7 +45,7 @@ public class BackgroundBehaviour : MonoBehaviour
     {
         if (rotating)
         {
-            Angle += Settings.rotationSpeed * Time.deltaTime;
+            Angle += settings.rotationSpeed * Time.deltaTime;
         }
     }
 
@@ -74,8 +62,8 @@ public class BackgroundBehaviour : MonoBehaviour
         }
         alignTween.Stop();
         alignTween.Clear();
-        alignTween.SetPosition(transform.position, Settings.bgFinalPosition);
-        alignTween.SetDuration(Settings.transitionTime);
+        alignTween.SetPosition(transform.position, settings.bgFinalPosition);
+        alignTween.SetDuration(settings.transitionTime);
         alignTween.SetCurve(curve);
         alignTween.Play();
         return alignTween;
@@ -97,7 +85,7 @@ public class BackgroundBehaviour : MonoBehaviour
         snapTween.Stop();
         snapTween.Clear();
         snapTween.SetFloat(from, 0f);
-        snapTween.SetDuration(Settings.transitionTime);
+        snapTween.SetDuration(settings.transitionTime);
         snapTween.SetCurve(curve);
         snapTween.UpdateCallback(() =>
         {
@@ -110,13 +98,13 @@ public class BackgroundBehaviour : MonoBehaviour
     public void GoToMainPosition()
     {
         StopTween(alignTween);
-        transform.position = Settings.mainPosition;
+        transform.position = settings.mainPosition;
     }
 
     public void GoToSecondaryPosition()
     {
         StopTween(alignTween);
-        transform.position = Settings.secondaryPosition;
+        transform.position = settings.secondaryPosition;
     }
 
     /// <summary>

@@ -49,18 +49,6 @@ public class Boss : MonoBehaviour, IBoss
 
     private void Awake()
     {
-        if (phases == null || phases.Length == 0)
-        {
-            phases = new BossPhase[] { new BossPhase { life = 1 } };
-        }
-        for (int i = 0; i < phases.Length; i++)
-        {
-            if (phases[i].configuration == null)
-            {
-                phases[i].configuration = ScriptableObject.CreateInstance<BossConfigurationObject>();
-            }
-        }
-        BuildMissingVisualEffects();
         if (shakeTransform == null)
         {
             shakeTransform = visualEffects.animator.transform;
@@ -376,69 +364,6 @@ public class Boss : MonoBehaviour, IBoss
             }
         }
         return FindObjectOfType<T>();
-    }
-
-    /// <summary>
-    /// A boss built in code gets plain children for every effect it was not given, and empty
-    /// events, as the serializer would give.
-    /// </summary>
-    private void BuildMissingVisualEffects()
-    {
-        BossVisualEffects v = visualEffects;
-        v.animator = Child(v.animator, "Visual");
-        v.maskAnimator = Child(v.maskAnimator, "Mask");
-        v.chargingLaserParticle = Child(v.chargingLaserParticle, "ChargingLaser");
-        if (v.chargingLaserParticle.transform.childCount == 0)
-        {
-            new GameObject("Pulse", typeof(ParticleSystem)).transform.SetParent(v.chargingLaserParticle.transform, false);
-        }
-        v.firingLaserRayLineRenderer = Child(v.firingLaserRayLineRenderer, "LaserRay");
-        v.firingLaserParticle = Child(v.firingLaserParticle, "FiringLaser");
-        v.onHitParticle = Child(v.onHitParticle, "LaserHit");
-        v.chargingUltimateLaserParticle = Child(v.chargingUltimateLaserParticle, "ChargingUltimateLaser");
-        v.firingUltimateLaserRayLine = Child(v.firingUltimateLaserRayLine, "UltimateRay");
-        v.ultimateRayLineAnimator = Child(v.ultimateRayLineAnimator, "UltimateRayAnimator");
-        v.firingUltimateLaserParticle = Child(v.firingUltimateLaserParticle, "FiringUltimateLaser");
-        v.onUltimateHitParticle = Child(v.onUltimateHitParticle, "UltimateHit");
-        if (v.onUltimateReflectedParticlePool == null)
-        {
-            GameObject pool = new GameObject("UltimateReflectedPool");
-            pool.transform.SetParent(transform, false);
-            for (int i = 0; i < 5; i++)
-            {
-                new GameObject("Reflected", typeof(ParticleSystem)).transform.SetParent(pool.transform, false);
-            }
-            v.onUltimateReflectedParticlePool = pool.AddComponent<ParticlePool>();
-        }
-        v.chargingMoveTowerParticle = Child(v.chargingMoveTowerParticle, "ChargingMoveTower");
-        v.movingTowerParticle = Child(v.movingTowerParticle, "MovingTower");
-        v.willTransform = Child(v.willTransform, "Will");
-        v.chargingWorldRotateParticle = Child(v.chargingWorldRotateParticle, "ChargingWorldRotate");
-        v.worldRotatingParticle = Child(v.worldRotatingParticle, "WorldRotating");
-        v.OnBossHitParticleSystem = Child(v.OnBossHitParticleSystem, "BossHit");
-        v.onStartEvent = v.onStartEvent ?? new UnityEvent();
-        v.onLaserChargeEvent = v.onLaserChargeEvent ?? new UnityEvent();
-        v.onLaserFireEvent = v.onLaserFireEvent ?? new UnityEvent();
-        v.onUltimateLaserChargeEvent = v.onUltimateLaserChargeEvent ?? new UnityEvent();
-        v.onUltimateLaserFireEvent = v.onUltimateLaserFireEvent ?? new UnityEvent();
-        v.onTowerMoveChargingEvent = v.onTowerMoveChargingEvent ?? new UnityEvent();
-        v.onTowerMoveEvent = v.onTowerMoveEvent ?? new UnityEvent();
-        v.onRotationChargingEvent = v.onRotationChargingEvent ?? new UnityEvent();
-        v.onRotationEvent = v.onRotationEvent ?? new UnityEvent();
-        v.onDamagedEvent = v.onDamagedEvent ?? new UnityEvent();
-        v.onIdleEvent = v.onIdleEvent ?? new UnityEvent();
-        visualEffects = v;
-    }
-
-    private T Child<T>(T current, string childName) where T : Component
-    {
-        if (current != null)
-        {
-            return current;
-        }
-        GameObject child = new GameObject(childName);
-        child.transform.SetParent(transform, false);
-        return typeof(T) == typeof(Transform) ? (T)(Component)child.transform : child.AddComponent<T>();
     }
     #endregion Private Methods
 }

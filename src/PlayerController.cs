@@ -155,11 +155,6 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
     private void Awake()
     {
         facingDirection = initialFacingDirection;
-        if (playerModel == null)
-        {
-            playerModel = new GameObject("Model");
-            playerModel.transform.SetParent(transform, false);
-        }
         playerModel.transform.localRotation = Quaternion.Euler(0f, facingDirection == Direction.RIGHT ? 90f : 270f, 0f);
         levelManager = GetComponentInParent<LevelManager>();
         SetGravityDirection(DirectionOperations.WorldDirection());
@@ -606,10 +601,6 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
         if (animator == null)
         {
             animator = GetComponentInChildren<Animator>(true);
-            if (animator == null)
-            {
-                animator = playerModel.AddComponent<Animator>();
-            }
         }
         return animator;
     }

@@ -60,7 +60,12 @@ public class BossTests : EngineTest
         BoxCollider2D box = body.AddComponent<BoxCollider2D>();
         box.size = new Vector2(0.5f, 1f);
         box.offset = new Vector2(0, 0.25f);
+        GameObject model = GameSceneHarness.Child(body, "Model");
+        model.AddComponent<Animator>();
+        body.SetActive(false);
         player = body.AddComponent<PlayerController>();
+        Set(player, "playerModel", model);
+        body.SetActive(true);
         EngineHost.Frame();
         player.BeginLevelAction();
 
@@ -74,13 +79,40 @@ public class BossTests : EngineTest
         Set(boss, "phases", Array.ConvertAll(phases, c => new BossPhase { life = 1, configuration = c }));
         Set(boss, "ultimateLaserChargeCount", lasersBeforeUltimate);
         Set(boss, "movementSpeed", 0f);
-        if (finale != null)
-        {
-            BossVisualEffects effects = default(BossVisualEffects);
-            effects.timeline_01 = finale;
-            Set(boss, "visualEffects", effects);
-        }
+        Set(boss, "visualEffects", Effects(boss, finale));
         bossObject.SetActive(true);
+    }
+
+    /// <summary>The boss's effects as the scene wires them: a child for each (the events are the serializer's).</summary>
+    private static BossVisualEffects Effects(Boss boss, PlayableDirector finale)
+    {
+        T Child<T>(string name) where T : Component => GameSceneHarness.Child(boss.gameObject, name).AddComponent<T>();
+        BossVisualEffects v = Get<BossVisualEffects>(boss, "visualEffects");
+        v.animator = Child<Animator>("Visual");
+        v.maskAnimator = Child<Animator>("Mask");
+        v.chargingLaserParticle = Child<ParticleSystem>("ChargingLaser");
+        GameSceneHarness.Child(v.chargingLaserParticle.gameObject, "Pulse").AddComponent<ParticleSystem>();
+        v.firingLaserRayLineRenderer = Child<LineRenderer>("LaserRay");
+        v.firingLaserParticle = Child<ParticleSystem>("FiringLaser");
+        v.onHitParticle = Child<ParticleSystem>("LaserHit");
+        v.chargingUltimateLaserParticle = Child<ParticleSystem>("ChargingUltimateLaser");
+        v.firingUltimateLaserRayLine = Child<LineRenderer>("UltimateRay");
+        v.ultimateRayLineAnimator = Child<Animator>("UltimateRayAnimator");
+        v.firingUltimateLaserParticle = Child<ParticleSystem>("FiringUltimateLaser");
+        v.onUltimateHitParticle = Child<ParticleSystem>("UltimateHit");
+        v.onUltimateReflectedParticlePool = Child<ParticlePool>("UltimateReflectedPool");
+        for (int i = 0; i < 5; i++)
+        {
+            GameSceneHarness.Child(v.onUltimateReflectedParticlePool.gameObject, "Reflected").AddComponent<ParticleSystem>();
+        }
+        v.chargingMoveTowerParticle = Child<ParticleSystem>("ChargingMoveTower");
+        v.movingTowerParticle = Child<ParticleSystem>("MovingTower");
+        v.willTransform = GameSceneHarness.Child(boss.gameObject, "Will").transform;
+        v.chargingWorldRotateParticle = Child<ParticleSystem>("ChargingWorldRotate");
+        v.worldRotatingParticle = Child<ParticleSystem>("WorldRotating");
+        v.OnBossHitParticleSystem = Child<ParticleSystem>("BossHit");
+        v.timeline_01 = finale;
+        return v;
     }
 
     private List<string> Run(float seconds, Func<bool> until = null)

@@ -33,8 +33,10 @@ public class PlayerTests : EngineTest
         model.transform.SetParent(body.transform, false);
         model.AddComponent<Animator>();
         model.AddComponent<AnimationEventHandler>();
+        body.SetActive(false);
         player = body.AddComponent<PlayerController>();
         Set(player, "playerModel", model);
+        body.SetActive(true);
         EngineHost.Frame();
         player.BeginLevelAction();
         EngineHost.Frames(3);
