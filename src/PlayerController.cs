@@ -76,8 +76,6 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
         PlayerEvent.ENTER_SPECIAL_INTERACTABLE_OBJECT, PlayerEvent.EXIT_SPECIAL_INTERACTABLE_OBJECT,
         PlayerEvent.ON_PLAYER_CHANGE_TO_INTERACT_LEVER_STATE, PlayerEvent.EXIT_LEVER_INTERACTION_ANIMATION,
         PlayerEvent.ENTER_COLLECT_GEM_FRAGMENT, PlayerEvent.EXIT_COLLECT_GEM_FRAGMENT,
-        PlayerEvent.ON_ENTER_SOFT_LANDING_AREA, PlayerEvent.ON_EXIT_SOFT_LANDING_AREA,
-        PlayerEvent.ENTER_WIND_TUNNEL, PlayerEvent.EXIT_WIND_TUNNEL,
         PlayerEvent.ENTER_SOFTFALLING_TUNNEL, PlayerEvent.EXIT_SOFTFALLING_TUNNEL,
         PlayerEvent.ON_TOUCH_SPIKE, PlayerEvent.ON_TELEPORT, PlayerEvent.PLAYER_SHOULD_LOOK_UP,
         PlayerEvent.USING_POWER_INFINITE, PlayerEvent.ENTER_PORTAL_START, PortalEvent.ANIMATE_ENTER_PORTAL,
@@ -332,14 +330,6 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
         }
     }
 
-    /// <summary>
-    /// OnAnimatorMoveHandler callback, for an Animator that sits on the model.
-    /// </summary>
-    public void OnAnimatorMoveCallback()
-    {
-        OnAnimatorMove();
-    }
-
     public void LookUp()
     {
         Send(TetragonMessageType.LOOK_UP);
@@ -415,14 +405,6 @@ public class PlayerController : LevelActor, IPlayer, IGameEventListener
             insideGemArea = gameEvent.IsEquals(PlayerEvent.ENTER_COLLECT_GEM_FRAGMENT);
             Component gemComponent = infoObject as Component;
             gemObject = insideGemArea ? (gemComponent != null ? gemComponent.gameObject : infoObject as GameObject) : gemObject;
-        }
-        else if (gameEvent.IsEquals(PlayerEvent.ON_ENTER_SOFT_LANDING_AREA) || gameEvent.IsEquals(PlayerEvent.ON_EXIT_SOFT_LANDING_AREA))
-        {
-            insideSoftFallArea = gameEvent.IsEquals(PlayerEvent.ON_ENTER_SOFT_LANDING_AREA);
-        }
-        else if (gameEvent.IsEquals(PlayerEvent.ENTER_WIND_TUNNEL) || gameEvent.IsEquals(PlayerEvent.EXIT_WIND_TUNNEL))
-        {
-            insideWindTunnel = gameEvent.IsEquals(PlayerEvent.ENTER_WIND_TUNNEL);
         }
         else if (gameEvent.IsEquals(PlayerEvent.ENTER_SOFTFALLING_TUNNEL))
         {

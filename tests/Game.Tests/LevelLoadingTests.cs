@@ -32,13 +32,6 @@ public class LevelLoadingTests : EngineTest
         }
     }
 
-    private void Restart()
-    {
-        EngineHost.Reset();
-        ResetStatic(typeof(GameEventManager), "instance");
-        ResetStatic(typeof(SaveObject), "initialized");
-    }
-
     [Fact]
     public void LevelLoadsStartsAndHandsOverToTheNextOne()
     {
@@ -77,37 +70,6 @@ public class LevelLoadingTests : EngineTest
     }
 
     [Fact]
-    public void HiddenLevelIsEnteredLeftAndSkippedByTheNextTransition()
-    {
-        GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 1, WithPortalInLevel2);
-        Assert.Equal("FF_Lv_02", game.CurrentScene.name);
-        Assert.False(SceneManager.GetSceneByName("FF_Lv_Hidden").GetRootGameObjects()[0].activeSelf);
-
-        GameEventManager.Instance.DispatchEvent(LevelEvent.ACTIVATE_HIDDEN_LEVEL);
-        EngineHost.Frame();
-        Assert.True(game.BlackScreen.activeSelf);
-        EngineHost.RunFor(1.6f);
-        Assert.Equal("FF_Lv_Hidden", game.CurrentScene.name);
-        Assert.Equal(2, ScriptableObjectsCache.CONFIG.levelIndex);
-        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("FF_Lv_Hidden"));
-        Assert.StartsWith("PlayerIdleState", game.Player.GetStateMachine().CurrentState.GetType().Name);
-
-        GameEventManager.Instance.DispatchEvent(LevelEvent.ACTIVATE_MAIN_LEVEL);
-        EngineHost.RunFor(1.6f);
-        Assert.Equal("FF_Lv_02", game.CurrentScene.name);
-        Assert.Equal(1, ScriptableObjectsCache.CONFIG.levelIndex);
-        EngineHost.RunFor(1.5f);
-        Assert.False(game.BlackScreen.activeSelf);
-
-        Transition(game);
-        Assert.Equal("FF_Lv_03", game.CurrentScene.name);
-        Assert.Equal(3, ScriptableObjectsCache.CONFIG.levelIndex);
-        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("FF_Lv_03"));
-        Assert.False(SceneManager.GetSceneByName("FF_Lv_Hidden").IsValid());
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
-    }
-
-    [Fact]
     public void AGameStartedOnTheHiddenLevelOpensItOverItsMainLevel()
     {
         GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 2, WithPortalInLevel2);
@@ -116,32 +78,6 @@ public class LevelLoadingTests : EngineTest
         Assert.False(SceneManager.GetSceneByName("FF_Lv_02").GetRootGameObjects()[0].activeSelf);
         Assert.True(SceneManager.GetSceneByName("FF_Lv_03").IsValid());
         Assert.StartsWith("PlayerIdleState", game.Player.GetStateMachine().CurrentState.GetType().Name);
-        Assert.True(errors.Count == 0, string.Join("\n", errors));
-    }
-
-    [Fact]
-    public void TheLastLevelCannotTransitionAndTheNextAmbientLeadsToTheDemoEndOrTheMenu()
-    {
-        GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 3);
-        Assert.Throws<System.IndexOutOfRangeException>(() => GameEventManager.Instance.DispatchEvent(SceneEvent.START_LEVEL_TRANSITION));
-
-        Restart();
-        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 3);
-        GameEventManager.Instance.DispatchEvent(GameEvent.LOAD_NEXT_AMBIENT);
-        EngineHost.RunFor(1.6f);
-        Assert.Equal(SceneNames.DEMO_END_CINEMATIC, SceneManager.GetActiveScene().name);
-        Assert.Equal(Ambient.GNIK_CASTLE, ScriptableObjectsCache.CONFIG.ambient);
-        Assert.Equal(0, ScriptableObjectsCache.CONFIG.levelIndex);
-        Assert.Equal(MainMenuScreenType.BUY_GAME, ScriptableObjectsCache.CONFIG.initialScreenType);
-        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("GC_Lv_OctopusGarden"));
-
-        Restart();
-        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 3);
-        ScriptableObjectsCache.SAVE.SetPremium();
-        GameEventManager.Instance.DispatchEvent(GameEvent.LOAD_NEXT_AMBIENT);
-        EngineHost.RunFor(0.6f);
-        Assert.Equal(SceneNames.MAIN_MENU, SceneManager.GetActiveScene().name);
-        Assert.Equal(MainMenuScreenType.AMBIENT_UNLOCKED, ScriptableObjectsCache.CONFIG.initialScreenType);
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 }

@@ -85,6 +85,8 @@ public class PortalTests : EngineTest
                 Portal<AmbientPortalBehavior>(level, 1);
             }
         });
+        // The last level has no next one to hand over to: only the ambient portal leads on.
+        Assert.Throws<IndexOutOfRangeException>(() => GameEventManager.Instance.DispatchEvent(SceneEvent.START_LEVEL_TRANSITION));
         if (premium)
         {
             ScriptableObjectsCache.SAVE.SetPremium();
@@ -136,6 +138,7 @@ public class PortalTests : EngineTest
                 Set(back, "goToHiddenLevel", false);
             }
         });
+        Assert.False(SceneManager.GetSceneByName("FF_Lv_Hidden").GetRootGameObjects()[0].activeSelf);
         EnterPortal();
         EngineHost.RunFor(1f);
         Assert.True(game.BlackScreen.activeSelf);
@@ -154,7 +157,15 @@ public class PortalTests : EngineTest
         // The way in is used once: back beside it, it takes no focus again.
         EngineHost.RunFor(1f);
         Assert.False(Get<bool>(way, "hasFocus"));
+        Assert.False(game.BlackScreen.activeSelf);
         Assert.StartsWith("PlayerIdleState", game.Player.GetStateMachine().CurrentState.GetType().Name);
+
+        // The next transition skips the hidden level.
+        new GameObject("Caller").AddComponent<LevelTransitionCaller>().DispatchLevelTransitionEvent();
+        GameSceneHarness.RunUntil(() => game.CurrentScene.name == "FF_Lv_03", 5f);
+        Assert.Equal(3, ScriptableObjectsCache.CONFIG.levelIndex);
+        Assert.True(ScriptableObjectsCache.SAVE.IsUnlocked("FF_Lv_03"));
+        Assert.False(SceneManager.GetSceneByName("FF_Lv_Hidden").IsValid());
         Assert.Empty(errors);
     }
 
