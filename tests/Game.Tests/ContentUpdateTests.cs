@@ -26,10 +26,20 @@ public class ContentUpdateTests : EngineTest
 
     public ContentUpdateTests()
     {
+        ScriptableObjectsCache.CONFIG.loadAssetBundleFromServer = true;
+        NewStart();
+    }
+
+    /// <summary>
+    /// What a start of the game begins with: no bundle requests or loaded bundle, the boot scenes
+    /// registered, and an empty log of loaded scenes.
+    /// </summary>
+    private void NewStart()
+    {
         AssetBundleCache.requests.Clear();
         AssetBundleCache.loadedGeneralBundle = false;
         AssetBundleCache.generalAssetBundle = null;
-        ScriptableObjectsCache.CONFIG.loadAssetBundleFromServer = true;
+        scenes.Clear();
         Scenes.RegisterBootScenes();
         SceneManager.sceneLoaded += (scene, mode) => scenes.Add(scene.name);
     }
@@ -170,11 +180,7 @@ public class ContentUpdateTests : EngineTest
 
         // A new start, with the server down.
         SavedStructure();
-        AssetBundleCache.requests.Clear();
-        AssetBundleCache.loadedGeneralBundle = false;
-        scenes.Clear();
-        Scenes.RegisterBootScenes();
-        SceneManager.sceneLoaded += (scene, mode) => scenes.Add(scene.name);
+        NewStart();
         Boot();
         RunUntil(() => Panel("errorPanel").activeSelf);
         Click("errorPanelProceedButtonText");

@@ -127,10 +127,9 @@ public class PowerUpTests : EngineTest
             GameSceneHarness.Floor(level, -4, 4);
             if (level.name == "FF_Lv_01")
             {
-                gem = GameSceneHarness.Child(level, "GemFragment", new Vector3(1.5f, 0.75f, 0f));
-                gem.AddComponent<BoxCollider2D>().size = new Vector2(1f, 0.5f);
-                gem.GetComponent<BoxCollider2D>().isTrigger = true;
+                gem = DialogueTests.Zone(level, "GemFragment", 3);
                 gem.AddComponent<GemFragmentArea>();
+                gem.SetActive(true);
             }
         });
         GameObject hud = GameSceneHarness.Child(game.UI.gameObject, "GemHud", Vector3.zero);
