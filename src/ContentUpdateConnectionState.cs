@@ -72,9 +72,12 @@ public class ContentUpdateConnectionState<T> : TetragonState<T> where T : IConte
         }
         
 
-        if (loadedVersion[1] < targetVersion[1] || loadedVersion[2] < targetVersion[2])
+        // A version string in the wrong format is not compared. A higher major version is a hard
+        // update; the minor and patch versions only count under the same major version.
+        if (targetVersion.Length >= 3 && loadedVersion.Length >= 3
+            && (loadedVersion[0] < targetVersion[0] || (loadedVersion[0] == targetVersion[0] && (loadedVersion[1] < targetVersion[1] || loadedVersion[2] < targetVersion[2]))))
         {
-            if(loadedVersion[1] < targetVersion[1])
+            if(loadedVersion[0] < targetVersion[0] || loadedVersion[1] < targetVersion[1])
             {
                 target.SetTitleText(StringTable.GetText(TetragonConstants.DialogueTextKeys.ErrorPanel_TitleHardUpdatePending));
                 target.SetMessageText(StringTable.GetText(TetragonConstants.DialogueTextKeys.ErrorPanel_MessageHardUpdatePending));

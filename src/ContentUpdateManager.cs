@@ -73,6 +73,7 @@ public class ContentUpdateManager : MonoBehaviour, IContentUpdate
         if (!ScriptableObjectsCache.CONFIG.loadAssetBundleFromServer)
         {
             SceneManager.LoadScene(SceneNames.QUALITY_ADJUST);
+            return;
         }
 
         stateMachine = new TetragonStateMachine<IContentUpdate>(this, new ContentUpdateConnectionState<IContentUpdate>());
@@ -159,10 +160,10 @@ public class ContentUpdateManager : MonoBehaviour, IContentUpdate
                     int[] loadedVersion    = Utilities.ParseVersionString(loadedInfo[loaded].version);
                     int[] installedVersion = Utilities.ParseVersionString(installedInfo[installed].version);
 
-                    if (installedVersion[1] < loadedVersion[1] || installedVersion[2] < loadedVersion[2])
+                    if (installedVersion[0] < loadedVersion[0] || (installedVersion[0] == loadedVersion[0] && (installedVersion[1] < loadedVersion[1] || installedVersion[2] < loadedVersion[2])))
                     {
 
-                        if (installedVersion[1] < loadedVersion[1])
+                        if (installedVersion[0] < loadedVersion[0] || installedVersion[1] < loadedVersion[1])
                         {
                             result = true;
                         }
@@ -255,6 +256,7 @@ public class ContentUpdateManager : MonoBehaviour, IContentUpdate
             OnConnectionSucceeded();
         }
 
+        webRequest.Dispose();
     }
     private void PopulateAssetBundlesData(string jsonText)
     {

@@ -135,8 +135,8 @@ public class GameQualityAdjuter : MonoBehaviour
 
             float fps = 0;
             // Exponential moving average over about ten frames, so one slow frame shifts the
-            // estimate only a little.
-            deltaTime += (Time.unscaledDeltaTime - deltaTime) * 0.1f;
+            // estimate only a little. It starts at the first frame's time, not at zero.
+            deltaTime += (Time.unscaledDeltaTime - deltaTime) * (deltaTime == 0 ? 1f : 0.1f);
             fps = 1.0f / deltaTime;
 
             // Counts scaled time while the average uses unscaled time, so a time scale of zero

@@ -167,8 +167,8 @@ public class SceneLoadManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts the current level plus every preloaded one (and a parked previous level) as scenes to
-    /// unload; StartGameLoad only runs once all of them report unloaded.
+    /// Counts the current level plus every preloaded or hidden one (and a parked previous level) as
+    /// scenes to unload; StartGameLoad only runs once all of them report unloaded.
     /// </summary>
     public void StartCompleteGameLoad()
     {
@@ -188,13 +188,17 @@ public class SceneLoadManager : MonoBehaviour
             return;
         }
         nextScenes.Add(currentScene);
+        // The parked hidden levels go as well; the one the player is in is already the current one.
+        nextScenes.AddRange(hiddenLevels.Values.Where(level => level != null && !nextScenes.Contains(level)));
+        hiddenLevels.Clear();
 
         totalScenesToUnload = nextScenes.Count;
         // Drops a pending single-level reset so its unload handler cannot reload a scene during
         // the full restart.
         SceneManager.sceneUnloaded -= OnSceneResetUnload;
         SceneManager.sceneUnloaded += OnSceneRemoved;
-        if(previousLevel != null)
+        // Back from a hidden level, the parked previous level is the current one, unloaded below.
+        if(previousLevel != null && previousLevel != currentScene)
         {
             totalScenesToUnload++;
             SceneManager.UnloadSceneAsync(previousLevel.scene.name);

@@ -56,8 +56,8 @@ public class BootChainTests : EngineTest
         EngineHost.LoadScene(SceneNames.QUALITY_ADJUST);
         EngineHost.RunFor(1.2f, 1f / 15f);
 
-        // About 19 fps measured: 300 dpi scaled by 0.8 is 240 dpi, the third level.
-        Assert.Equal(2, QualitySettings.GetQualityLevel());
+        // 15 fps measured: 300 dpi scaled by 0.7 is 210 dpi, nearest to 200, the first level.
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.Equal(SceneNames.MAIN_MENU, SceneManager.GetActiveScene().name);
     }
 
@@ -96,8 +96,6 @@ public class BootChainTests : EngineTest
     [Fact]
     public void BootReachesTheMainMenuWithItsMusicAndASave()
     {
-        // With server loading off the first scene still asks the content server for the version.
-        ContentServer.Start();
         List<string> scenes = new List<string>();
         SceneManager.sceneLoaded += (scene, mode) => scenes.Add(scene.name);
 

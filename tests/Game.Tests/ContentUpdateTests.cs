@@ -99,10 +99,12 @@ public class ContentUpdateTests : EngineTest
         Assert.Empty(errors);
     }
 
-    [Fact]
-    public void ANewerMinorVersionOnTheServerBlocksWithNoWayOn()
+    [Theory]
+    [InlineData("1.1.0")]
+    [InlineData("2.0.0")]
+    public void ANewerMinorOrMajorVersionOnTheServerBlocksWithNoWayOn(string serverVersion)
     {
-        Serve(Data("1.1.0", "1.0.0"));
+        Serve(Data(serverVersion, "1.0.0"));
         Boot();
 
         RunUntil(() => Panel("errorPanel").activeSelf);
@@ -115,6 +117,32 @@ public class ContentUpdateTests : EngineTest
         Assert.All(new[] { "errorPanelRetryButtonText", "errorPanelProceedButtonText", "errorPanelRetryButtonCentralText" }, button => Assert.False(Button(button).gameObject.activeSelf));
         Assert.Equal(new[] { Scenes.FirstScene }, scenes);
         Assert.Empty(errors);
+    }
+
+    [Theory]
+    [InlineData("0.1.0")]
+    [InlineData("1.1")]
+    public void AnOlderMajorOrAWronglyWrittenVersionOnTheServerStillUpdates(string serverVersion)
+    {
+        Serve(Data(serverVersion, "1.0.0"));
+        Boot();
+
+        RunUntil(() => scenes.Contains(SceneNames.LOAD_GENERAL_ASSET_BUNDLE));
+        Assert.All(errors, error => Assert.StartsWith("Target Application Version String in wrong format", error));
+    }
+
+    [Fact]
+    public void ServerDownAfterANewerMajorBundleVersionWasListedOffersOnlyRetry()
+    {
+        PreviousRun(false, "general", "fruitful_forest");
+        ScriptableObjectsCache.SAVE.InitializeData();
+        ScriptableObjectsCache.SAVE.saveStructure.SetLastLoadedAssetBundlesInformation(Bundles("2.0.0", ServerBundles));
+        Serve().Dispose();
+        Boot();
+
+        RunUntil(() => Panel("errorPanel").activeSelf);
+        Assert.True(Button("errorPanelRetryButtonCentralText").gameObject.activeInHierarchy);
+        Assert.False(Button("errorPanelProceedButtonText").gameObject.activeSelf);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
@@ -78,6 +79,33 @@ public class LevelLoadingTests : EngineTest
         Assert.False(SceneManager.GetSceneByName("FF_Lv_02").GetRootGameObjects()[0].activeSelf);
         Assert.True(SceneManager.GetSceneByName("FF_Lv_03").IsValid());
         Assert.StartsWith("PlayerIdleState", game.Player.GetStateMachine().CurrentState.GetType().Name);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    /// <summary>The loading timeline run again: a complete restart of the level, which leaves one hidden level loaded.</summary>
+    private static void Restart(GameSceneHarness game)
+    {
+        int loads = game.Events.Count(GameEvent.RESUME_LOADING);
+        game.Loading.LoadScreenReady();
+        GameSceneHarness.RunUntil(() => game.Events.Count(GameEvent.RESUME_LOADING) > loads, 10f);
+        GameEventManager.Instance.DispatchEvent(GameEvent.START_GAME);
+        EngineHost.Frames(3);
+        Assert.Equal("FF_Lv_02", game.CurrentScene.name);
+        Assert.Equal(1, Enumerable.Range(0, SceneManager.sceneCount).Count(i => SceneManager.GetSceneAt(i).name == "FF_Lv_Hidden"));
+    }
+
+    [Fact]
+    public void ACompleteRestartUnloadsTheParkedHiddenLevelAndRestartsAfterAVisitToIt()
+    {
+        GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 1, WithPortalInLevel2);
+        Restart(game);
+
+        GameEventManager.Instance.DispatchEvent(LevelEvent.ACTIVATE_HIDDEN_LEVEL);
+        EngineHost.RunFor(2f);
+        Assert.Equal("FF_Lv_Hidden", game.CurrentScene.name);
+        GameEventManager.Instance.DispatchEvent(LevelEvent.ACTIVATE_MAIN_LEVEL);
+        EngineHost.RunFor(2f);
+        Restart(game);
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 }
