@@ -24,6 +24,8 @@ public class CinematicTrigger : MonoBehaviour, IGameEventListener
 
     private bool alreadyFiredDialogue;
 
+    private bool playingCinematic;
+
     [SerializeField]
     public UnityEvent onCinematicFinish;
 
@@ -76,6 +78,7 @@ public class CinematicTrigger : MonoBehaviour, IGameEventListener
         );
 
         alreadyFiredDialogue = true;
+        playingCinematic = true;
     }
 
     public void FinishDialogueRoutine()
@@ -103,9 +106,10 @@ public class CinematicTrigger : MonoBehaviour, IGameEventListener
         if (EnumUtils.IsEquals(gameEvent, CinematicEvent.END_CINEMATIC) || EnumUtils.IsEquals(gameEvent, CinematicEvent.END_PAUSE_CINEMATIC))
         {
             // Both end events reach every registered trigger, so this one raises onCinematicFinish
-            // only after it has started a cinematic itself at least once.
-            if (alreadyFiredDialogue)
+            // only when the cinematic that ends is the one it started.
+            if (playingCinematic)
             {
+                playingCinematic = false;
                 FinishDialogueRoutine();
             }
         }

@@ -435,6 +435,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
         textObjectTextMeshPro.text = dialogueTexts[0];
         textObjectTextMeshPro.color = currentTextColor;
         dialogueTextsCurrentIndex = 0;
+        readyToAdvanceDialogue = false;
 
         potaTween.Clear();
         // Dropping timed callbacks keeps an earlier start's ready callback from firing during this

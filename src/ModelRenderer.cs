@@ -69,6 +69,10 @@ public class ModelRenderer : MonoBehaviour, IGameEventListener
     void OnDestroy()
     {
         Unregister();
+        // The render texture and the two material instances made in SetupProperties are released with it.
+        Destroy(finalModelRender);
+        Destroy(spriteDisplay.sharedMaterial);
+        Destroy(spriteDisplayClone.sharedMaterial);
     }
 
     void UpdateCameraAnchorRotationTangent(Vector2 tangentRotation)

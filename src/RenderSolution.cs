@@ -81,6 +81,7 @@ public class RenderSolution : MonoBehaviour, IGameEventListener
     private void OnDestroy()
     {
         Unregister();
+        SceneManager.sceneUnloaded -= OnSceneUnloaded;
     }
 
     private IEnumerator ReEnableComponent(Behaviour behaviour)

@@ -555,10 +555,11 @@ public class SceneRenderer : MonoBehaviour, IGameEventListener
 			Flash();					
 		else if(gameEvent.IsEquals(SceneRenderEvent.RESET_FOCUS))
 		{
-			// Following is turned back on before ResetZoom, because ResetZoom goes through
-			// MoveCamera, which turns it off again.
-			MoveCameraToTarget();
+			// Following of a set target is turned back on after ResetZoom, because ResetZoom goes
+			// through MoveCamera, which turns it off.
 			ResetZoom();
+			if (followTarget != null)
+				MoveCameraToTarget();
 		}		
 		else if(gameEvent.IsEquals(SceneRenderEvent.FOCUS))
 		{

@@ -17,6 +17,7 @@ public class TimelinesControllerIntro : LevelActor, IGameEventListener
     bool firstClimbDone = false;
     bool firstMoveTowerDone = false;
     bool lanternTaken = false;
+    bool firstLeverGuideStarted = false;
 
     System.Enum[] eventsToRegister = new System.Enum[]{
         PlayerEvent.PLAYER_CLIMB_ENABLED,
@@ -83,8 +84,7 @@ public class TimelinesControllerIntro : LevelActor, IGameEventListener
         }
         else if (gameEvent.IsEquals(InputEvent.ANY_INPUT))
         {
-            // Any input resumes the start cinematic and also starts the lever guide, every time it
-            // arrives.
+            // Any input resumes the start cinematic; the first one also starts the lever guide.
             OnContinueStartingCinematic();
             OnEnableFirstLeverGuiding();
         }
@@ -108,6 +108,11 @@ public class TimelinesControllerIntro : LevelActor, IGameEventListener
 
     void OnEnableFirstLeverGuiding()
     {
+        if (firstLeverGuideStarted)
+        {
+            return;
+        }
+        firstLeverGuideStarted = true;
         firstLeverInteractCinematic.Play();
     }
 

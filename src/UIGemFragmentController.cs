@@ -160,7 +160,8 @@ public class UIGemFragmentController : MonoBehaviour, IGameEventListener
         gemFragmentTween.SetScale(Vector3.one,new Vector3(0.4f,0.4f,0.4f));
         gemFragmentTween.SetAlpha(1, ICON_ALPHA, "_Color");
         gemFragmentTween.SetDelay(TIME_SHOWING_FRAGMENT);
-        // Each event adds another finish callback to the same tween.
+        // The finish callbacks are dropped first, so each flight shows the HUD once.
+        gemFragmentTween.AddFinishCallback(null);
         gemFragmentTween.AddFinishCallback((GameObject gameObj) => { showHUD.Play(); });
         gemFragmentTween.SetDuration(FRAGMENT_TRANSITION_TIME);
         gemFragmentTween.gameObject.SetActive(true);

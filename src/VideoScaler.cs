@@ -20,6 +20,11 @@ public class VideoScaler : MonoBehaviour
         canvasOrientation.onCanvasRescaled += FitInCanvas;
 	}
 
+    void OnDestroy()
+    {
+        canvasOrientation.onCanvasRescaled -= FitInCanvas;
+    }
+
     private void FitInCanvas()
     {
         float aspectRatio = canvasRectTransform.sizeDelta.x / canvasRectTransform.sizeDelta.y;

@@ -58,6 +58,10 @@ public class CameraTests : EngineTest
         target.position = new Vector3(3f, 4f, 0f);
         EngineHost.RunFor(1.1f);
         Assert.Equal(4f, camera.position.y, 2);
+        // A reset focus (the player stops) keeps following the target.
+        GameEventManager.Instance.DispatchEvent(SceneRenderEvent.RESET_FOCUS);
+        EngineHost.RunFor(1.1f);
+        Assert.Equal(4f, camera.position.y, 2);
 
         SceneRenderEventDispatcher.DispatchShakeEvent(30f, 0.5f);
         float moved = 0f;

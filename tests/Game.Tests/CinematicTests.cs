@@ -86,6 +86,11 @@ public class CinematicTests : EngineTest
         Assert.Equal(203f, game.Dialogue.blackBarTop.transform.localPosition.y, 3);
         Assert.StartsWith("GameIdleState", DialogueTests.GameState(game));
         Assert.Equal(1f, MusicScale());
+
+        // Another cinematic's end is not this trigger's.
+        GameEventManager.Instance.DispatchEvent(CinematicEvent.START_CINEMATIC, new object[] { Director(game.Level.gameObject), false, false, true });
+        GameEventManager.Instance.DispatchEvent(CinematicEvent.END_CINEMATIC);
+        Assert.Equal(1, finished);
         Assert.Empty(errors);
     }
 
@@ -263,6 +268,11 @@ public class CinematicTests : EngineTest
         Assert.Equal(1.0, Speed(directors[0]));
         Assert.Equal(PlayState.Playing, directors[1].state);
         Assert.Equal(1, events.Count(CinematicEvent.DIALOGUE_FINISH));
+        // The lever guide plays once: a later input leaves it be (an unplayed director stands in for the ended guide).
+        PlayableDirector ended = Director(level);
+        Set(intro, "firstLeverInteractCinematic", ended);
+        GameEventManager.Instance.DispatchEvent(InputEvent.ANY_INPUT);
+        Assert.Equal(PlayState.Paused, ended.state);
 
         GameEventManager.Instance.DispatchEvent(PlayerEvent.PLAYER_CLIMB_ENABLED);
         Assert.Equal(PlayState.Playing, directors[2].state);
