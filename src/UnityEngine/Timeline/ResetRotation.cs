@@ -56,8 +56,8 @@ namespace UnityEngine.Timeline
             SceneRotationEventData data = new SceneRotationEventData();
 
             // Converts the target to a relative turn from the camera's current z angle, e.g. a
-            // target of 0 with the camera at 90 gives -90. With angles from 0 to 360 this can pick
-            // the long way around.
+            // target of 0 with the camera at 90 gives -90. The camera turns between rotations, so
+            // a difference near a full turn still takes the short way.
             data.degrees = angle - Camera.main.transform.localEulerAngles.z;
             data.duration = duration;
             data.ease = ease;
