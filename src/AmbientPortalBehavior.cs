@@ -278,8 +278,7 @@ public class AmbientPortalBehavior : TriggerObject
     {
         CloseGateAnimation(closeAnimationTime * 0.7f, 0.0f);
         CloseDoorFrameAnimation(closeAnimationTime * 0.7f, onFinished, 0.0f);
-        // The portal returns to its start position over openAnimationTime, not closeAnimationTime.
-        RepositionSelf(initialPosition, openAnimationTime, Ease.Equation.LINEAR);
+        RepositionSelf(initialPosition, closeAnimationTime, Ease.Equation.LINEAR);
     }
 
     public void OpenDoorAndFrame(GameObject argument)
@@ -411,9 +410,9 @@ public class AmbientPortalBehavior : TriggerObject
         bool finishCallbackAdded = false;
         for (int i = 0; i < rotationTween.Count; i++)
         {
-            // The subtraction result is always above -180, since Unity euler angles lie in [0,
-            // 360). So this always gives 360 minus z. For example, z = 90 gives 270.
-            float from = (360.0f - rotationTween[i].transform.rotation.eulerAngles.z) > -180.0f ? 360.0f - rotationTween[i].transform.rotation.eulerAngles.z : rotationTween[i].transform.rotation.eulerAngles.z;
+            // The current angle, taken into (-180, 180] so the tween starts where the frame is.
+            // For example, z = 270 gives -90 and z = 90 stays 90.
+            float from = (rotationTween[i].transform.rotation.eulerAngles.z - 360.0f) > -180.0f ? rotationTween[i].transform.rotation.eulerAngles.z - 360.0f : rotationTween[i].transform.rotation.eulerAngles.z;
             rotationTween[i].Stop();
             rotationTween[i].Clear();
             rotationTween[i].SetRotation(TweenAxis.Z, from, target);

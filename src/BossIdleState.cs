@@ -76,7 +76,7 @@ public class BossIdleState : TetragonState<IBoss>
             OnChangeState(new BossChargingLaserState());
             target.SetLasetCount(count + 1);
         }
-        else if (target.IsPlayerInRotablePosition() && worldChances + worldChances > rand)
+        else if (target.IsPlayerInRotablePosition() && laserChances + worldChances > rand)
             OnChangeState(new BossChargingWorldRotateState(target.GetPlayerVulnerableToWorldRotation()));
         else if (target.GetTowersToMove().Count > 0)
             OnChangeState(new BossChargingMoveTowerState());
@@ -86,12 +86,11 @@ public class BossIdleState : TetragonState<IBoss>
 
     private Vector2 GetTargetPosition(float maxDistanceFromCenter)
     {
-        float targetAngle = UnityEngine.Random.Range(0, 2 * Mathf.PI);
         int counter = 0;
-        // Tries three times, but the angle is drawn only once, so all three checks test the same
-        // point.
+        // Tries three angles, each drawn anew, before falling back.
         while (counter < 3)
         {
+            float targetAngle = UnityEngine.Random.Range(0, 2 * Mathf.PI);
             Vector2 newTargetPosition = target.GetPosition() + (new Vector2(Mathf.Cos(targetAngle), Mathf.Sin(targetAngle)) * 3f);
             if (Mathf.Abs(newTargetPosition.x) <= maxDistanceFromCenter
                 && Mathf.Abs(newTargetPosition.y) <= maxDistanceFromCenter)
@@ -113,7 +112,7 @@ public class BossIdleState : TetragonState<IBoss>
         keys[keys.Length - 1] = new Keyframe(1, scale);
         for (int i = 1; i < keys.Length - 1; i++)
         {
-            float distance = (float)i / keys.Length;
+            float distance = (float)i / (keys.Length - 1);
             keys[i] = new Keyframe(distance, (distance + UnityEngine.Random.Range(-.2f, .2f)) * scale);
         }
         AnimationCurve curve = new AnimationCurve(keys);

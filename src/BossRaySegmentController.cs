@@ -222,11 +222,16 @@ public class BossRaySegmentController
     }
 
     /// <summary>
-    /// A player or boss hit stops further reflections after this segment; the callbacks can fire
-    /// again on later frames while the ray grows.
+    /// A player or boss hit stops further reflections after this segment; the callbacks fire once,
+    /// not again on later frames while the ray grows.
     /// </summary>
     public void CheckTargetHit()
     {
+        if (stopPropagating)
+        {
+            return;
+        }
+
         int mask = Layers.GetTowerMask();
 
         if (!firstRay)

@@ -636,6 +636,8 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
         // Clears the tween so this rotation replaces any tween in progress; PlayTimedCallback uses
         // the same tween, so the two cancel each other.
         potaTween.Clear();
+        // A rotation cut short never ran its finish callback, so this one measures from 0 itself.
+        lastFloatValue = 0f;
         potaTween.SetDuration(duration);
         potaTween.SetFloat(0f, 1f);
         potaTween.SetEaseEquation(ease);

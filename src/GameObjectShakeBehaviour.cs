@@ -56,7 +56,7 @@ public class GameObjectShakeBehaviour : MonoBehaviour
                     // Later steps lerp from the origin, not from the current position.
                     currentShakeInitialPosition = Vector2.zero;
                     shakeDirection = GetRandomShakeDirection();
-                    targetPosition = (Vector2)transform.localPosition + shakeDirection;
+                    targetPosition = initialPosition + shakeDirection;
                 }
                 else
                 {

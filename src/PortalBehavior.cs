@@ -291,8 +291,7 @@ public class PortalBehavior : TriggerObject
     {
         CloseGateAnimation(closeAnimationTime * 0.7f);
         CloseDoorFrameAnimation(closeAnimationTime * 0.7f, onFinished);
-        // The return slide uses openAnimationTime, not closeAnimationTime.
-        RepositionSelf(initialPosition, openAnimationTime, Ease.Equation.LINEAR);
+        RepositionSelf(initialPosition, closeAnimationTime, Ease.Equation.LINEAR);
     }
 
     public void OpenDoorAndFrame(GameObject argument)
@@ -423,9 +422,9 @@ public class PortalBehavior : TriggerObject
         for (int i = 0; i < rotationTween.Count; i++)
         {
             var currentRotation = rotationTween[i].transform.rotation.eulerAngles.z;
-            // 360 minus an eulerAngles z value in [0, 360) is always greater than -180, so this
-            // always gives 360 - current. For example, 90 becomes 270.
-            var closestRotation = (360 - currentRotation) > -180 ? (360 - currentRotation) : currentRotation;
+            // The current angle taken into (-180, 180], so the tween starts where the part is. For
+            // example, 270 becomes -90 and 90 stays 90.
+            var closestRotation = (currentRotation - 360) > -180 ? (currentRotation - 360) : currentRotation;
 
             rotationTween[i].Stop();
             // Clear drops the idle loop or the scale settings before the alignment rotation is set

@@ -37,30 +37,28 @@ public class TetragonMessage
 
     public static bool operator ==(TetragonMessage msg1, TetragonMessage msg2)
     {
-        // Calls Equals on the left operand, so a null left side throws, and comparing with null
-        // via == throws as well.
-        return msg1.Equals(msg2);
+        // Two nulls are equal, and a null never equals a message.
+        return ReferenceEquals(msg1, null) ? ReferenceEquals(msg2, null) : msg1.Equals(msg2);
     }
 
     public static bool operator !=(TetragonMessage msg1, TetragonMessage msg2)
     {
-        return !msg1.Equals(msg2);
+        return !(msg1 == msg2);
     }
 
     /// <summary>
-    /// The cast throws on any other type. Payloads are compared by reference, and the callback is
+    /// Any other type or null is not equal. Payloads are compared by reference, and the callback is
     /// ignored.
     /// </summary>
     public override bool Equals(object pMsg)
     {
-        TetragonMessage msg = (TetragonMessage)pMsg;
-        return this.Message == msg.Message && this.ExtraInfo == msg.ExtraInfo;
+        TetragonMessage msg = pMsg as TetragonMessage;
+        return !ReferenceEquals(msg, null) && this.Message == msg.Message && this.ExtraInfo == msg.ExtraInfo;
     }
 
     public override int GetHashCode()
     {
-        // Uses identity hashing, so two equal messages can have different hashes; avoid them as
-        // dictionary keys.
-        return base.GetHashCode();
+        // From the same type and payload that Equals compares, so equal messages hash alike.
+        return (int)message ^ (extraInfo == null ? 0 : extraInfo.GetHashCode());
     }
 }

@@ -45,58 +45,58 @@ namespace MathResources {
             StringBuilder builder = new StringBuilder();
 
             int numberCopy = number;
-			// Each pass takes at most one of each symbol; the loop repeats for repeats such as
+			// Each pass takes the largest symbol that fits; the loop repeats for repeats such as
 			// MMM.
 			while (numberCopy > 0)  {
 				if (numberCopy >= 1000)  {
 					builder.Append("M");
 					numberCopy -= 1000;
 				}
-				if (numberCopy >= 900)  {
+				else if (numberCopy >= 900)  {
 					builder.Append("CM");
 					numberCopy -= 900;
 				}
-				if (numberCopy >= 500)  {
+				else if (numberCopy >= 500)  {
 					builder.Append("D");
 					numberCopy -= 500;
 				}
-				if (numberCopy >= 400)  {
+				else if (numberCopy >= 400)  {
 					builder.Append("CD");
 					numberCopy -= 400;
 				}
-				if (numberCopy >= 100)  {
+				else if (numberCopy >= 100)  {
 					builder.Append("C");
 					numberCopy -= 100;
 				}
-				if (numberCopy >= 90) {
+				else if (numberCopy >= 90) {
 					builder.Append("XC");
 					numberCopy -= 90;
 				}
-				if (numberCopy >= 50) {
+				else if (numberCopy >= 50) {
 					builder.Append("L");
 					numberCopy -= 50;
 				}
-				if (numberCopy >= 40) {
+				else if (numberCopy >= 40) {
 					builder.Append("XL");
 					numberCopy -= 40;
 				}
-				if (numberCopy >= 10) {
+				else if (numberCopy >= 10) {
 					builder.Append("X");
 					numberCopy -= 10;
 				}
-				if (numberCopy >= 9) {
+				else if (numberCopy >= 9) {
 					builder.Append("IX");
 					numberCopy -= 9;
 				}
-				if (numberCopy >= 5) {
+				else if (numberCopy >= 5) {
 					builder.Append("V");
 					numberCopy -= 5;
 				}
-				if (numberCopy >= 4) {
+				else if (numberCopy >= 4) {
 					builder.Append("IV");
 					numberCopy -= 4;
 				}
-				if (numberCopy >= 1) {
+				else if (numberCopy >= 1) {
 					builder.Append("I");
 					numberCopy--;
 				}

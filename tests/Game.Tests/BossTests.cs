@@ -145,6 +145,21 @@ public class BossTests : EngineTest
     }
 
     [Fact]
+    public void AFailedLaserRollTakesTheWorldRotationChanceOnTop()
+    {
+        BossConfigurationObject configuration = Configuration();
+        configuration.timeToAttack = configuration.LaserChargeTime = configuration.laserShootTime = 0.2f;
+        configuration.fireLaserChance = 0.7f;
+        configuration.worldRotationChances = 0.3f;
+        Arena(5, true, 1000, null, configuration);
+
+        // Together the chances cover every roll, so the first laser roll that fails turns the world.
+        List<string> states = Run(60f, () => Get<TetragonStateMachine<IBoss>>(boss, "stateMachine").CurrentState is BossChargingWorldRotateState);
+
+        Assert.Equal("BossChargingWorldRotateState", states[states.Count - 1]);
+    }
+
+    [Fact]
     public void ALaserThatReachesThePlayerKillsIt()
     {
         Arena(4, false, 3, null, Configuration());
@@ -155,6 +170,16 @@ public class BossTests : EngineTest
         Assert.True(recorder.Count(GameEvent.KILL_PLAYER) > 0);
         Assert.StartsWith("PlayerDeathState", player.GetStateMachine().CurrentState.GetType().Name);
         Assert.True(Vector2.Distance(boss.AimTargetDirection(), Vector2.right) < 0.01f);
+    }
+
+    [Fact]
+    public void AnUltimateLaserThatReachesThePlayerKillsItOnce()
+    {
+        Arena(4, false, 0, null, Configuration());
+
+        Run(3f);
+
+        Assert.Equal(1, recorder.Count(GameEvent.KILL_PLAYER));
     }
 
     [Fact]

@@ -214,6 +214,13 @@ public class CameraTests : EngineTest
         Assert.True(far > 0.001f);
         EngineHost.RunFor(0.5f);
         Assert.Equal(Vector3.zero, shaken.transform.localPosition);
+        // The default two-second shake jitters about the origin, at most 0.06 on each axis.
+        shake.Shake();
+        for (int i = 0; i < 120; i++)
+        {
+            EngineHost.Frame();
+            Assert.True(shaken.transform.localPosition.magnitude < 0.09f, shaken.transform.localPosition.ToString());
+        }
 
         GameObject arrow = new GameObject("Arrow");
         arrow.SetActive(false);

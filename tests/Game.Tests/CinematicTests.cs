@@ -197,6 +197,15 @@ public class CinematicTests : EngineTest
         Assert.Equal(new Vector3(player.x, player.y, -6.5f), Get<Vector3>(renderer, "toPosition"));
         library.ScreenShake(2f);
         Assert.Equal(2f, Get<float>(renderer, "shakeTime"));
+        // A camera turn started while the last one runs still turns by its whole angle.
+        game.Events.Listen(RotationEvent.ON_ROTATE_WORLD);
+        System.Func<float> turned = () => game.Events.Received.Where(e => e.Key.IsEquals(RotationEvent.ON_ROTATE_WORLD)).Sum(e => (float)e.Value);
+        library.RotationCamera(18f);
+        EngineHost.Frame();
+        float first = turned();
+        library.RotationCamera(18f);
+        EngineHost.RunFor(0.3f);
+        Assert.Equal(first + 18f, turned(), 3);
         library.SetArrowsActive(true);
         Assert.True(arrow.GetComponent<Animator>().GetBool("IsMoving"));
 

@@ -34,5 +34,7 @@ public class DirectionTests : EngineTest
         Assert.Equal(new Vector2(2.5f, 1.5f), Utilities.RoundToGrid(new Vector2(2.6f, 1.4f)));
         Assert.Equal(new[] { 1, 2, 3 }, Utilities.ParseVersionString("1.2.3"));
         Assert.Equal("XIV", 14.ToRoman());
+        Assert.Equal("XX", 20.ToRoman());
+        Assert.Equal("MMCM", 2900.ToRoman());
     }
 }

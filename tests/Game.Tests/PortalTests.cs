@@ -74,6 +74,36 @@ public class PortalTests : EngineTest
         Assert.Empty(errors);
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AFocusedPortalTurnsFromItsOwnAngleToThePlayers(bool ambient)
+    {
+        Transform frame = null;
+        game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0, level =>
+        {
+            GameSceneHarness.Floor(level, -4, 4);
+            if (level.name == "FF_Lv_01")
+            {
+                TriggerObject portal = ambient ? Portal<AmbientPortalBehavior>(level, 1) : Portal<PortalBehavior>(level, 1);
+                frame = portal.transform.Find("doorFrame");
+                frame.rotation = Quaternion.Euler(0f, 0f, 90f);
+            }
+        });
+        // The player hears of the entry after the portal (as when the portal wakes first), so the
+        // open portal stays open. Its frame spins on from 90° until the player is ready, then turns
+        // to the player's 0° without a jump.
+        game.Player.Unregister();
+        game.Player.Register();
+        for (int i = 0; i < 90; i++)
+        {
+            float last = frame.eulerAngles.z;
+            EngineHost.Frame(1f / 30f);
+            Assert.True(Mathf.Abs(Mathf.DeltaAngle(last, frame.eulerAngles.z)) < 20f, last + " jumped to " + frame.eulerAngles.z);
+        }
+        Assert.Equal(0f, Mathf.DeltaAngle(0f, frame.eulerAngles.z), 1);
+    }
+
     /// <summary>The last level of the forest, with the ambient portal beside the player.</summary>
     private void StartAtTheAmbientPortal(bool premium)
     {
