@@ -29,6 +29,10 @@ public class DeathScreen : MonoBehaviour, IGameEventListener
         // One tween is reused for every white-screen fade, and each fade calls Clear first so
         // settings from the previous fade do not carry over.
         whiteScreenPotaTween = PotaTween.Create(whiteScreen);
+        // The fade-out tweens exist from the start, so PLAYER_WAKE_UP can close the screen even
+        // when OpenDeathScreen has not run.
+        fadeJerry = PotaTween.Create(jerry);
+        fadeText = PotaTween.Create(text);
     }
 
     public bool IsListening()

@@ -274,29 +274,34 @@ public class MobileInputManager : MonoBehaviour,IInputManager
             }
         }
 
-        // Each action ends when its tracked finger is no longer present; the slot is then cleared
-        // so the finish command is queued once.
+        // Each action ends when its tracked finger is no longer present; the slot, and the action
+        // if it is still the active one, are then cleared so the finish command is queued once.
         if (!rotationActionIsPresent && this.rotationTouch.fingerId != this.defaultNoneTouch.fingerId)
         {
             this.inputBuffer.PushCommand(InputCommand.WORLD_ROTATION_SLIDER_RELEASE, null);
             this.rotationTouch = defaultNoneTouch; 
+            this.EndActiveCommand(InputType.WORLD_ROTATION);
         }
 
         if (!worldTouchIsPresent && this.worldTouch.fingerId != this.defaultNoneTouch.fingerId)
         {
             this.OnWorldTouchReleased();
+            this.currentMovingTower = null;
+            this.EndActiveCommand(InputType.GAME_WORLD);
         }
 
         if (!moveActionIsPresent && this.moveTouch.fingerId != this.defaultNoneTouch.fingerId)
         {
             this.inputBuffer.PushCommand(InputCommand.MOVE_FINISH_PLAYER, null);
             this.moveTouch = this.defaultNoneTouch;
+            this.EndActiveCommand(InputType.PLAYER_MOVE);
         }
 
         if (!climbActionIsPresent && this.climbTouch.fingerId != this.defaultNoneTouch.fingerId)
         {
             this.inputBuffer.PushCommand(InputCommand.CLIMB_FINISH_PLAYER, null);
             this.climbTouch = this.defaultNoneTouch;
+            this.EndActiveCommand(InputType.PLAYER_CLIMB);
         }
     }
 
@@ -397,11 +402,13 @@ public class MobileInputManager : MonoBehaviour,IInputManager
                 }
                 else if (playerCollider != null)
                 {
-                    // The guard makes PLAYER_PRESSED fire once per hold, not every frame.
+                    // The guard makes PLAYER_PRESSED fire once per hold, not every frame; the
+                    // pressing finger owns the release.
                     if (this.currentActiveCommand != InputType.GAME_WORLD)
                     {
                         this.currentActiveCommand = InputType.GAME_WORLD;
                         this.inputBuffer.PushCommand(InputCommand.PLAYER_PRESSED, null);
+                        this.worldTouch = touch;
                     }
                 }
                 else
@@ -489,6 +496,14 @@ public class MobileInputManager : MonoBehaviour,IInputManager
         else
         {
             this.inputBuffer.PushCommand(InputCommand.PLAYER_RELEASED, null);
+        }
+    }
+
+    private void EndActiveCommand(InputType inputType)
+    {
+        if (this.currentActiveCommand == inputType)
+        {
+            this.currentActiveCommand = InputType.NONE;
         }
     }
 

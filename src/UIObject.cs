@@ -26,12 +26,12 @@ public class UIObject : MonoBehaviour
     }
 
     /// <summary>
-    /// Feedback is cleared before the glow, because once the glow is off the feedback call would
-    /// otherwise be blocked.
+    /// The glow is cleared before the feedback, because while the glow is on the feedback call
+    /// would be blocked.
     /// </summary>
     public void Disable(){
-        ToggleFeedback(false);
         ToggleGlow(false);
+        ToggleFeedback(false);
     }
 
 }

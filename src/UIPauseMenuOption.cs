@@ -47,6 +47,12 @@ public class UIPauseMenuOption : MonoBehaviour
         pauseMenuState = PauseMenuState.DEFAULT;
 
         optionsAnimator.gameObject.SetActive(false);
+        // The DEFAULT state's objects come back too, in case the menu was closed in OPTIONS.
+        titleAnimator.gameObject.SetActive(true);
+        pauseAnimator.gameObject.SetActive(true);
+        optionButtonAnimator.gameObject.SetActive(true);
+        backButtonAnimator.gameObject.SetActive(true);
+        levelProgressPanel.SetActive(true);
 
         titleAnimator.Play("OnEnable");
         pauseAnimator.Play("OnEnable");

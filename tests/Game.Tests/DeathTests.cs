@@ -27,6 +27,10 @@ public class DeathTests : EngineTest
         Assert.Equal("FF_Lv_01", game.CurrentScene.name);
         Assert.StartsWith("PlayerIdleState", game.Player.GetStateMachine().CurrentState.GetType().Name);
         Assert.Equal(2, game.Events.Count(GameEvent.START_GAME));
+
+        // A wake-up closes the death screen: the black fade comes on.
+        GameEventManager.Instance.DispatchEvent(PlayerEvent.PLAYER_WAKE_UP);
+        Assert.True(Get<GameObject>(game.DeathScreen, "blackFade").activeSelf);
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 

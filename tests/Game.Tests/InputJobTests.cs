@@ -113,6 +113,48 @@ public class InputJobTests : EngineTest
     }
 
     [Fact]
+    public void AFingerLiftedWhileAnotherStaysDownEndsItsActionForTheNextPress()
+    {
+        GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0);
+        game.Events.Listen(InputEvent.PLAYER_MOVE_START, SpeechBubbleEvent.START_DIALOGUE);
+        Touch hold = GameSceneHarness.Finger(9, game.ScreenOf(game.NoWorldLeft));
+        Touch right = GameSceneHarness.Finger(1, game.ScreenOf(game.ArrowRight));
+        Vector3 tower = new Vector3(-1.5f, -1f, 0f);
+
+        // The slider finger lifts: an arrow moves the player; the arrow lifts: it moves again.
+        game.SliderHandler.OnBeginDrag(new PointerEventData(null));
+        Touch(right, hold);
+        game.SliderHandler.OnEndDrag(new PointerEventData(null));
+        Touch(hold);
+        EngineHost.RunFor(1f);
+        for (int press = 1; press <= 2; press++)
+        {
+            Touch(right, hold);
+            Assert.Equal(press, game.Events.Count(InputEvent.PLAYER_MOVE_START));
+            Touch(hold);
+            EngineHost.RunFor(1f);
+        }
+
+        // The tower finger lifts: the player can be tapped; the climb finger lifts: pause can be
+        // pressed.
+        Touch(GameSceneHarness.Finger(3, game.ScreenOfWorld(tower)), hold);
+        Touch(GameSceneHarness.Finger(3, game.ScreenOfWorld(tower + Vector3.up)), hold);
+        Assert.StartsWith("GameTowerMovingState", GameState(game));
+        Touch(hold);
+        EngineHost.RunFor(1f);
+        Touch(GameSceneHarness.Finger(4, game.ScreenOfWorld(game.Player.transform.position + new Vector3(0f, 0.25f, 0f))), hold);
+        Touch(hold);
+        Assert.Equal(1, game.Events.Count(SpeechBubbleEvent.START_DIALOGUE));
+        game.Level.GetSuperJumpPower();
+        Touch(GameSceneHarness.Finger(2, game.ScreenOf(game.SwipeLeft)), hold);
+        Touch(hold);
+        Touch(GameSceneHarness.Finger(5, game.ScreenOf(game.PauseButton)), hold);
+        Touch();
+        Assert.StartsWith("GamePauseState", GameState(game));
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
+    }
+
+    [Fact]
     public void DirectionChangesOnlyAfterTheHoldThresholdAndSwipesClimbOnlyWithSuperJump()
     {
         GameSceneHarness game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0);

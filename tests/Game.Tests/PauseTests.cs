@@ -45,6 +45,13 @@ public class PauseTests : EngineTest
         Assert.True(Get<GameObject>(game.PauseMenu, "levelProgressPanel").activeSelf);
         Assert.StartsWith("GamePauseState", GameState(game));
 
+        // Closed while in options, the menu opens again on its default panels.
+        game.PauseMenu.ChangeToOptions();
+        game.PauseMenuObject.SetActive(false);
+        game.PauseMenuObject.SetActive(true);
+        Assert.True(Get<Animator>(game.PauseMenu, "titleAnimator").gameObject.activeSelf);
+        Assert.True(Get<GameObject>(game.PauseMenu, "levelProgressPanel").activeSelf);
+
         game.PauseMenu.OnBackButtonPressed();
         EngineHost.Frame();
         Assert.StartsWith("GameIdleState", GameState(game));
