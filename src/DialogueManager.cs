@@ -100,12 +100,12 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
         potaTween = PotaTween.Create(gameObject);
         topBlackBarPotaTween = PotaTween.Create(blackBarTop, Tween.Type.RectTransform);
         bottomBlackBarPotaTween = PotaTween.Create(blackBarBottom, Tween.Type.RectTransform);
+        textObjectTextMeshPro = textObject.GetComponent<TextMeshProUGUI>();
+        textPotaTween = PotaTween.Create(textObject);
     }
 
     void Start()
     {
-        textObjectTextMeshPro = textObject.GetComponent<TextMeshProUGUI>();
-        textPotaTween = PotaTween.Create(textObject);
         StartCoroutine(InitializeBlackBars());
     }
 
