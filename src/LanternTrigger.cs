@@ -29,6 +29,11 @@ public class LanternTrigger : MonoBehaviour, IGameEventListener
 
     protected void OnTriggerEnter2D(Collider2D other)
     {
+        if (interactionStarted)
+        {
+            return;
+        }
+
         GameEventManager.Instance.DispatchEvent(DialogueEvents.TAKE_LANTERN_START);
 
         // interactionStarted is set after the timer, which does not read it.

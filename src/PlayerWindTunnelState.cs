@@ -26,9 +26,8 @@ public class PlayerWindTunnelState<T> : TetragonState<T> where T : IPlayer
     {
         if (!target.GetInsideWindTunnel())
         {
-            // There is no return after the state change, so the rest of this physics step still
-            // runs.
             OnChangeState(new PlayerFallingState<T>());
+            return;
         }
 
         //smooth turning
@@ -43,6 +42,10 @@ public class PlayerWindTunnelState<T> : TetragonState<T> where T : IPlayer
         else if (TetragonInput.Instance.GetMovingInputDown())
         {
             inputTime += Time.fixedDeltaTime;
+        }
+        else
+        {
+            inputTime = 0f;
         }
 
         target.UpdateIdleCollisions();

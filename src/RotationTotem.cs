@@ -56,11 +56,11 @@ public class RotationTotem : TriggerObject
         orientationTrigger.Orientation = DirectionOperations.VectorToDirection(glowDirection);
 
         // Sets the initial glow to match whether the world already faces this totem's orientation.
-        if (DirectionOperations.WorldDirection().Equals(orientationTrigger.Orientation))
+        if (glowTween != null && DirectionOperations.WorldDirection().Equals(orientationTrigger.Orientation))
         {
             glowTween.Play();
         }
-        else
+        else if (glowTween != null)
         {
             glowTween.Reverse();
         }
@@ -160,7 +160,7 @@ public class RotationTotem : TriggerObject
 
     public void OnOrientationEnter()
     {
-        if (broken)
+        if (glowTween == null || broken)
         {
             return;
         }
@@ -170,7 +170,7 @@ public class RotationTotem : TriggerObject
 
     public void OnOrientationExit()
     {
-        if (broken)
+        if (glowTween == null || broken)
         {
             return;
         }

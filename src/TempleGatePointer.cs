@@ -12,7 +12,7 @@ public class TempleGatePointer : LevelActor
 	// Range of line movement: initial position of tower - max delta movement of tower, multiplied by its up direction
     private Vector3 minPosition;
     private Vector3 currentStepPosition;
-    private Vector3 initialLocalPosition;
+    private Vector3 initialParentPosition;
     private bool started;
 
     /// <summary>
@@ -22,7 +22,7 @@ public class TempleGatePointer : LevelActor
     {
         base.BeginLevelAction();
         started = true;
-        initialLocalPosition = transform.parent.localPosition;
+        initialParentPosition = transform.parent.position;
         Vector3 movementFilter = currentTower.transform.up;
         // Squaring each component of up gives a non-negative per-axis filter, so a downward-facing
         // tower still offsets along the same axis.
@@ -51,7 +51,7 @@ public class TempleGatePointer : LevelActor
             inverseOrientationEffect *= -1f;
 
         // Pointer slides along its own right axis (left by default, right when inverted) by 1.415
-        // units per unit of tower travel, starting from the parent's local position.
-        transform.position = initialLocalPosition + 1.415f * -1f * inverseOrientationEffect * currentStepPositionMagnitude;
+        // units per unit of tower travel, starting from the parent's position.
+        transform.position = initialParentPosition + 1.415f * -1f * inverseOrientationEffect * currentStepPositionMagnitude;
     }
 }

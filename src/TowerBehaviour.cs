@@ -130,7 +130,7 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 	{ 
 		get
 		{
-			return initialPosition + Vector2.one * maxMovementDelta;
+			return initialPosition + (Vector2)transform.up * maxMovementDelta;
 		}
 	}
 
@@ -973,10 +973,14 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 			// Existing objects are reused and re-skinned.
 			if (displayObjectsList.Count != TowerSize)
 			{
+				for (int i = 0; i < displayObjectsList.Count; i++)
+				{
+					DestroyImmediate(displayObjectsList[i]);
+				}
 				displayObjectsList = new List<GameObject>();
 				for (int i = 0; i < TowerSize; i++)
 				{
-					Vector3 position = transform.localPosition - new Vector3(0, i, 0);
+					Vector3 position = new Vector3(0, -i, 0);
 					GameObject newDisplayObject = Instantiate(displayObject, transform);
 					newDisplayObject.transform.localPosition = position;
 					newDisplayObject.name = objectsName;
@@ -1010,7 +1014,7 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 			}
 			if (bodyDisplaySprites.Count > 0)
 			{
-				for (int i = topDisplaySprites.Count; i < displayObjectsList.Count - topDisplaySprites.Count; i++)
+				for (int i = topDisplaySprites.Count; i < displayObjectsList.Count; i++)
 				{
 					if(i >= TowerSize)
                     {
@@ -1254,11 +1258,7 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 		int start = 0;
 		int end = 0;
 
-		bool first = false;
-		if (CollidersSignature.Length > 0)
-		{
-			first = CollidersSignature[0];
-		}
+		bool first = true;
 
 		for (int i = 0; i < CollidersSignature.Length; i++)
 		{

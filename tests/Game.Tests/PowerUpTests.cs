@@ -36,7 +36,7 @@ public class PowerUpTests : EngineTest
             if (level.name == "FF_Lv_01")
             {
                 level.GetComponent<LevelManager>().canUseLantern = false;
-                lantern = GameSceneHarness.Child(level, "Lantern", new Vector3(1f, 0.75f, 0f));
+                lantern = GameSceneHarness.Child(level, "Lantern", new Vector3(1f, 0.8f, 0f)); // its trigger clear of the floor
                 lantern.AddComponent<Rigidbody2D>();
                 GameObject trigger = GameSceneHarness.Child(lantern, "PickUp", lantern.transform.position);
                 trigger.AddComponent<BoxCollider2D>().isTrigger = true;

@@ -207,4 +207,22 @@ public class PuzzleTests : EngineTest
         Assert.Null(slots[1].CurrentSymbol);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void TheTemplePointerStartsAtItsMovedHolderAndSlidesAsTheTowerRises()
+    {
+        GameObject gate = new GameObject("Gate");
+        gate.transform.position = new Vector3(5f, 3f, 0f);
+        GameObject holder = GameSceneHarness.Child(gate, "Holder", new Vector3(6f, 3f, 0f));
+        TempleGatePointer pointer = GameSceneHarness.Child(holder, "Pointer", holder.transform.position).AddComponent<TempleGatePointer>();
+        TowerBehaviour tower = new GameObject("Tower").AddComponent<TowerBehaviour>();
+        Set(pointer, "currentTower", tower);
+
+        pointer.BeginLevelAction(); // as the LevelManager does when the level begins
+        Assert.Equal(new Vector3(6f, 3f, 0f), pointer.transform.position);
+        tower.transform.position = new Vector3(0f, 1f, 0f);
+        EngineHost.Frame();
+        Assert.Equal(new Vector3(6f - 1.415f, 3f, 0f), pointer.transform.position);
+        Assert.Empty(errors);
+    }
 }

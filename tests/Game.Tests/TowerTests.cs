@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -143,6 +144,7 @@ public class TowerTests : EngineTest
         Drag(lift, new Vector2(0.4f, 0.65f));
 
         Assert.Equal(new Vector3(1.5f, 0f, 0f), lift.transform.position);
+        Assert.Equal(lift.MaxPosition, (Vector2)lift.transform.position);
         Assert.Equal(1, game.Events.Count(TowerEvent.COUNT_TOWER_MOVE));
         Assert.Equal(1, game.Events.Count(TowerEvent.FINISHED_TOWER_MOVE));
         Assert.Equal("GameIdleState`1", GameState());
@@ -381,6 +383,39 @@ public class TowerTests : EngineTest
         Rigidbody2D[] bodies = blocks.GetComponentsInChildren<Rigidbody2D>();
         Assert.Equal(new Vector2(-50f, 25f), bodies[0].velocity);
         Assert.Equal(new Vector2(50f, 25f), bodies[1].velocity);
+        Assert.Empty(errors);
+    }
+
+    /// <summary>The editing calls a level tool makes: a theme for a taller tower, then a hidden top tile.</summary>
+    [Fact]
+    public void ANewThemeRebuildsEveryTileUnderTheTowerAndAHiddenTopTileLeavesOneColliderBelow()
+    {
+        TowerBehaviour themed = null;
+        Play(level =>
+        {
+            Ground(level);
+            themed = GameSceneHarness.Tower(level, 3, -4, 0);
+        });
+        GameObject tile = new GameObject("Tile");
+        tile.AddComponent<SpriteRenderer>();
+        GameObject old = themed.transform.Find("Sprite").gameObject;
+        Set(themed, "spriteObject", tile);
+        Set(themed, "spritesList", new List<GameObject> { old });
+        Sprite top = Sprite.Create(null, new Rect(), Vector2.zero), body = Sprite.Create(null, new Rect(), Vector2.zero);
+        List<Sprite> none = new List<Sprite>();
+
+        themed.TowerSize = 3;
+        themed.RedefineTheme(new List<Sprite> { top }, new List<Sprite> { body }, none, none, none, none, none, none, none, none, none, null, none, "Stone", Color.white, Color.white);
+        List<GameObject> tiles = Get<List<GameObject>>(themed, "spritesList");
+        Assert.True(old == null);
+        Assert.Equal(new[] { top, body, body }, tiles.Select(t => t.GetComponent<SpriteRenderer>().sprite));
+        Assert.Equal(new[] { Vector3.zero, new Vector3(0f, -1f, 0f), new Vector3(0f, -2f, 0f) }, tiles.Select(t => t.transform.localPosition));
+
+        tiles[0].SetActive(false);
+        themed.UpdateCollidersSignature();
+        themed.UpdateColliders();
+        BoxCollider2D collider = Assert.Single(themed.GetComponents<BoxCollider2D>());
+        Assert.Equal((new Vector2(1f, 2f), new Vector2(0f, -1.5f)), (collider.size, collider.offset));
         Assert.Empty(errors);
     }
 }

@@ -35,14 +35,17 @@ public class WorldRotationTests : EngineTest
     }
 
 
-    /// <summary>A totem as the scene holds it: trigger circle, anchor, a Glow child with its tween, the break animator.</summary>
-    private static RotationTotem Totem(GameObject level, Vector3 position, bool rotate180, bool breakable, bool[] buttons)
+    /// <summary>A totem as the scene holds it: trigger circle, anchor, a Glow child with its tween (unless glow is false), the break animator.</summary>
+    private static RotationTotem Totem(GameObject level, Vector3 position, bool rotate180, bool breakable, bool[] buttons, bool glow)
     {
         GameObject totemObject = GameSceneHarness.Child(level, "Totem", position);
         totemObject.SetActive(false);
-        GameObject glow = GameSceneHarness.Child(totemObject, "Glow", position);
-        glow.AddComponent<SpriteRenderer>();
-        PotaTween.Create(glow).SetAlpha(0f, 1f, "_Color").SetDuration(0.2f);
+        if (glow)
+        {
+            GameObject glowObject = GameSceneHarness.Child(totemObject, "Glow", position);
+            glowObject.AddComponent<SpriteRenderer>();
+            PotaTween.Create(glowObject).SetAlpha(0f, 1f, "_Color").SetDuration(0.2f);
+        }
         RotationTotem built = totemObject.AddComponent<RotationTotem>();
         totemObject.GetComponent<CircleCollider2D>().isTrigger = true;
         totemObject.GetComponent<CircleCollider2D>().radius = 0.4f;
@@ -73,7 +76,7 @@ public class WorldRotationTests : EngineTest
 
     /// <summary>Runs the first level with a totem at grid (1, 1), beside the player, a wall right of it (the floor once
     /// gravity turns right) and the objects that react to rotation.</summary>
-    private void Play(bool rotate180 = false, bool breakable = false, bool[] buttons = null)
+    private void Play(bool rotate180 = false, bool breakable = false, bool[] buttons = null, bool glow = true)
     {
         string first = AmbientsDataUtils.LoadAmbientsData(Ambient.FRUITFUL_FOREST).scenes[0].name;
         game = GameSceneHarness.Start(Ambient.FRUITFUL_FOREST, 0, level =>
@@ -84,7 +87,7 @@ public class WorldRotationTests : EngineTest
                 return;
             }
             GameSceneHarness.Tower(level, 2, 1, 4);
-            totem = Totem(level, new Vector3(0.5f, 0.5f, 0f), rotate180, breakable, buttons ?? new[] { true, true });
+            totem = Totem(level, new Vector3(0.5f, 0.5f, 0f), rotate180, breakable, buttons ?? new[] { true, true }, glow);
             GameObject sign = GameSceneHarness.Child(level, "RightSign", new Vector3(-1f, 2f, 0f));
             facingRight = sign.AddComponent<WorldOrientationTrigger>();
             facingRight.Orientation = Direction.RIGHT;
@@ -208,10 +211,12 @@ public class WorldRotationTests : EngineTest
         Assert.Empty(errors);
     }
 
-    [Fact]
-    public void AHalfTotemTurnsTheWorldAroundAndStaysWhole()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AHalfTotemTurnsTheWorldAroundAndStaysWhole(bool glow)
     {
-        Play(rotate180: true);
+        Play(rotate180: true, glow: glow);
         EngineHost.RunFor(1f);
         Assert.Equal(-2f, game.RotationSlider.minValue);
         Assert.Equal(2f, game.RotationSlider.maxValue);
