@@ -112,9 +112,6 @@ public class SceneRenderer : MonoBehaviour, IGameEventListener
 		sceneCameraTransform = sceneCamera.GetComponent<Transform>();		
 		sceneCameraDefaultPosition = sceneCameraTransform.position; 
 		forwardCameraTr = forwardCamera.GetComponent<Transform>();
-		// One tween is reused for every tweened rotation, so a new RotateWithTween replaces the
-		// one in progress.
-		potaTween = PotaTween.Create(gameObject, 0);
 		// Register is also called again in Start.
 		Register();
 	}
@@ -143,6 +140,10 @@ public class SceneRenderer : MonoBehaviour, IGameEventListener
 
 		positionEaseFunction = positionEase;
 		rotationEaseFunction = rotationEase;
+
+		// One tween is reused for every tweened rotation, so a new RotateWithTween replaces the
+		// one in progress.
+		potaTween = PotaTween.Create(gameObject, 0);
 
 		Register();
 	}
