@@ -555,11 +555,10 @@ public class SceneRenderer : MonoBehaviour, IGameEventListener
 			Flash();					
 		else if(gameEvent.IsEquals(SceneRenderEvent.RESET_FOCUS))
 		{
-			// Following of a set target is turned back on after ResetZoom, because ResetZoom goes
-			// through MoveCamera, which turns it off.
+			// Moves the camera back to its default position and ends target following: ResetZoom
+			// goes through MoveCamera, which turns following off until the next FOLLOW_TARGET.
+			MoveCameraToTarget();
 			ResetZoom();
-			if (followTarget != null)
-				MoveCameraToTarget();
 		}		
 		else if(gameEvent.IsEquals(SceneRenderEvent.FOCUS))
 		{

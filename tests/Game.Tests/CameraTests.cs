@@ -58,21 +58,23 @@ public class CameraTests : EngineTest
         target.position = new Vector3(3f, 4f, 0f);
         EngineHost.RunFor(1.1f);
         Assert.Equal(4f, camera.position.y, 2);
-        // A reset focus (the player stops) keeps following the target.
+        // A reset focus (the player stops) moves the camera back to its default position and ends following.
         GameEventManager.Instance.DispatchEvent(SceneRenderEvent.RESET_FOCUS);
         EngineHost.RunFor(1.1f);
-        Assert.Equal(4f, camera.position.y, 2);
+        target.position = new Vector3(3f, 6f, 0f);
+        EngineHost.RunFor(1.1f);
+        Near(new Vector3(0f, 0f, -13f), camera.position);
 
         SceneRenderEventDispatcher.DispatchShakeEvent(30f, 0.5f);
         float moved = 0f;
         for (int i = 0; i < 20; i++)
         {
             EngineHost.Frame();
-            moved = Mathf.Max(moved, (camera.position - new Vector3(0f, 4f, -13f)).magnitude);
+            moved = Mathf.Max(moved, (camera.position - new Vector3(0f, 0f, -13f)).magnitude);
         }
         Assert.True(moved > 0.01f);
         EngineHost.RunFor(0.5f);
-        Near(new Vector3(0f, 4f, -13f), camera.position);
+        Near(new Vector3(0f, 0f, -13f), camera.position);
 
         SceneRenderEventDispatcher.DispatchFlashEvent();
         EngineHost.Frames(10);
