@@ -16,10 +16,10 @@ namespace UnityEngine.Timeline
         {
             var playable = ScriptPlayable<CallBackBehaviour>.Create(graph);
 
-            var pulseBehaviour = playable.GetBehaviour();
+            var callBackBehaviour = playable.GetBehaviour();
             // Resolves through the director, so it is null when the reference is unbound on that
             // director.
-            pulseBehaviour.callBack = callBackExposedReference.Resolve(graph.GetResolver());
+            callBackBehaviour.callBack = callBackExposedReference.Resolve(graph.GetResolver());
 
             return playable;
         }
