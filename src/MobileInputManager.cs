@@ -541,17 +541,17 @@ public class MobileInputManager : MonoBehaviour,IInputManager
         // Returns true if any current fingerId was missing from last frame's touches.
         for (int i = 0; i < Input.touches.Length; i++)
         {
-            bool touchesEquals = true;
+            bool isNewTouch = true;
 
             for (int j = 0; j < lastTouches.Count; j++)
             {
                 if (Input.touches[i].fingerId == lastTouches[j].fingerId)
                 {
-                    touchesEquals = false;
+                    isNewTouch = false;
                 }
             }
 
-            if (touchesEquals)
+            if (isNewTouch)
             {
                 return true;
             }
