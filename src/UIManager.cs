@@ -399,14 +399,14 @@ public class UIManager : MonoBehaviour, IGameEventListener
     {
         PopFrame(Direction.RIGHT);
 
-        PotaTween popAnimationLeft = PotaTween.Create(arrowRight, 0);
-        popAnimationLeft.Clear();
+        PotaTween popAnimationRight = PotaTween.Create(arrowRight, 0);
+        popAnimationRight.Clear();
         // The right arrow uses the same -1 x scale as the left ones, so it ends up mirrored by
         // this tween.
-        popAnimationLeft.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
-        popAnimationLeft.SetDuration(.3f);
-        popAnimationLeft.SetEaseEquation(Equation.BackOut);
-        popAnimationLeft.Play();
+        popAnimationRight.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
+        popAnimationRight.SetDuration(.3f);
+        popAnimationRight.SetEaseEquation(Equation.BackOut);
+        popAnimationRight.Play();
     }
 
     public void GlowSwipeArrows(bool canSuperJump)
@@ -418,12 +418,12 @@ public class UIManager : MonoBehaviour, IGameEventListener
     {
         PopFrame(Direction.RIGHT);
 
-        PotaTween popAnimationLeft = PotaTween.Create(swipeRight, 0);
-        popAnimationLeft.Clear();
-        popAnimationLeft.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
-        popAnimationLeft.SetDuration(.3f);
-        popAnimationLeft.SetEaseEquation(Equation.BackOut);
-        popAnimationLeft.Play();
+        PotaTween popAnimationRight = PotaTween.Create(swipeRight, 0);
+        popAnimationRight.Clear();
+        popAnimationRight.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
+        popAnimationRight.SetDuration(.3f);
+        popAnimationRight.SetEaseEquation(Equation.BackOut);
+        popAnimationRight.Play();
     }
 
     public void UpdateFrameSprites()
