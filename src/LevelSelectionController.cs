@@ -209,16 +209,16 @@ public class LevelSelectionController : MonoBehaviour, IGameEventListener
         // Available ambients get white lettering, others a gray.
         Color newColor = isLocked ? Color.white : new Color(0.35f, 0.35f, 0.35f);
         ambientLetteringControllers[currentAmbientIndex].SetColor(newColor);
-        int ambientSum = 0;
         int levelSum = 0;
+        int levelAmbientIndex = 0;
         // Finds which ambient holds currentLevelIndex. Example: sizes 10 and 8 with level 12 stops
         // at ambient 1.
         for (int i = 0; i < ambientOrderData.Length; i++)
         {
-            ambientSum += ambientOrderData[i].scenes.Length;
-            if (currentLevelIndex < ambientSum)
+            levelSum += ambientOrderData[i].scenes.Length;
+            if (currentLevelIndex < levelSum)
             {
-                levelSum = i;
+                levelAmbientIndex = i;
                 break;
             }
         }
@@ -227,7 +227,7 @@ public class LevelSelectionController : MonoBehaviour, IGameEventListener
         AnimateProgressionSlider();
         // If the selected level already belongs to this ambient, nothing else to do; this also
         // ends the mutual recursion with OnChangeLevel.
-        if (levelSum == currentAmbientIndex)
+        if (levelAmbientIndex == currentAmbientIndex)
         {
             return;
         }
@@ -275,7 +275,7 @@ public class LevelSelectionController : MonoBehaviour, IGameEventListener
         {
             currentLevelIndex += offset;
         }
-        int ambientSum = 0;
+        int levelAmbientIndex = 0;
         int levelSum = 0;
         //so levels will scipt multiple ambients, and return the total levels before the current ambient
         for (int i = 0; i < ambientOrderData.Length; i++)
@@ -283,14 +283,14 @@ public class LevelSelectionController : MonoBehaviour, IGameEventListener
             levelSum += ambientOrderData[i].scenes.Length;
             if (currentLevelIndex < levelSum)
             {
-                ambientSum = i;
+                levelAmbientIndex = i;
                 break;
             }
         }
         // Moving past an ambient's last or first level pulls the ambient selection along with it.
-        if (ambientSum != currentAmbientIndex)
+        if (levelAmbientIndex != currentAmbientIndex)
         {
-            OnChangeAmbient(ambientSum - currentAmbientIndex);
+            OnChangeAmbient(levelAmbientIndex - currentAmbientIndex);
         }
         SetLevelsUnlockStatusPanel(currentLevelIndex);
         UpdateLevelButtons(currentLevelIndex, LevelCountNumber());
