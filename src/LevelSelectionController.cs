@@ -522,12 +522,12 @@ public class LevelSelectionController : MonoBehaviour, IGameEventListener
     }
 
     /// <summary>
-    /// size is the last valid index, so the right arrow hides at the final ambient.
+    /// lastIndex is the last valid index, so the right arrow hides at the final ambient.
     /// </summary>
-    void UpdateButtons(int index, int size)
+    void UpdateButtons(int index, int lastIndex)
     {
         ambientScrollLeft.gameObject.SetActive((index > 0));
-        ambientScrollRight.gameObject.SetActive((index < size));
+        ambientScrollRight.gameObject.SetActive((index < lastIndex));
     }
 
     void UpdateLevelButtons(int lvIndex,int levelIndexTotal)
