@@ -95,10 +95,10 @@ public class CanvasUtils{
 
         // This is half of Unity's vertical field of view, which gives the half-height of the view
         // at that distance.
-        float fovHorizontal = uiCamera.fieldOfView * .5f;
+        float halfFieldOfView = uiCamera.fieldOfView * .5f;
 
         //get target height according to field of view
-        float cameraHeight = Mathf.Ceil(Mathf.Abs(Mathf.Tan(fovHorizontal * Mathf.Deg2Rad) * distanceToTarget));
+        float cameraHeight = Mathf.Ceil(Mathf.Abs(Mathf.Tan(halfFieldOfView * Mathf.Deg2Rad) * distanceToTarget));
 
         //get width according to camera aspect ratio
         float cameraWidth = Mathf.Ceil(cameraHeight * cameraAspectRatio);
