@@ -108,8 +108,7 @@ public class DebugSceneRenderer : MonoBehaviour
 
     public void RotateWorld(Direction dir)
     {
-        int dire = (dir == Direction.RIGHT ? 1 : -1);
-        RotateWorld(dire);
+        RotateWorld(dir == Direction.RIGHT ? 1 : -1);
     }
 
     void StartWorldRotationCallback()

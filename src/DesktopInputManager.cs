@@ -406,12 +406,10 @@ public class DesktopInputManager : MonoBehaviour, IInputManager
         if (!playerClimbedThisFrame)
         {
                 Debug.Log("Generating CLimb an Desktop input");
-                InputCommand inputCommand = InputCommand.CLIMB_START_PLAYER;
-
                 // Keyboard climbing carries no direction; NONE is always passed.
                 Direction climbDir = Direction.NONE;
 
-                inputBuffer.PushCommand(inputCommand, new object[] { climbDir });
+                inputBuffer.PushCommand(InputCommand.CLIMB_START_PLAYER, new object[] { climbDir });
 
                 playerClimbedThisFrame = true;
         }

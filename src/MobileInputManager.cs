@@ -378,13 +378,12 @@ public class MobileInputManager : MonoBehaviour,IInputManager
             // Moves the screen point 13 units along z to reach the camera depth, then projects
             // onto the z = 0 plane.
             Vector2 touchWorldPos = GetWorldPositionOnPlane((Vector3)touch.position + new Vector3(0, 0, distanceToCamera), 0.0f);
-            var centerOfTowerPos = touchWorldPos;
 
             // With no tower held, the touch picks a tower first, then the player or speech bubble;
             // when neither is hit the action resets.
             if (this.currentMovingTower == null)
             {
-                var collider = Physics2D.OverlapPoint(centerOfTowerPos, LayerMask.GetMask("Tower"));
+                var collider = Physics2D.OverlapPoint(touchWorldPos, LayerMask.GetMask("Tower"));
                 var playerCollider = Physics2D.OverlapPoint(touchWorldPos, LayerMask.GetMask("Player", "SpeechBubble"));
 
                 if (collider != null)
@@ -393,7 +392,7 @@ public class MobileInputManager : MonoBehaviour,IInputManager
                     {
                         this.currentMovingTower = collider.gameObject;
                         this.currentActiveCommand = InputType.GAME_WORLD;
-                        this.touchLastPosition = centerOfTowerPos;
+                        this.touchLastPosition = touchWorldPos;
                     }
                     else
                     {
@@ -420,7 +419,7 @@ public class MobileInputManager : MonoBehaviour,IInputManager
             {
                 // Sends the world-space delta since the last frame, so a drag moves the tower by
                 // the finger's motion.
-                this.inputBuffer.PushCommand(InputCommand.MOVE_START_TOWER, new object[] { (centerOfTowerPos - touchLastPosition), this.currentMovingTower.GetComponent<TowerBehaviour>() });
+                this.inputBuffer.PushCommand(InputCommand.MOVE_START_TOWER, new object[] { (touchWorldPos - touchLastPosition), this.currentMovingTower.GetComponent<TowerBehaviour>() });
 
                 // The first finger that drags the tower owns the release; later fingers do not
                 // replace it.
@@ -429,7 +428,7 @@ public class MobileInputManager : MonoBehaviour,IInputManager
                     worldTouch = touch;
                 }
 
-                this.touchLastPosition = centerOfTowerPos;
+                this.touchLastPosition = touchWorldPos;
             }
         }
     }
