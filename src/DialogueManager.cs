@@ -358,7 +358,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
                 }
                 else
                 {
-                    AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[(System.Enum)SoundEffectName.DIALOGUE_ADVANCE]);
+                    AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.DIALOGUE_ADVANCE]);
                 }
             }
             else
@@ -397,7 +397,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
             }
         }
         // The sound plays on every legacy advance event, even when advancing is not allowed.
-        AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[(System.Enum)SoundEffectName.DIALOGUE_ADVANCE]);
+        AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.DIALOGUE_ADVANCE]);
     }
 
     private void StartDialogueRoutine()
@@ -421,7 +421,7 @@ public class DialogueManager : MonoBehaviour, IGameEventListener
         }
         else
         {
-            AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[(System.Enum)SoundEffectName.DIALOGUE_ADVANCE]);
+            AudioManager.Instance.PlaySoundEffect(TetragonConstants.FMODEventsPath.eventPaths[SoundEffectName.DIALOGUE_ADVANCE]);
         }
     }
 

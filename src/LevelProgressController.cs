@@ -82,7 +82,7 @@ public class LevelProgressController : MonoBehaviour {
 
         for (int i = 0; i < maxLevelCount; i++)
         {
-            GameObject knobSlot = Instantiate(knobSlotPrefab, knobsPanel) as GameObject;
+            GameObject knobSlot = Instantiate(knobSlotPrefab, knobsPanel);
             RectTransform tempRectTransform = knobSlot.GetComponent<RectTransform>();
             tempRectTransform.localPosition = Vector3.zero;
             tempRectTransform.anchorMin = new Vector2(i * slotDimention, 0f);
@@ -101,7 +101,7 @@ public class LevelProgressController : MonoBehaviour {
 
         for (int i = 0; i < amount; i++)
         {
-            GameObject knob = Instantiate(knobPrefab, knobSlots[i + smallerKnobSlotCount]) as GameObject;
+            GameObject knob = Instantiate(knobPrefab, knobSlots[i + smallerKnobSlotCount]);
             RectTransform tempRectTransform = knob.GetComponent<RectTransform>();
 
             tempRectTransform.localPosition = Vector3.zero;
@@ -118,7 +118,7 @@ public class LevelProgressController : MonoBehaviour {
 
             // Knobs later in the bar animate faster: with 10 slots and 10 levels, knob 0 gets a
             // multiplier of 0.2 and knob 9 gets 0.92.
-            knob.GetComponent<Animator>().SetFloat("SpeedMultiplier", 1f - ((float)(amount - i) / (float)maxLevelCount / 1.25f));
+            knob.GetComponent<Animator>().SetFloat("SpeedMultiplier", 1f - ((float)(amount - i) / maxLevelCount / 1.25f));
             knob.GetComponent<Animator>().Play("Fade In");
 
             spawnedKnobs[i] = knob;
