@@ -33,7 +33,7 @@ public class CanvasOrientationController : MonoBehaviour
         if(configurationObject.PortraitMode)
         {
             // Portrait turns the canvas a quarter turn clockwise before it is resized.
-            rectTransform.rotation = Quaternion.Euler(0,0,-90); 
+            rectTransform.rotation = Quaternion.Euler(0,0,TetragonConstants.Constants.CANVAS_PORTRAIT_ROTATION); 
             CanvasUtils.ResizeCanvasToPortrait(uiCamera, rectTransform);
         }
         else

@@ -273,7 +273,7 @@ public class UIManager : MonoBehaviour, IGameEventListener
             canvas.renderMode = RenderMode.WorldSpace;
             CanvasUtils.ResizeCanvasToPortrait(uiCamera, canvas.GetComponent<RectTransform>());
             RectTransform localRectTransform = GetComponent<RectTransform>();
-            localRectTransform.localRotation = Quaternion.Euler(new Vector3(0, 0, -90));
+            localRectTransform.localRotation = Quaternion.Euler(new Vector3(0, 0, TetragonConstants.Constants.CANVAS_PORTRAIT_ROTATION));
         }
         else
         {
