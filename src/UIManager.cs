@@ -199,11 +199,11 @@ public class UIManager : MonoBehaviour, IGameEventListener
         // Sends the change in degrees since the last processed value, at 85 degrees per slider
         // unit. sliderLastValue must be updated after this, or the same delta would be applied
         // again.
-        GameEventManager.Instance.DispatchEvent(RotationEvent.ON_ROTATE_WORLD, (sliderValue - sliderLastValue) * 85f);
+        GameEventManager.Instance.DispatchEvent(RotationEvent.ON_ROTATE_WORLD, (sliderValue - sliderLastValue) * TetragonConstants.Constants.WORLD_ROTATION_FEEDBACK_MAX_ANGLE);
 
         // Scales the value to 90-degree units for audio. For example, a slider at 1 gives about
         // 0.944.
-        float normalizedSliderValue = sliderValue * 85f / 90f;
+        float normalizedSliderValue = sliderValue * TetragonConstants.Constants.WORLD_ROTATION_FEEDBACK_MAX_ANGLE / 90f;
         AudioManager.Instance.OnWorldRotationParameterTemporary(normalizedSliderValue);
 
         sliderLastValue = sliderValue;
@@ -781,7 +781,7 @@ public class UIManager : MonoBehaviour, IGameEventListener
                 // Each slider unit stands for 85 degrees. The rotation counts as successful only
                 // when the dragged angle is past 90 degrees per whole step. For example, 1.0 gives
                 // 85, which is not above 90; 1.1 gives 93.5, which is.
-                bool isSuccessfulRotation = Mathf.Abs(worldRotationSlider.value) * 85f > 90 * Mathf.Abs(rotationsAmount);
+                bool isSuccessfulRotation = Mathf.Abs(worldRotationSlider.value) * TetragonConstants.Constants.WORLD_ROTATION_FEEDBACK_MAX_ANGLE > 90 * Mathf.Abs(rotationsAmount);
 
                 // On success the direction sent is the opposite of the side the slider moved to.
                 // Otherwise the slider side itself is sent.
