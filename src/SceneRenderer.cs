@@ -405,11 +405,11 @@ public class SceneRenderer : MonoBehaviour, IGameEventListener
 		float remainder = myRotation % angle;
 		if (direction == Direction.RIGHT)
 		{
-			RotateWithTween(angle - remainder, 0.5f, Ease.Equation.CircOut);
+			RotateWithTween(angle - remainder, TetragonConstants.Constants.WORLD_ROTATION_FINISH_ANIMATION_DURATION, Ease.Equation.CircOut);
 		}
 		else
 		{
-			RotateWithTween(-remainder, 0.5f, Ease.Equation.CircOut);
+			RotateWithTween(-remainder, TetragonConstants.Constants.WORLD_ROTATION_FINISH_ANIMATION_DURATION, Ease.Equation.CircOut);
 		}
 	}
 
@@ -429,11 +429,11 @@ public class SceneRenderer : MonoBehaviour, IGameEventListener
 
 		if (direction == Direction.RIGHT)
 		{
-			RotateWithTween(-remainder, 0.35f, Ease.Equation.BounceOut);
+			RotateWithTween(-remainder, TetragonConstants.Constants.WORLD_ROTATION_CANCEL_ANIMATION_DURATION, Ease.Equation.BounceOut);
 		}
 		else if (direction == Direction.LEFT)
 		{
-			RotateWithTween(angle - remainder, 0.35f, Ease.Equation.BounceOut);
+			RotateWithTween(angle - remainder, TetragonConstants.Constants.WORLD_ROTATION_CANCEL_ANIMATION_DURATION, Ease.Equation.BounceOut);
 		}
 	}
 
