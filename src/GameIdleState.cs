@@ -112,14 +112,14 @@ public class GameIdleState<T> : TetragonState<T>, IGameEventListener where T : I
         }
         else if (EnumUtils.IsEquals(gameEvent, CinematicEvent.START_CINEMATIC))
         {
-            // START_CINEMATIC payload is object[] {PlayableDirector, continueUntilFinished,
-            // skippable, positionObjects}; a different shape throws here.
+            // START_CINEMATIC payload is object[] {PlayableDirector, autoShowBlackBar,
+            // enableBounds, skipEnabled}; a different shape throws here.
             var playableDirector = (UnityEngine.Playables.PlayableDirector)(infoObject as object[])[0];
-            var continueUntilFinished = (bool)(infoObject as object[])[1];
-            var skippable = (bool)(infoObject as object[])[2];
-            var positionObjects = (bool) (infoObject as object[])[3];
+            var autoShowBlackBar = (bool)(infoObject as object[])[1];
+            var enableBounds = (bool)(infoObject as object[])[2];
+            var skipEnabled = (bool) (infoObject as object[])[3];
 
-            OnChangeState(new GameCinematicState<T>(playableDirector, continueUntilFinished, skippable, positionObjects));
+            OnChangeState(new GameCinematicState<T>(playableDirector, autoShowBlackBar, enableBounds, skipEnabled));
         }
         else if (EnumUtils.IsEquals(gameEvent, GameEvent.WAIT_FOR_ANY_INPUT))
         {

@@ -141,12 +141,12 @@ public class GamePlayerActingState<T> : TetragonState<T>, IGameEventListener whe
         else if (EnumUtils.IsEquals(gameEvent, CinematicEvent.START_CINEMATIC))
         {
             var playableDirector = (UnityEngine.Playables.PlayableDirector)(infoObject as object[])[0];
-            var continueUntilFinished = (bool)(infoObject as object[])[1];
-            var skippable = (bool)(infoObject as object[])[2];
-            var positionObjects = (bool) (infoObject as object[])[3];
+            var autoShowBlackBar = (bool)(infoObject as object[])[1];
+            var enableBounds = (bool)(infoObject as object[])[2];
+            var skipEnabled = (bool) (infoObject as object[])[3];
 
             
-            OnChangeState(new GameCinematicState<T>(playableDirector, continueUntilFinished, skippable, positionObjects));
+            OnChangeState(new GameCinematicState<T>(playableDirector, autoShowBlackBar, enableBounds, skipEnabled));
 
             // Move input is cleared after switching so a held direction does not carry into the
             // cinematic.
