@@ -87,12 +87,12 @@ public class GameCinematicState<T> : TetragonState<T>, IGameEventListener where 
             target.HideSkipButton();
         // With black bars enabled, playback starts only after they have finished showing.
         if (autoShowBlackBar)
-            target.ShowCinematicBlackBars(OnBackBarsReady);
+            target.ShowCinematicBlackBars(OnBlackBarsReady);
         else
-            OnBackBarsReady();
+            OnBlackBarsReady();
     }
 
-    private void OnBackBarsReady()
+    private void OnBlackBarsReady()
     {
         mainDirector.Play();
     }
