@@ -51,7 +51,7 @@ public class SceneLoadManager : MonoBehaviour
     private GameObject previousLevel;
     private GameObject currentScene;
     public GameObject CurrentScene { get { return currentScene; } set { currentScene = value; } }
-    private string currencSceneName;
+    private string currentSceneName;
     private PlayerController currentScenePlayerController;
     public PlayerController CurrentScenePlayerController { get { return currentScenePlayerController; } }
     private TowerManager currentSceneTowerManager;
@@ -130,14 +130,14 @@ public class SceneLoadManager : MonoBehaviour
         }
         previousLevel = currentScene;
         currentScene.SetActive(false);
-        StartCoroutine(SettingUpHiddeLevel());
+        StartCoroutine(SettingUpHiddenLevel());
     }
 
     /// <summary>
     /// Waits a frame so the deactivated main level is fully off before the hidden one and its
     /// player are switched on.
     /// </summary>
-    private IEnumerator SettingUpHiddeLevel()
+    private IEnumerator SettingUpHiddenLevel()
     {
         yield return new WaitForEndOfFrame();
         currentScene = hiddenLevels[nextScene];
@@ -180,7 +180,7 @@ public class SceneLoadManager : MonoBehaviour
         backgrounds[0].GetComponentInChildren<BackgroundBehaviour>().GoToMainPosition();
         backgrounds[1].GetComponentInChildren<BackgroundBehaviour>().GoToSecondaryPosition();
 
-        UpdateBackgorundMaterial();
+        UpdateBackgroundMaterial();
         if (currentScene == null)
         {
             nextScenes.Clear();
@@ -338,9 +338,9 @@ public class SceneLoadManager : MonoBehaviour
 
     public void ResetCurrentScene()
     {
-        currencSceneName = currentScene.name;
+        currentSceneName = currentScene.name;
         SceneRenderEventDispatcher.DispatchResetRotationEvent();
-        SceneManager.UnloadSceneAsync(currencSceneName);
+        SceneManager.UnloadSceneAsync(currentSceneName);
         SceneManager.sceneUnloaded += OnSceneResetUnload;
     }
 
@@ -348,7 +348,7 @@ public class SceneLoadManager : MonoBehaviour
     {
         SceneManager.sceneUnloaded -= OnSceneResetUnload;
 
-        SceneManager.LoadSceneAsync(currencSceneName, LoadSceneMode.Additive);
+        SceneManager.LoadSceneAsync(currentSceneName, LoadSceneMode.Additive);
         SceneManager.sceneLoaded += OnSceneReset;
     }
 
@@ -614,7 +614,7 @@ public class SceneLoadManager : MonoBehaviour
     /// All lookups use the configured ambient cast to an int index, not the ambient field of this
     /// class.
     /// </summary>
-    public void UpdateBackgorundMaterial()
+    public void UpdateBackgroundMaterial()
     {
         backgrounds[0].GetComponentInChildren<BackgroundBehaviour>().GetComponent<MeshRenderer>().material =
         GetComponent<GameManager>().GetAmbientFarMaterial((int)ScriptableObjectsCache.CONFIG.ambient);

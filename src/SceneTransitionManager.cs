@@ -18,7 +18,7 @@ public class SceneTransitionManager : MonoBehaviour
         this.backgrounds = backgrounds;
     }
 
-    private void SetBackgrounOnMainPosition(int index)
+    private void SetBackgroundOnMainPosition(int index)
     {
         // An index past the array hides the last background instead of throwing.
         if(index >= backgrounds.Length)
@@ -89,7 +89,7 @@ public class SceneTransitionManager : MonoBehaviour
         float distanceInY = settings.finalLevelPosition.y;
         float distanceInZ = settings.finalLevelPosition.z;
         float dt = totalTime;
-        SetBackgrounOnMainPosition(lastUpdatedBackground);
+        SetBackgroundOnMainPosition(lastUpdatedBackground);
 
         Material farMaterial = currentBackgroundBehaviour.GetComponent<MeshRenderer>().material;
         float initialBgFog = farMaterial.GetFloat("_FogIntensity");
