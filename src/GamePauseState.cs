@@ -7,12 +7,12 @@ public class GamePauseState<T> : TetragonState<T>, IGameEventListener where T : 
 
 
     /// <summary>
-    /// previouState must be a type with a public parameterless constructor that derives from
+    /// previousStateType must be a type with a public parameterless constructor that derives from
     /// TetragonState&lt;T&gt;, or unpausing fails.
     /// </summary>
-    public GamePauseState(Type previouState)
+    public GamePauseState(Type previousStateType)
     {
-        previousState = previouState;
+        previousState = previousStateType;
     }
 
     public override void OnEnter(T t)

@@ -101,7 +101,7 @@ public class TetragonDebugTools : MonoBehaviour
 	static bool gameStateTextBoxHeightInitialized = false;
 
 	float timeSinceStart;
-	private float miliseconds;
+	private float milliseconds;
 	private float fps;
 	private float deltaTime;
 	private long totalMemory;
@@ -132,7 +132,7 @@ public class TetragonDebugTools : MonoBehaviour
 		// early frames read too high.
 		deltaTime += (Time.unscaledDeltaTime - deltaTime) * 0.1f;
 
-		miliseconds = deltaTime * 1000f;
+		milliseconds = deltaTime * 1000f;
 		fps = 1f / deltaTime;
 		fpsResumeDisplayText.text = "FPS: " + fps.ToString(".00");
 		fpsFullscreenDisplayText.text = "FPS: " + fps.ToString(".00");

@@ -59,7 +59,7 @@ public abstract class TetragonState<T> {
         return false;
     }
 
-    public virtual void OnInputEvent(object [] argumen, bool fakeInput = false)
+    public virtual void OnInputEvent(object [] argument, bool fakeInput = false)
     {
     }
 }
