@@ -331,7 +331,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
         return absoluteIndex + offset;
     }
 
-    public void OnEvent(Enum gameEvent, object sender)
+    public void OnEvent(Enum gameEvent, object infoObject)
     {
         // Analytics numbers ambients from 1, while the enum starts at 0.
         string currentAmbient = AnalyticsNames.GetAmbientString((int)gameConfiguration.ambient + 1);
@@ -437,7 +437,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
         }
         else if (EnumUtils.IsEquals(gameEvent, LevelEvent.COLLECT_GEM))
         {
-            CollectGem((GameObject)sender);
+            CollectGem((GameObject)infoObject);
         }
         else if (EnumUtils.IsEquals(gameEvent, LevelEvent.ACTIVATE_HIDDEN_LEVEL))
         {
@@ -457,7 +457,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
         }
         else if (EnumUtils.IsEquals(gameEvent, FocusableEvent.ON_FOCUS))
         {
-            iFocusableObject = (IFocusableObject)sender;
+            iFocusableObject = (IFocusableObject)infoObject;
         }
         else if (EnumUtils.IsEquals(gameEvent, FocusableEvent.ON_LOSE_FOCUS))
         {
@@ -465,16 +465,16 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
         }
         else if (EnumUtils.IsEquals(gameEvent, InputEvent.SET_INPUT_FILTER))
         {
-            // For the filter events the sender is the InputCommand array itself, not the object
+            // For the filter events the infoObject is the InputCommand array itself, not the object
             // that raised the event.
-            InputCommand[] newFilter = (InputCommand[])sender;
+            InputCommand[] newFilter = (InputCommand[])infoObject;
             inputFilter = newFilter;
             Debug.Log("Set filters total of " + inputFilter.Length);
         }
         else if (EnumUtils.IsEquals(gameEvent, InputEvent.ADD_TO_INPUT_FILTER))
         {
             // Duplicates are skipped, so each command appears at most once in the merged filter.
-            InputCommand[] commands = (InputCommand[])sender;
+            InputCommand[] commands = (InputCommand[])infoObject;
             List<InputCommand> newFilter = new List<InputCommand>();
             newFilter.AddRange(inputFilter);
             for (int i = 0; i < commands.Length; i++)
@@ -490,7 +490,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
         }
         else if (EnumUtils.IsEquals(gameEvent, InputEvent.REMOVE_FROM_INPUT_FILTER))
         {
-            InputCommand[] commands = (InputCommand[])sender;
+            InputCommand[] commands = (InputCommand[])infoObject;
             List<InputCommand> newFilter = new List<InputCommand>();
             newFilter.AddRange(inputFilter);
             for (int i = 0; i < commands.Length; i++)
@@ -522,7 +522,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
             }
             // DIALOGUE_START sends an object array whose first element is the id, while the other
             // dialogue and cutscene events send the id string directly.
-            string id = (string)((object[])sender)[0];
+            string id = (string)((object[])infoObject)[0];
             AnalyticsManager.Instance.DispatchLevelEvent(currentAmbient, currentLevelIndex, AnalyticsNames.DIALOGUE_START + ":" + id, sceneLoadManager.CurrentScene.GetComponent<LevelManager>().GetTimeSinceLevelStart());
         }
         else if (EnumUtils.IsEquals(gameEvent, DialogueEvents.DIALOGUE_FINISH))
@@ -531,7 +531,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
             {
                 return;
             }
-            string id = (string)sender;
+            string id = (string)infoObject;
             AnalyticsManager.Instance.DispatchLevelEvent(currentAmbient, currentLevelIndex, AnalyticsNames.DIALOGUE_FINISH + ":" + id, sceneLoadManager.CurrentScene.GetComponent<LevelManager>().GetTimeSinceLevelStart());
         }
         else if (EnumUtils.IsEquals(gameEvent, CutsceneEvent.CUTSCENE_START))
@@ -540,7 +540,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
             {
                 return;
             }
-            string id = (string)sender;
+            string id = (string)infoObject;
             AnalyticsManager.Instance.DispatchLevelEvent(currentAmbient, currentLevelIndex, AnalyticsNames.CUTSCENE_START + ":" + id, sceneLoadManager.CurrentScene.GetComponent<LevelManager>().GetTimeSinceLevelStart());
         }
         else if (EnumUtils.IsEquals(gameEvent, CutsceneEvent.CUTSCENE_FINISH))
@@ -549,7 +549,7 @@ public class GameManager : MonoBehaviour, IGameEventListener, IGame
             {
                 return;
             }
-            string id = (string)sender;
+            string id = (string)infoObject;
             AnalyticsManager.Instance.DispatchLevelEvent(currentAmbient, currentLevelIndex, AnalyticsNames.CUTSCENE_FINISH + ":" + id, sceneLoadManager.CurrentScene.GetComponent<LevelManager>().GetTimeSinceLevelStart());
         }
         else if (EnumUtils.IsEquals(gameEvent, GameEvent.FAKE_INPUT_PLAYER_MOVE_FINISH))
