@@ -226,7 +226,7 @@ public class ContentUpdateManager : MonoBehaviour, IContentUpdate
     }
     private IEnumerator ConnectionWebRequest(UnityWebRequest webRequest, UnityAction OnConnectionSucceeded, UnityAction OnConnectionFailed)
     {
-        webRequest.timeout = 30;
+        webRequest.timeout = TetragonConstants.BundleServer.TIMEOUT;
 
         yield return webRequest.SendWebRequest();
 
@@ -290,7 +290,7 @@ public class ContentUpdateManager : MonoBehaviour, IContentUpdate
             downloadRequests.RemoveAt(0);
 
             StartCoroutine(AssetBundleDownload(request, OnDownloadSingleBundle));
-            StartTimeoutCounter(30);
+            StartTimeoutCounter(TetragonConstants.BundleServer.TIMEOUT);
             StartCoroutine(DownloadProgressUpdate(request));
         }
         else
@@ -506,7 +506,7 @@ public class ContentUpdateManager : MonoBehaviour, IContentUpdate
     {
         for (int i = 0; i < requests.Length; i++)
         {
-            requests[i].timeout = 30;
+            requests[i].timeout = TetragonConstants.BundleServer.TIMEOUT;
             yield return requests[i].SendWebRequest();
         }
 

@@ -72,7 +72,7 @@ public class GameCinematicState<T> : TetragonState<T>, IGameEventListener where 
         {
             StartCinematic();
             // Music is halved during the cinematic and restored to full volume in OnExit.
-            AudioManager.Instance.ScaleMusicVolume(0.5f);
+            AudioManager.Instance.ScaleMusicVolume(TetragonConstants.Constants.MUSIC_SCALE_DURING_CINEMATICS);
         }
         if (!enableBounds)
         {

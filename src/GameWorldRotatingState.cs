@@ -98,11 +98,11 @@ public class GameWorldRotatingState<T>: TetragonState<T>, IGameEventListener whe
         {
             // Objects are reported as positioned 0.5 s after a finished rotation and 0.35 s after
             // a cancelled one.
-            target.PlayTimedCallback(0.5f, () => GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_POSITIONING_OBJECTS, null));
+            target.PlayTimedCallback(TetragonConstants.Constants.WORLD_ROTATION_FINISH_ANIMATION_DURATION, () => GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_POSITIONING_OBJECTS, null));
         }
         else if (EnumUtils.IsEquals(gameEvent, RotationEvent.CANCEL_WORLD_ROTATION))
         {
-            target.PlayTimedCallback(0.35f, () => GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_POSITIONING_OBJECTS, null));
+            target.PlayTimedCallback(TetragonConstants.Constants.WORLD_ROTATION_CANCEL_ANIMATION_DURATION, () => GameEventManager.Instance.DispatchEvent(RotationEvent.FINISHED_POSITIONING_OBJECTS, null));
         }
 
     }

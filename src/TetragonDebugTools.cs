@@ -361,7 +361,7 @@ public class TetragonDebugTools : MonoBehaviour
 		}
 		GameManagerReference.OnFakeInputCommand(InputCommand.WORLD_ROTATION_SLIDER_GRAB);
         GameEventManager.Instance.DispatchEvent(RotationEvent.ON_ROTATE_WORLD, 0.1f * direction);
-		StartCoroutine(FinishRotation((Direction)(direction == 1?2:3)));
+		StartCoroutine(FinishRotation(direction == 1 ? Direction.RIGHT : Direction.LEFT));
 	}
 
 	IEnumerator FinishRotation(Direction direction)
