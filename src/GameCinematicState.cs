@@ -177,7 +177,7 @@ public class GameCinematicState<T> : TetragonState<T>, IGameEventListener where 
                     TetragonInput.Instance.SetMovingInputDown(false);
                     TetragonInput.Instance.SetMovingInputDirection(Direction.NONE);
                     GameEventManager.Instance.DispatchEvent(InputEvent.PLAYER_MOVE_FINISH, null);
-                    target.GetPlayerReference().OnMessage(TetragonMessage.CreateMessage(TetragonMessageType.ON_FINISH_MOVING_PLAYER, (Action)null));
+                    target.GetPlayerReference().OnMessage(TetragonMessage.CreateMessage(TetragonMessageType.ON_FINISH_MOVING_PLAYER, null));
                 }
                 break;
             case InputCommand.WORLD_ROTATION_SLIDER_GRAB:

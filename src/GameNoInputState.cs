@@ -64,7 +64,6 @@ public class GameNoInputState<T>: TetragonState<T>, IGameEventListener where T :
     public override void OnInputEvent(object[] argument, bool fakeInput = false)
     {
         var command = (InputCommand)argument[0];
-        Direction direction = Direction.NONE;
         
         
         switch (command)
