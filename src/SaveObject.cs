@@ -43,7 +43,7 @@ public class SaveObject : ScriptableObject
             {
                 saveStructure.SetLanguage(Languages.ENGLISH);
                 ResetLevelUnlockStatus();
-                StringTable.SetLanguage(Languages.ENGLISH, default(bool));
+                StringTable.SetLanguage(Languages.ENGLISH, false);
             }
 
             // Runs after the first-run reset so a new save exists before it is read back.
