@@ -80,7 +80,7 @@ namespace TetragonConstants
 
     public class Constants 
     {
-        public const float PIXEL_PEER_UNITY = 100f;
+        public const float PIXELS_PER_UNIT = 100f;
         /// <summary>
         /// The background is placed 1000 units along x, far from the playfield, so that it stays
         /// out of the gameplay view.
