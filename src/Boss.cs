@@ -247,7 +247,7 @@ public class Boss : MonoBehaviour, IBoss
         return ultimateLaserChargeCount;
     }
 
-    public void SetLasetCount(int count)
+    public void SetLaserAttackCount(int count)
     {
         laserAttackCount = count;
     }

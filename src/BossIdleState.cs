@@ -74,7 +74,7 @@ public class BossIdleState : TetragonState<IBoss>
         {
             int count = target.GetLaserAttackCount();
             OnChangeState(new BossChargingLaserState());
-            target.SetLasetCount(count + 1);
+            target.SetLaserAttackCount(count + 1);
         }
         else if (target.IsPlayerInRotablePosition() && laserChances + worldChances > rand)
             OnChangeState(new BossChargingWorldRotateState(target.GetPlayerVulnerableToWorldRotation()));
@@ -127,11 +127,11 @@ public class BossIdleState : TetragonState<IBoss>
         if (count < target.GetUltimateLaserChargeCount())
         {
             OnChangeState(new BossChargingLaserState());
-            target.SetLasetCount(count + 1);
+            target.SetLaserAttackCount(count + 1);
         }
         else
         {
-            target.SetLasetCount(0);
+            target.SetLaserAttackCount(0);
             OnChangeState(new BossChargingUltimateLaserState());
         }
     }

@@ -38,7 +38,7 @@ public interface IBoss
     int GetLaserAttackCount();
     int GetUltimateLaserChargeCount();
     bool ChancesOfWorldRotation();
-    void SetLasetCount(int count);
+    void SetLaserAttackCount(int count);
 
     void SetPosition(Vector2 newPosition);
 
