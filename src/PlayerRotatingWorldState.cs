@@ -97,8 +97,8 @@ public class PlayerRotatingWorldState<T> : TetragonState<T> where T : IPlayer
                 {
                     // ExtraInfo is unboxed straight to float. Any other boxed type, including
                     // double or int, throws an InvalidCastException here.
-                    float minRotation = (float)message.ExtraInfo;
-                    target.UpdateRotation(minRotation);
+                    float rotationOffset = (float)message.ExtraInfo;
+                    target.UpdateRotation(rotationOffset);
                 }
                 else
                 {

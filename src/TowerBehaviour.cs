@@ -617,7 +617,7 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 		positionMask.y = TetragonConstants.Constants.IsZero(positionMask.y);
 
 		//Target position
-		Vector2 p2 = new Vector2();
+		Vector2 targetPosition = new Vector2();
 
 		//Tower Extreme points
 		float min = minMovementDelta;
@@ -682,8 +682,8 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
             }
         }
 
-		p2 = (Vector2)transform.position + delta;
-		Vector2 updatedPosition = p2;
+		targetPosition = (Vector2)transform.position + delta;
+		Vector2 updatedPosition = targetPosition;
 
         // In edit mode the tower can be placed outside its range.
         if (!editModeEnabled)
@@ -699,8 +699,8 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 
 			//Restricts movement to max extremes
 			updatedPosition = new
-					Vector2(Mathf.Clamp(p2.x, initialPosition.x + minX, initialPosition.x + maxX),
-					Mathf.Clamp(p2.y, initialPosition.y + minY, initialPosition.y + maxY));
+					Vector2(Mathf.Clamp(targetPosition.x, initialPosition.x + minX, initialPosition.x + maxX),
+					Mathf.Clamp(targetPosition.y, initialPosition.y + minY, initialPosition.y + maxY));
 		}
 
 		return updatedPosition;

@@ -51,9 +51,9 @@ public class TowerFeedback : MonoBehaviour
 		transform.position = towerTarget.transform.position; 
 
 		float movementDelta = tower.MovementSize * 0.5f;
-		Vector3 trial_scale = trail.transform.localScale;
-		trial_scale.y = movementDelta;
-		trail.transform.localScale = trial_scale;
+		Vector3 trailScale = trail.transform.localScale;
+		trailScale.y = movementDelta;
+		trail.transform.localScale = trailScale;
 		trail.transform.position = towerTarget.transform.position; 
 		mask.transform.position = towerTarget.transform.position; 
 		float a = tower.MaxMovementDelta + 0.5f;
