@@ -78,8 +78,8 @@ public class BossFiringLaserState : AbstractBossFiringLaserState
         if (lifeTime - currentTime < rayFadeoutTime)
         {
             fadeTimeCount += Time.deltaTime;
-            Vector2 start = (Vector2)rayLineRenderer.GetPosition(0);
-            Vector2 end = (Vector2)rayLineRenderer.GetPosition(1);
+            Vector2 start = rayLineRenderer.GetPosition(0);
+            Vector2 end = rayLineRenderer.GetPosition(1);
             // fadeTimeCount / rayFadeoutTime goes from 0 to 1. The start point is lerped from its
             // already moved position, so the ray shrinks toward the hit faster than linear.
             Vector2 newPos = Vector2.Lerp(start, end, fadeTimeCount / rayFadeoutTime);

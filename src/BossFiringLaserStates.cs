@@ -112,7 +112,7 @@ public class BossChargingLaserState : BossTimedState
         aimTime = currentConfig.aimPercentage * currentConfig.LaserChargeTime;
 
         // Pulsing lasers
-        float multiplier = ((float)target.GetLaserAttackCount() / (float)target.GetUltimateLaserChargeCount());
+        float multiplier = ((float)target.GetLaserAttackCount() / target.GetUltimateLaserChargeCount());
         // The pulse delay grows with the number of attacks so far, capped at one full delta. For
         // example, 3 of 6 attacks with speeds 1 and 3 gives a 1 s delay.
         float delta = target.GetCurrentPhaseConfiguration().pulseMaxSpeed - target.GetCurrentPhaseConfiguration().pulseBaseSpeed;

@@ -179,7 +179,7 @@ public class SteamTowerBehaviour : MonoBehaviour, IGameEventListener
 		{
 			if (transform.localPosition.magnitude >= 1)
 			{
-				targetPosition = (Vector2)(transform.localPosition - transform.localPosition/transform.localPosition.magnitude);
+				targetPosition = transform.localPosition - transform.localPosition/transform.localPosition.magnitude;
 			}
 			else
 			{
@@ -191,11 +191,11 @@ public class SteamTowerBehaviour : MonoBehaviour, IGameEventListener
 			Vector2 center = Vector2.zero;
 			if (targetType == TimerTargetType.MIN)
 			{
-				center = (Vector2) (towerBehaviour.MinMovementDelta * transform.up);
+				center = towerBehaviour.MinMovementDelta * transform.up;
 			}
 			else if (targetType == TimerTargetType.MAX)
 			{
-				center = (Vector2) (towerBehaviour.MaxMovementDelta * transform.up);
+				center = towerBehaviour.MaxMovementDelta * transform.up;
 			}
 
 			var centerPositionDelta = center - (Vector2) transform.localPosition;

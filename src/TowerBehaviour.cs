@@ -690,8 +690,8 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 		{
 			// The min and max offsets are turned into an axis-aligned box around initialPosition.
 			// Min and max per axis are taken because a negative up vector swaps the ends.
-			Vector2 maxPosition = (Vector2)(transform.up * max);
-			Vector2 minPosition = (Vector2)(transform.up * min);
+			Vector2 maxPosition = transform.up * max;
+			Vector2 minPosition = transform.up * min;
 			float minX = Mathf.Min(maxPosition.x, minPosition.x);
 			float maxX = Mathf.Max(maxPosition.x, minPosition.x);
 			float minY = Mathf.Min(maxPosition.y, minPosition.y);

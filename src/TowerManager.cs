@@ -218,7 +218,7 @@ public class TowerManager : LevelActor
         }
 
         // Check and do tower mirror
-        var mirror = tower.GetComponent<MirrorTowerBehaviour>() as MirrorTowerBehaviour;
+        var mirror = tower.GetComponent<MirrorTowerBehaviour>();
         if(mirror != null) 
         {
           mirror.OnMirrorGrab();
@@ -257,7 +257,7 @@ public class TowerManager : LevelActor
             towers[index].SnapToGrid();
 
             // Check and snap other towerS
-            var mirror = tower.GetComponent<MirrorTowerBehaviour>() as MirrorTowerBehaviour;
+            var mirror = tower.GetComponent<MirrorTowerBehaviour>();
             if(mirror != null) {
                 mirror.SnapToGridMirroringTowers();
             }
