@@ -106,7 +106,7 @@ public class Boss : MonoBehaviour, IBoss
     /// </summary>
     public void MovementRoutine()
     {
-        if (Vector2.Distance(GetPosition(), movementTarget) < 0.01f)
+        if (Vector2.Distance(GetPosition(), movementTarget) < Constants.DISTANCE_TOLERANCE)
         {
             movementTarget = homePosition + Random.insideUnitCircle * movementRadius;
         }

@@ -83,11 +83,11 @@ public class FixedRotationBehaviour : MonoBehaviour, IGameEventListener
 
         if (direction == Direction.RIGHT)
         {
-            RotateWithTween(angleOfMultiple - currentAngleMultiple, 0.5f, Ease.Equation.SINE_IN_OUT);
+            RotateWithTween(angleOfMultiple - currentAngleMultiple, TetragonConstants.Constants.WORLD_ROTATION_FINISH_ANIMATION_DURATION, Ease.Equation.SINE_IN_OUT);
         }
         else
         {
-            RotateWithTween(-currentAngleMultiple, 0.5f, Ease.Equation.SINE_IN_OUT);
+            RotateWithTween(-currentAngleMultiple, TetragonConstants.Constants.WORLD_ROTATION_FINISH_ANIMATION_DURATION, Ease.Equation.SINE_IN_OUT);
         }
     }
 
@@ -106,11 +106,11 @@ public class FixedRotationBehaviour : MonoBehaviour, IGameEventListener
 
         if (direction == Direction.RIGHT)
         {
-            RotateWithTween(-currentAngleMultiple, 0.35f, Ease.Equation.SINE_IN);
+            RotateWithTween(-currentAngleMultiple, TetragonConstants.Constants.WORLD_ROTATION_CANCEL_ANIMATION_DURATION, Ease.Equation.SINE_IN);
         }
         else if (direction == Direction.LEFT)
         {
-            RotateWithTween(angleOfMultiple - currentAngleMultiple, 0.35f, Ease.Equation.SINE_IN);
+            RotateWithTween(angleOfMultiple - currentAngleMultiple, TetragonConstants.Constants.WORLD_ROTATION_CANCEL_ANIMATION_DURATION, Ease.Equation.SINE_IN);
         }
     }
 

@@ -42,7 +42,7 @@ public class PlayerWallBumpState<T> : TetragonState<T> where T : IPlayer
                 // ExtraInfo must be a string naming the finished animation. Only "WallBump" ends
                 // this state; the end of any other animation is consumed and ignored.
                 string animation = (string)message.ExtraInfo;
-                if (animation == "WallBump")
+                if (animation == AnimationEventParameter.WALL_BUMP)
                 {
                     OnChangeState(new PlayerIdleState<T>());
                 }

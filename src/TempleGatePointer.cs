@@ -52,6 +52,6 @@ public class TempleGatePointer : LevelActor
 
         // Pointer slides along its own right axis (left by default, right when inverted) by 1.415
         // units per unit of tower travel, starting from the parent's position.
-        transform.position = initialParentPosition + 1.415f * -1f * inverseOrientationEffect * currentStepPositionMagnitude;
+        transform.position = initialParentPosition + TetragonConstants.Constants.NF_TEMPLE_GATE_MOVEMENT_SCALE * inverseOrientationEffect * currentStepPositionMagnitude;
     }
 }
