@@ -115,8 +115,7 @@ public class BossIdleState : TetragonState<IBoss>
             float distance = (float)i / (keys.Length - 1);
             keys[i] = new Keyframe(distance, (distance + UnityEngine.Random.Range(-.2f, .2f)) * scale);
         }
-        AnimationCurve curve = new AnimationCurve(keys);
-        return curve;
+        return new AnimationCurve(keys);
     }
 
     public void TransitionToLaserFiringState()

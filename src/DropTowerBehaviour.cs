@@ -141,7 +141,6 @@ public class DropTowerBehaviour : MonoBehaviour
     private float GetRandomShakeDirection()
     {
         // Uniform in [-d/2, d/2]; with d = 0.12 that gives -0.06 to 0.06.
-        float random = UnityEngine.Random.value * shakeDistance - shakeDistance / 2;
-        return random;
+        return UnityEngine.Random.value * shakeDistance - shakeDistance / 2;
     }
 }
