@@ -5,12 +5,12 @@ namespace TMPro
 {
     public abstract class TMP_Text : MaskableGraphic
     {
-        private string value = string.Empty;
+        private string m_text = string.Empty;
 
         public virtual string text
         {
-            get { return value; }
-            set { this.value = value ?? string.Empty; }
+            get { return m_text; }
+            set { m_text = value ?? string.Empty; }
         }
 
         public TMP_FontAsset font { get; set; }
