@@ -23,7 +23,7 @@ public class TetragonMessage
     }
 
     /// <summary>
-    /// null here is resolved to the object overload, so ExtraAction stays null.
+    /// null here picks the Action overload, so ExtraInfo and ExtraAction both stay null.
     /// </summary>
     public TetragonMessage(TetragonMessageType message) : this(message, null) { }
 

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The boot's content update (issue 8): the first scene (example/Scenes.cs) with server loading
+/// The boot's content update: the first scene (example/Scenes.cs) with server loading
 /// on, run from ContentUpdateManager.Start against the content-server stand-in. Each test starts
 /// its own server; a disposed server leaves nothing listening on its port, as a server that is down.
 /// </summary>
