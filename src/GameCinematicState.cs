@@ -72,7 +72,7 @@ public class GameCinematicState<T> : TetragonState<T>, IGameEventListener where 
         {
             StartCinematic();
             // Music is halved during the cinematic and restored to full volume in OnExit.
-            AudioManager.Instance.ScaleMusicVolume(0.5f);
+            AudioManager.Instance.ScaleMusicVolume(TetragonConstants.Constants.MUSIC_SCALE_DURING_CINEMATICS);
         }
         if (!enableBounds)
         {
@@ -87,12 +87,12 @@ public class GameCinematicState<T> : TetragonState<T>, IGameEventListener where 
             target.HideSkipButton();
         // With black bars enabled, playback starts only after they have finished showing.
         if (autoShowBlackBar)
-            target.ShowCinematicBlackBars(OnBackBarsReady);
+            target.ShowCinematicBlackBars(OnBlackBarsReady);
         else
-            OnBackBarsReady();
+            OnBlackBarsReady();
     }
 
-    private void OnBackBarsReady()
+    private void OnBlackBarsReady()
     {
         mainDirector.Play();
     }
@@ -177,7 +177,7 @@ public class GameCinematicState<T> : TetragonState<T>, IGameEventListener where 
                     TetragonInput.Instance.SetMovingInputDown(false);
                     TetragonInput.Instance.SetMovingInputDirection(Direction.NONE);
                     GameEventManager.Instance.DispatchEvent(InputEvent.PLAYER_MOVE_FINISH, null);
-                    target.GetPlayerReference().OnMessage(TetragonMessage.CreateMessage(TetragonMessageType.ON_FINISH_MOVING_PLAYER, (Action)null));
+                    target.GetPlayerReference().OnMessage(TetragonMessage.CreateMessage(TetragonMessageType.ON_FINISH_MOVING_PLAYER, null));
                 }
                 break;
             case InputCommand.WORLD_ROTATION_SLIDER_GRAB:

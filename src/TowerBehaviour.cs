@@ -617,7 +617,7 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 		positionMask.y = TetragonConstants.Constants.IsZero(positionMask.y);
 
 		//Target position
-		Vector2 p2 = new Vector2();
+		Vector2 targetPosition = new Vector2();
 
 		//Tower Extreme points
 		float min = minMovementDelta;
@@ -682,16 +682,16 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
             }
         }
 
-		p2 = (Vector2)transform.position + delta;
-		Vector2 updatedPosition = p2;
+		targetPosition = (Vector2)transform.position + delta;
+		Vector2 updatedPosition = targetPosition;
 
         // In edit mode the tower can be placed outside its range.
         if (!editModeEnabled)
 		{
 			// The min and max offsets are turned into an axis-aligned box around initialPosition.
 			// Min and max per axis are taken because a negative up vector swaps the ends.
-			Vector2 maxPosition = (Vector2)(transform.up * max);
-			Vector2 minPosition = (Vector2)(transform.up * min);
+			Vector2 maxPosition = transform.up * max;
+			Vector2 minPosition = transform.up * min;
 			float minX = Mathf.Min(maxPosition.x, minPosition.x);
 			float maxX = Mathf.Max(maxPosition.x, minPosition.x);
 			float minY = Mathf.Min(maxPosition.y, minPosition.y);
@@ -699,8 +699,8 @@ public class TowerBehaviour : ManualActivatableMonoBehaviour
 
 			//Restricts movement to max extremes
 			updatedPosition = new
-					Vector2(Mathf.Clamp(p2.x, initialPosition.x + minX, initialPosition.x + maxX),
-					Mathf.Clamp(p2.y, initialPosition.y + minY, initialPosition.y + maxY));
+					Vector2(Mathf.Clamp(targetPosition.x, initialPosition.x + minX, initialPosition.x + maxX),
+					Mathf.Clamp(targetPosition.y, initialPosition.y + minY, initialPosition.y + maxY));
 		}
 
 		return updatedPosition;
