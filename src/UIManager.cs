@@ -199,11 +199,11 @@ public class UIManager : MonoBehaviour, IGameEventListener
         // Sends the change in degrees since the last processed value, at 85 degrees per slider
         // unit. sliderLastValue must be updated after this, or the same delta would be applied
         // again.
-        GameEventManager.Instance.DispatchEvent(RotationEvent.ON_ROTATE_WORLD, (sliderValue - sliderLastValue) * 85f);
+        GameEventManager.Instance.DispatchEvent(RotationEvent.ON_ROTATE_WORLD, (sliderValue - sliderLastValue) * TetragonConstants.Constants.WORLD_ROTATION_FEEDBACK_MAX_ANGLE);
 
         // Scales the value to 90-degree units for audio. For example, a slider at 1 gives about
         // 0.944.
-        float normalizedSliderValue = sliderValue * 85f / 90f;
+        float normalizedSliderValue = sliderValue * TetragonConstants.Constants.WORLD_ROTATION_FEEDBACK_MAX_ANGLE / 90f;
         AudioManager.Instance.OnWorldRotationParameterTemporary(normalizedSliderValue);
 
         sliderLastValue = sliderValue;
@@ -273,7 +273,7 @@ public class UIManager : MonoBehaviour, IGameEventListener
             canvas.renderMode = RenderMode.WorldSpace;
             CanvasUtils.ResizeCanvasToPortrait(uiCamera, canvas.GetComponent<RectTransform>());
             RectTransform localRectTransform = GetComponent<RectTransform>();
-            localRectTransform.localRotation = Quaternion.Euler(new Vector3(0, 0, -90));
+            localRectTransform.localRotation = Quaternion.Euler(new Vector3(0, 0, TetragonConstants.Constants.CANVAS_PORTRAIT_ROTATION));
         }
         else
         {
@@ -399,14 +399,14 @@ public class UIManager : MonoBehaviour, IGameEventListener
     {
         PopFrame(Direction.RIGHT);
 
-        PotaTween popAnimationLeft = PotaTween.Create(arrowRight, 0);
-        popAnimationLeft.Clear();
+        PotaTween popAnimationRight = PotaTween.Create(arrowRight, 0);
+        popAnimationRight.Clear();
         // The right arrow uses the same -1 x scale as the left ones, so it ends up mirrored by
         // this tween.
-        popAnimationLeft.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
-        popAnimationLeft.SetDuration(.3f);
-        popAnimationLeft.SetEaseEquation(Equation.BackOut);
-        popAnimationLeft.Play();
+        popAnimationRight.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
+        popAnimationRight.SetDuration(.3f);
+        popAnimationRight.SetEaseEquation(Equation.BackOut);
+        popAnimationRight.Play();
     }
 
     public void GlowSwipeArrows(bool canSuperJump)
@@ -418,12 +418,12 @@ public class UIManager : MonoBehaviour, IGameEventListener
     {
         PopFrame(Direction.RIGHT);
 
-        PotaTween popAnimationLeft = PotaTween.Create(swipeRight, 0);
-        popAnimationLeft.Clear();
-        popAnimationLeft.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
-        popAnimationLeft.SetDuration(.3f);
-        popAnimationLeft.SetEaseEquation(Equation.BackOut);
-        popAnimationLeft.Play();
+        PotaTween popAnimationRight = PotaTween.Create(swipeRight, 0);
+        popAnimationRight.Clear();
+        popAnimationRight.SetScale(new Vector3(-1, 1, 1), new Vector3(-1, 1, 1) * 1.1f, false);
+        popAnimationRight.SetDuration(.3f);
+        popAnimationRight.SetEaseEquation(Equation.BackOut);
+        popAnimationRight.Play();
     }
 
     public void UpdateFrameSprites()
@@ -781,7 +781,7 @@ public class UIManager : MonoBehaviour, IGameEventListener
                 // Each slider unit stands for 85 degrees. The rotation counts as successful only
                 // when the dragged angle is past 90 degrees per whole step. For example, 1.0 gives
                 // 85, which is not above 90; 1.1 gives 93.5, which is.
-                bool isSuccessfulRotation = Mathf.Abs(worldRotationSlider.value) * 85f > 90 * Mathf.Abs(rotationsAmount);
+                bool isSuccessfulRotation = Mathf.Abs(worldRotationSlider.value) * TetragonConstants.Constants.WORLD_ROTATION_FEEDBACK_MAX_ANGLE > 90 * Mathf.Abs(rotationsAmount);
 
                 // On success the direction sent is the opposite of the side the slider moved to.
                 // Otherwise the slider side itself is sent.
